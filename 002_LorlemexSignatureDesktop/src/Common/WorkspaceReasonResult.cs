@@ -1,0 +1,6 @@
+using Lorlemex.Verity.Theme;
+
+namespace Lorlemex.Signature.Desktop.Common;
+
+// ReSharper disable once InconsistentNaming
+public readonly record struct WorkspaceReasonResult(string Reason, WorkSpaceAction WorkSpaceAction);

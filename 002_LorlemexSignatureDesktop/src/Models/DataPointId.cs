@@ -1,0 +1,24 @@
+using System;
+using Lorlemex.Signature.Common;
+
+namespace Lorlemex.Signature.Desktop.Models;
+
+public class DataPointId : IEquatable<DataPointId>
+{
+    public LorlemexId LorlemexId { get; init; }
+    public RowId RowId { get; init; }
+
+    /// <summary>
+    /// Equality needs both the assay id and the row; GetHashCode is not overridden, so hashed
+    /// collections do not use this equality.
+    /// </summary>
+    public bool Equals(DataPointId other)
+    {
+        return other is not null && LorlemexId.Equals(other.LorlemexId) && RowId.Equals(other.RowId);
+    }
+
+    public override bool Equals(object obj)
+    {
+        return Equals(obj as DataPointId);
+    }
+}

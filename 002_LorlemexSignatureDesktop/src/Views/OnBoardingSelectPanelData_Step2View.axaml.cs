@@ -1,0 +1,66 @@
+using System.Diagnostics.CodeAnalysis;
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
+using Avalonia.Interactivity;
+using Lorlemex.Verity.Controls;
+using Lorlemex.Signature.Desktop.Extensions;
+using Lorlemex.Signature.Desktop.ViewModels;
+using Lorlemex.Signature.Desktop.Assets;
+
+namespace Lorlemex.Signature.Desktop.Views;
+
+public class OnBoardingSelectPanelData_Step2View: ViewBase
+{
+    [System.CodeDom.Compiler.GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "11.1.3.0")]
+    internal global::Avalonia.Controls.Button? ImportFilesButton;
+
+    public OnBoardingSelectPanelData_Step2View() 
+    {
+        Initialized += OnDataContextChanged;
+        InitializeComponent();
+    }
+
+    private void OnDataContextChanged(object? sender, EventArgs e)
+    {
+        if (IsInitialized && DataContext != null)
+        {
+            ((OnBoardingSelectPanelData_Step2ViewModel)DataContext)!.Initialization();
+        }
+    }
+
+    private async void SaveProject(object? sender, RoutedEventArgs e)
+    {
+        var onBoardingView = (OnBoardingView)TopLevel.GetTopLevel(this)!;
+
+        var directory = await TopLevel.GetTopLevel(onBoardingView)!.ValidateProjectDirectory(onBoardingView.OverwriteExistingProject);
+
+        if (directory == string.Empty)
+        {
+            return;
+        }
+
+        if(await onBoardingView.SaveProjectAsync(directory) == false)
+        {
+            return;
+        }
+
+        var toastMessage = new ToastMessage(
+            message: "Project created successfully!",
+            AlertType.Success
+        );
+
+        onBoardingView.GoToWelcomeWindow(toastMessage);
+    }
+
+    [System.CodeDom.Compiler.GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "11.1.3.0")]
+    [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
+    public void InitializeComponent(bool loadXaml = true)
+    {
+        if (loadXaml)
+        {
+            global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+        }
+
+        ImportFilesButton = this.FindNameScope()?.Find<global::Avalonia.Controls.Button>("ImportFilesButton");
+    }
+}

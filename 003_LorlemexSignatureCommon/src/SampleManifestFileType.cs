@@ -1,0 +1,9 @@
+namespace Lorlemex.Signature.Common;
+
+public enum SampleManifestFileType
+{
+    None,
+    Xlsx,
+    CsvBioMark,
+    CsvTargetR
+}

@@ -1,0 +1,30 @@
+using Lorlemex.Signature.Common;
+using Lorlemex.Signature.Import.Dto;
+using Lorlemex.Signature.Storage.Dto;
+
+namespace Lorlemex.Signature.Core.Converters;
+
+public static class ImportRawProbeFamToStorageRawProbeFamConverter
+{
+    public static RawProbeFamPlate ConvertToStorageRawProbeFamPlate(
+        this Dictionary<WellIndex, Import.Dto.RawProbeFamSample> rawProbeFamSamples,
+        RunUnitId runUnitId)
+    {
+        // Each well becomes one storage sample and each assay one datapoint; an empty dictionary
+        // gives a plate with no samples.
+        return new RawProbeFamPlate
+        {
+            Id = runUnitId,
+            Samples = rawProbeFamSamples
+                .Select(sample => new Storage.Dto.RawProbeFamSample
+                {
+                    WellIndex = sample.Key, 
+                    Datapoints = sample.Value.Assays.Select(dp => new RawProbeFamDatapoint
+                    {
+                        AssayIndex = dp.Key,
+                        Values = dp.Value.Values
+                    }).ToList()
+                }).ToList()
+        };
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lorlemex.Signature.Import;
+
+public enum CustomMappingAction
+{
+	Standard,
+	NoSplit
+}

@@ -1,0 +1,6 @@
+namespace Lorlemex.Signature.Import;
+
+enum FileContentsFormat {
+  Heatmap,
+  Table
+}
