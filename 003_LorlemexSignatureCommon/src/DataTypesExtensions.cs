@@ -18,8 +18,8 @@ namespace Lorlemex.Signature.Common
 		/// <returns>Readable string based on DataPointQcFail value</returns>
 		public static string ToFailedReason(this DataPointQcFail status) => status switch
 		{
-			DataPointQcFail.QcDataPointPass => "Pass",
-			DataPointQcFail.QcDataPointNA => "NA",
+			DataPointQcFail.Pass => "Pass",
+			DataPointQcFail.Na => "NA",
 			DataPointQcFail.QcDataPointInstrumentFail => "Failed by instrument",
 			DataPointQcFail.QcDataPointManualFail => "Failed by user",
 			DataPointQcFail.QcDataPointValue999 => "Failed by value",

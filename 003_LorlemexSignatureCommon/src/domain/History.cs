@@ -1,4 +1,3 @@
-using Lorlemex.Signature.Common.solutionPreparation;
 
 namespace Lorlemex.Signature.Common.domain;
 
@@ -25,6 +24,7 @@ public class History : IHistory
 
     public IEnumerable<AuditItem> Items => _items;
     public IEnumerable<AuditItem> PendingItems => _pendingItems;
+    public IEnumerable<AuditItem> GetAllItems => _items.Concat(_pendingItems);
 
     public void AddItem(AuditItem item)
     {

@@ -46,7 +46,7 @@ public class NormalizerValidation : IConditionalValidation
 
         List<AssayType> typeWithoutNormalizerParams =
         [
-            AssayType.HT, AssayType.HTA, AssayType.HTC, AssayType.HTP, AssayType.HTH
+            AssayType.IncCtrl, AssayType.IncCtrl1, AssayType.IncCtrl2, AssayType.ExtCtrl, AssayType.DetCtrl
         ];
 
         var assayShortName = assayParametersNode.Attributes?["sn"]?.Value;

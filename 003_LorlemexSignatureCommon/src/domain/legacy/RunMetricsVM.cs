@@ -1,7 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.Diagnostics.CodeAnalysis;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Lorlemex.Signature.Common.domain.entity;
 using Lorlemex.Signature.Common.domain.enumerations;
 
 namespace Lorlemex.Signature.Common.domain.legacy;
