@@ -152,7 +152,7 @@ public class ArPdfGenerator
         section.PageSetup.LeftMargin = Styles.DocLeftMargin;
         section.PageSetup.TopMargin = Styles.DocTopMargin;
         section.AddParagraph().AddFormattedText("2. Quality Control", Fonts.Heading1.Clone());
-        var controlsInformationText = report.ProductType == ProductType.Detection
+        var controlsInformationText = report.ProductType == ProductType.Target96
             ? "Four internal Controls are added to each sample; Incubation Control 1 and 2, the Extension Control and the Detection Control. " +
               "The Extension Control is used for data normalization of each sample. Incubation Control 1 and the " +
               "Detection Control are used for quality control of samples and assays. " +
@@ -191,7 +191,7 @@ public class ArPdfGenerator
         // The sample-control conditions are listed only for these product types. Detection gets
         // only the negative-control and normalizer-precision bullets. This check must come before
         // GetProductSpecificSampleControlText, because that method throws for any other type.
-        if (this.report.ProductType is ProductType.Explore or ProductType.ExploreHt or ProductType.Reveal)
+        if (this.report.ProductType is ProductType.Target48 or ProductType.Flex or ProductType.Focus)
         {
             var productSpecificSampleControlText = GetProductSpecificSampleControlText(this.report.ProductType);
             AddBulletPoint(
@@ -204,7 +204,7 @@ public class ArPdfGenerator
             AddBulletPoint(
                 section,
                 $"The accuracy of {productSpecificSampleControlText} is too low (assay dependent). Note: This condition does not apply to panels without support for absolute quantification.");
-            if (this.report.ProductType == ProductType.Reveal)
+            if (this.report.ProductType == ProductType.Focus)
             {
                 AddBulletPoint(
                     section,
@@ -227,7 +227,7 @@ public class ArPdfGenerator
         var sampleControlRecommendationText = "";
         // The recommendation sentence is only added for Detection. For other types it stays empty,
         // and the paragraph ends after "NPX values." with a trailing space.
-        if (this.report.ProductType == ProductType.Detection)
+        if (this.report.ProductType == ProductType.Target96)
         {
             sampleControlRecommendationText = "The usage of Sample Controls is recommended; these are not provided with the reagent kit.";
         }
@@ -250,7 +250,7 @@ public class ArPdfGenerator
         this.AddSubsectionHeading(section, "3.2 Number of proteins quantified within LOQ in >50% of the samples");
         // The LOQ table only applies to absolute quantification. For relative normalization, a
         // fixed sentence stands in its place.
-        if (this.report.NormalizationType == NormalizationType.Absolute)
+        if (this.report.NormalizationType == NormalizationType.AbsQ)
         {
             AddProteinsWithinLoqTable(section);
         }
@@ -474,7 +474,7 @@ public class ArPdfGenerator
     {
         var productImage = textFrame.AddImage(ImageSource.FromBinary(
             $"Product",
-            () => this.report.ProductType == ProductType.Reveal ? ResourceHelper.FocusLogo : ResourceHelper.TargetLogo,
+            () => this.report.ProductType == ProductType.Focus ? ResourceHelper.FocusLogo : ResourceHelper.TargetLogo,
             75));
         productImage.Left = Styles.DocLeftMargin;
         productImage.Top = Unit.FromPoint(48);
@@ -617,7 +617,7 @@ public class ArPdfGenerator
         // Reveal reports get an extra Sample Control column, one row per panel and control. Column
         // count, header and row layout all branch on the same product-type test and must stay in
         // step.
-        if (this.report.ProductType != ProductType.Reveal)
+        if (this.report.ProductType != ProductType.Focus)
         {
             var columnWidth = Unit.FromPoint((Styles.DocWidth - Styles.DocLeftMargin - Styles.DocRightMargin) / 3);
             table.AddColumn(columnWidth);
@@ -634,7 +634,7 @@ public class ArPdfGenerator
         }
 
         headerRow = AddHeaderRow(table);
-        if (this.report.ProductType != ProductType.Reveal)
+        if (this.report.ProductType != ProductType.Focus)
         {
             headerRow.Cells[0].AddParagraph("Lorlemex Panel");
             headerRow.Cells[1].AddParagraph($"Intra-Assay %CV{Environment.NewLine}Reference intra CV <15%");
@@ -651,7 +651,7 @@ public class ArPdfGenerator
         foreach (var cvItem in this.report.CvList)
         {
             var row = AddRow(table);
-            if (this.report.ProductType != ProductType.Reveal)
+            if (this.report.ProductType != ProductType.Focus)
             {
                 row.Cells[0].AddParagraph(cvItem.PanelName);
                 row.Cells[1].AddParagraph(
@@ -770,7 +770,7 @@ public class ArPdfGenerator
         qcAssayValues.ForEach(s => assayQcRow.Cells[1].AddParagraph(s).Format = Styles.BulletPointInTableStyle.Clone());
         // The columns up to AssayQC apply to every normalization type. The quantified-scale
         // columns below are added only when the normalization is not relative.
-        if (this.report.NormalizationType == NormalizationType.Relative)
+        if (this.report.NormalizationType == NormalizationType.RelQ)
         {
             return;
         }
@@ -1015,9 +1015,9 @@ public class ArPdfGenerator
     private static string GetProductSpecificNormalizerText(ProductType productType)
         => productType switch
         {
-            ProductType.Detection => "the Interplate Control",
-            ProductType.Explore or ProductType.ExploreHt => "the Calibrator",
-            ProductType.Reveal => "any of the three Calibrators",
+            ProductType.Target96 => "the Interplate Control",
+            ProductType.Target48 or ProductType.Flex => "the Calibrator",
+            ProductType.Focus => "any of the three Calibrators",
             _ => throw new Exception($"Unsupported product type {productType}")
         };
 
@@ -1027,8 +1027,8 @@ public class ArPdfGenerator
     private static string GetProductSpecificSampleControlText(ProductType productType)
         => productType switch
         {
-            ProductType.Explore or ProductType.ExploreHt => "the Sample Control",
-            ProductType.Reveal => "any of the Sample Control types",
+            ProductType.Target48 or ProductType.Flex => "the Sample Control",
+            ProductType.Focus => "any of the Sample Control types",
             _ => throw new Exception($"Unsupported product type {productType}")
         };
 }

@@ -160,7 +160,7 @@ public class SampleTypeConverter : DefaultTypeConverter
             throw new Exception("value was not an SampleType.");
         }
 
-        if (content == SampleType.None)
+        if (content == SampleType.NotUsed)
         {
             throw new Exception($"SampleType: '{content.ToTypeName()}' not allowed in export.");
         }
@@ -192,7 +192,7 @@ public class AssayCategoryConverter : DefaultTypeConverter
         }
 
         // Validation categories must never reach an export file; hitting one aborts the write.
-        if (content is AssayCategory.ValidationAssay or AssayCategory.SortedValidationAssay)
+        if (content is AssayCategory.Category2 or AssayCategory.Category3)
         {
             throw new Exception("Only AssayCategory 0 and 1 are allowed in export.");
         }

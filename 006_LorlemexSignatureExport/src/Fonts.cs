@@ -5,7 +5,8 @@ namespace Lorlemex.Signature.Export;
 
 /// <summary>
 /// Serves the two embedded Swedish Gothic faces to PdfSharpCore and passes every other family on to
-/// the platform resolver.
+/// the platform resolver, falling back to the regular face where the platform has none (e.g. on Linux,
+/// or the family name inside an embedded font file, which PdfSharpCore resolves again).
 /// </summary>
 public class FontResolver : PdfSharpCore.Fonts.IFontResolver
 {
@@ -34,7 +35,8 @@ public class FontResolver : PdfSharpCore.Fonts.IFontResolver
         {
             "Swedish Gothic" => new PdfSharpCore.Fonts.FontResolverInfo("SwedishGothic-Regular"),
             "Swedish Gothic Thin" => new PdfSharpCore.Fonts.FontResolverInfo("SwedishGothic-Thin"),
-            _ => PdfSharpCore.Fonts.PlatformFontResolver.ResolveTypeface(familyName, isBold, isItalic),
+            _ => PdfSharpCore.Fonts.PlatformFontResolver.ResolveTypeface(familyName, isBold, isItalic)
+                 ?? new PdfSharpCore.Fonts.FontResolverInfo("SwedishGothic-Regular"),
         };
     }
 }

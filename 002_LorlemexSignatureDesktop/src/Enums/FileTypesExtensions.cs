@@ -49,8 +49,8 @@ namespace Lorlemex.Signature.Desktop.Enums
         public static CsvFormat ToCsvFormat(this FileType fileType, bool isAbsQ)
             => fileType switch
             {
-                FileType.StandardReport => isAbsQ ? CsvFormat.AbsQStandard : CsvFormat.Standard,
-                FileType.ExtendedReport => isAbsQ ? CsvFormat.AbsQExtended : CsvFormat.Extended,
+                FileType.StandardReport => isAbsQ ? CsvFormat.StandardAbsQ : CsvFormat.StandardRelQ,
+                FileType.ExtendedReport => isAbsQ ? CsvFormat.ExtendedAbsQ : CsvFormat.ExtendedRelQ,
                 FileType.InternalReport => isAbsQ ? CsvFormat.Internal : CsvFormat.Internal,
                 _ => throw new ArgumentException($"Invalid file type: {fileType}")
             };

@@ -5,7 +5,7 @@ namespace Lorlemex.Signature.Common;
 /// <summary>The sample manifest of one plate: which sample stands in which well.</summary>
 public class PlateLayout
 {
-    public PlateId PlateId { get; init; }
+    public PlateId PlateId { get; set; }
     public List<string> CustomAnnotations { get; init; } = new();
     public List<Well> Wells { get; init; } = new();
 

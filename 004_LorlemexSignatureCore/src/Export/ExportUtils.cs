@@ -109,7 +109,7 @@ public static class ExportUtils
     }
 
     /// <summary>
-    /// Internal raw Ct and QC summary exports add no audit entry; the extended and standard formats
+    /// Internal and QC summary exports add no audit entry; the extended and standard formats
     /// each record one after a successful write.
     /// </summary>
     public static void Export(IProject project, TextWriter writer, CsvFormat format, String version)
@@ -120,27 +120,27 @@ public static class ExportUtils
 
         switch (format)
         {
-            case CsvFormat.InternalRawCt:
-                exporter.Export<Internal>(converter.Records, Quantification.All);
+            case CsvFormat.Internal:
+                exporter.Export<Internal>(converter.Records, Quantification.Both);
                 break;
 
-            case CsvFormat.ExtendedRawCt:
-                exporter.Export<Extended>(converter.Records, Quantification.Ct);
+            case CsvFormat.ExtendedAbsQ:
+                exporter.Export<Extended>(converter.Records, Quantification.Absolute);
                 project.Audit(AuditItem.Create("Extended data exported", AuditAction.ExtendedDataExported));
                 break;
 
-            case CsvFormat.ExtendedNPX:
-                exporter.Export<Extended>(converter.Records, Quantification.Npx);
+            case CsvFormat.ExtendedRelQ:
+                exporter.Export<Extended>(converter.Records, Quantification.Relative);
                 project.Audit(AuditItem.Create("Extended data exported", AuditAction.ExtendedDataExported));
                 break;
 
-            case CsvFormat.StandardRawCt:
-                exporter.Export<Standard>(converter.Records, Quantification.Ct);
+            case CsvFormat.StandardAbsQ:
+                exporter.Export<Standard>(converter.Records, Quantification.Absolute);
                 project.Audit(AuditItem.Create("Standard data exported", AuditAction.StandardDataExported));
                 break;
 
-            case CsvFormat.StandardNPX:
-                exporter.Export<Standard>(converter.Records, Quantification.Npx);
+            case CsvFormat.StandardRelQ:
+                exporter.Export<Standard>(converter.Records, Quantification.Relative);
                 project.Audit(AuditItem.Create("Standard data exported", AuditAction.StandardDataExported));
                 break;
 

@@ -5,22 +5,13 @@ public class Standard : RecordAttribute
     public override RecordList Filter(RecordList data)
     {
         // Keeps only customer-facing rows: every listed control sample type and every non-result
-        // assay type is dropped, and only ASSAY or MRM_ASSAY categories survive. The source list
+        // assay type is dropped, and only categories 0 and 1 survive. The source list
         // is not modified; an empty input yields an empty list.
         var columns = data.Records
-            .Where(r => r.SampleType != Common.SampleType.NEGATIVE_CONTROL)
-            .Where(r => r.SampleType != Common.SampleType.PLATE_CONTROL)
-            .Where(r => r.SampleType != Common.SampleType.INCUBATION_CONTROL)
-            .Where(r => r.SampleType != Common.SampleType.SEARCH_CONTROL)
-            .Where(r => r.SampleType != Common.SampleType.NPX_MIX_CONTROL)
-            .Where(r => r.SampleType != Common.SampleType.DETECTION_CONTROL)
-            .Where(r => r.SampleType != Common.SampleType.EXTERNAL_CONTROL)
-            .Where(r => r.AssayCategory == Common.AssayCategory.ASSAY || r.AssayCategory == Common.AssayCategory.MRM_ASSAY)
-            .Where(r => r.AssayType != Common.AssayType.EXTINCTION)
-            .Where(r => r.AssayType != Common.AssayType.DETECTABILITY)
-            .Where(r => r.AssayType != Common.AssayType.INVALID_INDEX)
-            .Where(r => r.AssayType != Common.AssayType.INVALID_COUNT)
-            .Where(r => r.AssayType != Common.AssayType.INVALID_DATA);
+            .Where(r => r.SampleType != Common.SampleType.NegCtrl)
+            .Where(r => !Common.SampleTypes.AllPlateControls.Contains(r.SampleType))
+            .Where(r => r.AssayCategory == Common.AssayCategory.Category0 || r.AssayCategory == Common.AssayCategory.Category1)
+            .Where(r => r.AssayType == Common.AssayType.Assay);
         // Materializes the query so the returned list does not re-evaluate the filters against
         // later changes to the source records.
         return new RecordList { Records = columns.ToList() };
@@ -34,8 +25,8 @@ public class Extended : RecordAttribute
         // Unlike Standard, only negative controls are removed, so plate, incubation, detection and
         // other controls stay visible alongside the assay rows.
         var columns = data.Records
-            .Where(r => r.SampleType != Common.SampleType.NEGATIVE_CONTROL)
-            .Where(r => r.AssayCategory == Common.AssayCategory.ASSAY || r.AssayCategory == Common.AssayCategory.MRM_ASSAY);
+            .Where(r => r.SampleType != Common.SampleType.NegCtrl)
+            .Where(r => r.AssayCategory == Common.AssayCategory.Category0 || r.AssayCategory == Common.AssayCategory.Category1);
         return new RecordList { Records = columns.ToList() };
     }
 }
@@ -47,8 +38,8 @@ public class Internal : RecordAttribute
         // Row selection is the same as Extended; the formats differ only in which RecordDto
         // properties carry the Internal tag.
         var columns = data.Records
-            .Where(r => r.SampleType != Common.SampleType.NEGATIVE_CONTROL)
-            .Where(r => r.AssayCategory == Common.AssayCategory.ASSAY || r.AssayCategory == Common.AssayCategory.MRM_ASSAY);
+            .Where(r => r.SampleType != Common.SampleType.NegCtrl)
+            .Where(r => r.AssayCategory == Common.AssayCategory.Category0 || r.AssayCategory == Common.AssayCategory.Category1);
         return new RecordList { Records = columns.ToList() };
     }
 }
@@ -60,7 +51,7 @@ public class QcSummary : RecordAttribute
         // Keeps every assay category and type, so control assays and invalid-data rows reach the
         // QC summary; only negative controls are excluded.
         var columns = data.Records
-            .Where(r => r.SampleType != Common.SampleType.NEGATIVE_CONTROL);
+            .Where(r => r.SampleType != Common.SampleType.NegCtrl);
         return new RecordList { Records = columns.ToList() };
     }
 }

@@ -13,10 +13,10 @@ public static class ProductTypeExtensions
     {
         return productType switch
         {
-            ProductType.Targeted48 => "Lorlemex® Target 48",
-            ProductType.Targeted96 => "Lorlemex® Target 96",
-            ProductType.ModularProfiling => "Lorlemex® Focus",
-            ProductType.CustomTargeted => "Lorlemex® Flex",
+            ProductType.Target48 => "Lorlemex® Target 48",
+            ProductType.Target96 => "Lorlemex® Target 96",
+            ProductType.Focus => "Lorlemex® Focus",
+            ProductType.Flex => "Lorlemex® Flex",
             _ => throw new Exception($"Unknown product type: {productType}")
         };
     }
