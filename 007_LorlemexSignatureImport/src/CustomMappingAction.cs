@@ -3,5 +3,7 @@ namespace Lorlemex.Signature.Import;
 public enum CustomMappingAction
 {
 	Standard,
-	NoSplit
+	NoSplit,
+	SwapAdat1And2,
+	None = Standard
 }

@@ -77,33 +77,33 @@ internal static class IfcMappings
     }
 
     /// <summary>
-    /// Flex_96 shares the Target_48_and_Flex path. The configuration lookups there always use
-    /// ProductType.Target_48_and_Flex, so Flex_96 needs no configurations of its own. Any other
+    /// Flex shares the Target48 path. The configuration lookups there always use
+    /// ProductType.Target48, so Flex needs no configurations of its own. Any other
     /// product type throws.
     /// </summary>
     internal static List<PlateSampleIfcMapping> SampleMapping(ProductType productType, IfcType ifcType, CustomMappingAction mappingAction)
     {
         return productType switch
         {
-            ProductType.Target_96_No_Reservoir => SampleMappingTarget96(),
-            ProductType.Target_48_and_Flex => SampleMappingTarget48AndFlex(productType, ifcType, mappingAction),
+            ProductType.Target96 => SampleMappingTarget96(),
+            ProductType.Target48 => SampleMappingTarget48AndFlex(productType, ifcType, mappingAction),
             ProductType.Focus => SampleMappingFocus(),
-            ProductType.Flex_96 => SampleMappingTarget48AndFlex(productType, ifcType, mappingAction),
+            ProductType.Flex => SampleMappingTarget48AndFlex(productType, ifcType, mappingAction),
             _ => throw new SignatureException($"Unsupported product type {productType}"),
         };
     }
     /// <summary>
     /// The product type is passed explicitly only so that error messages name the right product.
-    /// The tables are the same for Target_48_and_Flex and Flex_96.
+    /// The tables are the same for Target48 and Flex.
     /// </summary>
     internal static List<PlateAssayIfcMapping> AssayMapping(ProductType productType, IfcType ifcType, CustomMappingAction mappingAction)
     {
         return productType switch
         {
-            ProductType.Target_96_No_Reservoir => AssayMappingTarget96(ifcType),
-            ProductType.Target_48_and_Flex => AssayMappingTarget48AndFlex(ProductType.Target_48_and_Flex, ifcType, mappingAction),
+            ProductType.Target96 => AssayMappingTarget96(ifcType),
+            ProductType.Target48 => AssayMappingTarget48AndFlex(ProductType.Target48, ifcType, mappingAction),
             ProductType.Focus => AssayMappingFocus(ifcType),
-            ProductType.Flex_96 => AssayMappingTarget48AndFlex(ProductType.Flex_96, ifcType, mappingAction),
+            ProductType.Flex => AssayMappingTarget48AndFlex(ProductType.Flex, ifcType, mappingAction),
             _ => throw new SignatureException($"Unsupported product type {productType}"),
         };
     }
@@ -114,8 +114,8 @@ internal static class IfcMappings
         // must be loaded for this combination.
         var mappings = _ifcMappingConfigurations.Single(c =>
             c is not null
-            && c.ProductType == ProductType.Target_96_No_Reservoir
-            && c.IfcType == IfcType.Full_Ifc
+            && c.ProductType == ProductType.Target96
+            && c.IfcType == IfcType.Ifc96x96_136x
             && c.CustomMappingAction == CustomMappingAction.Standard);
 
         return
@@ -125,7 +125,7 @@ internal static class IfcMappings
                 // The first source plate must hold at least 96 entries in each of Wells, IfcInlets
                 // and IfcInletChipOrders, or the indexer throws. SampleIndex is the position 0 to
                 // 95, not the well number.
-                PlateSplitType = PlateSplitType.NoSplit,
+                PlateSplitType = PlateSplitType.None,
                 SampleIfcMappings = Enumerable.Range(0, 96).ToDictionary(
                    i => new SampleIndex(i),
                    i => new SampleIfcMapping
@@ -142,7 +142,7 @@ internal static class IfcMappings
     {
         // Exactly one Focus configuration must exist. Each of its first and last source plates
         // must have at least 96 entries per array.
-        var mappings = _ifcMappingConfigurations.Single(c => c is not null && c.ProductType == ProductType.Focus && c.IfcType == IfcType.Focus_Ifc && c.CustomMappingAction == CustomMappingAction.Standard);
+        var mappings = _ifcMappingConfigurations.Single(c => c is not null && c.ProductType == ProductType.Focus && c.IfcType == IfcType.Ifc192x24_169x && c.CustomMappingAction == CustomMappingAction.Standard);
 
         return
         [
@@ -150,7 +150,7 @@ internal static class IfcMappings
             {
                 // The two entries take the first and the last source plate. With only one source
                 // plate, both entries describe the same plate.
-                PlateSplitType = PlateSplitType.NoSplit,
+                PlateSplitType = PlateSplitType.None,
                 SampleIfcMappings = Enumerable.Range(0, 96).ToDictionary(
                     i => new SampleIndex(i),
                     i => new SampleIfcMapping
@@ -162,7 +162,7 @@ internal static class IfcMappings
             },
             new PlateSampleIfcMapping
             {
-                PlateSplitType = PlateSplitType.NoSplit,
+                PlateSplitType = PlateSplitType.None,
                 SampleIfcMappings = Enumerable.Range(0, 96).ToDictionary(
                     i => new SampleIndex(i),
                     i => new SampleIfcMapping
@@ -177,23 +177,23 @@ internal static class IfcMappings
 
     private static List<PlateSampleIfcMapping> SampleMappingTarget48AndFlex(ProductType productType, IfcType ifcType, CustomMappingAction mappingAction)
     {
-        // NoSplit applies only together with Full_Ifc. NoSplit with a half type falls through to
+        // NoSplit applies only together with Ifc96x96_136x. NoSplit with a half type falls through to
         // the standard tables below.
-        if (mappingAction == CustomMappingAction.NoSplit && ifcType == IfcType.Full_Ifc)
+        if (mappingAction == CustomMappingAction.NoSplit && ifcType == IfcType.Ifc96x96_136x)
         {
             // This branch returns before the three standard configurations are looked up, so it
             // needs only the NoSplit configuration to exist.
             var mappingsNoSplit = _ifcMappingConfigurations.Single(c =>
                 c is not null
-                && c.ProductType == ProductType.Target_48_and_Flex
-                && c.IfcType == IfcType.Full_Ifc
+                && c.ProductType == ProductType.Target48
+                && c.IfcType == IfcType.Ifc96x96_136x
                 && c.CustomMappingAction == CustomMappingAction.NoSplit);
 
             return
             [
                 new PlateSampleIfcMapping
                 {
-                    PlateSplitType = PlateSplitType.NoSplit,
+                    PlateSplitType = PlateSplitType.None,
                     SampleIfcMappings = Enumerable.Range(0, 96).ToDictionary(
                        i => new SampleIndex(i),
                        i => new SampleIfcMapping
@@ -210,25 +210,25 @@ internal static class IfcMappings
         // Each must exist exactly once, or any request on this path throws.
         var mappings48 = _ifcMappingConfigurations.Single(c =>
             c is not null
-            && c.ProductType == ProductType.Target_48_and_Flex
-            && c.IfcType == IfcType.Half_Ifc
+            && c.ProductType == ProductType.Target48
+            && c.IfcType == IfcType.Ifc48x48_113x
             && c.CustomMappingAction == CustomMappingAction.Standard);
 
         var mappings48Rev = _ifcMappingConfigurations.Single(c =>
             c is not null
-            && c.ProductType == ProductType.Target_48_and_Flex
-            && c.IfcType == IfcType.Half_Ifc_Reverse_Order
+            && c.ProductType == ProductType.Target48
+            && c.IfcType == IfcType.Ifc48x48cs_124x
             && c.CustomMappingAction == CustomMappingAction.Standard);
 
         var mappingsIfc = _ifcMappingConfigurations.Single(c =>
             c is not null
-            && c.ProductType == ProductType.Target_48_and_Flex
-            && c.IfcType == IfcType.Full_Ifc
+            && c.ProductType == ProductType.Target48
+            && c.IfcType == IfcType.Ifc96x96_136x
             && c.CustomMappingAction == CustomMappingAction.Standard);
 
         return ifcType switch
         {
-            IfcType.Full_Ifc =>
+            IfcType.Ifc96x96_136x =>
             [
                 new PlateSampleIfcMapping
                 {
@@ -258,7 +258,7 @@ internal static class IfcMappings
                         })
                 }
             ],
-            IfcType.Half_Ifc =>
+            IfcType.Ifc48x48_113x =>
             [
                 new PlateSampleIfcMapping
                 {
@@ -275,11 +275,11 @@ internal static class IfcMappings
                         })
                 }
             ],
-            IfcType.Half_Ifc_Reverse_Order =>
+            IfcType.Ifc48x48cs_124x =>
             [
                 new PlateSampleIfcMapping
                 {
-                    // This differs from Half_Ifc only in which configuration it reads. The assay
+                    // This differs from Ifc48x48_113x only in which configuration it reads. The assay
                     // side uses the same table for both.
                     PlateSplitType = PlateSplitType.Left,
                     SampleIfcMappings = Enumerable.Range(0, 48).ToDictionary(
@@ -297,20 +297,20 @@ internal static class IfcMappings
     }
 
     /// <summary>
-    /// Only Full_Ifc is valid for this product. Any other type throws, even though the sample side
+    /// Only Ifc96x96_136x is valid for this product. Any other type throws, even though the sample side
     /// never checks the type.
     /// </summary>
     private static List<PlateAssayIfcMapping> AssayMappingTarget96(IfcType ifcType)
     {
         return ifcType switch
         {
-            IfcType.Full_Ifc =>
+            IfcType.Ifc96x96_136x =>
             [
                 new PlateAssayIfcMapping
                 {
                     // The Select pairs each well with its position. For example, AssayIndex 0 maps
                     // to well 1 and inlet 1, and AssayIndex 95 maps to well 96 and inlet 96.
-                    PlateSplitType = PlateSplitType.NoSplit,
+                    PlateSplitType = PlateSplitType.None,
                     AssayIfcMappings = Enumerable.Range(1, 96).Select((w, i) => (w, i)).ToDictionary(
                    t => new AssayIndex(t.i),
                    t => new AssayIfcMapping
@@ -320,7 +320,7 @@ internal static class IfcMappings
                    })
                 }
             ],
-            _ => throw new SignatureException($"Invalid ifc type {ifcType} for product type {ProductType.Target_96_No_Reservoir}"),
+            _ => throw new SignatureException($"Invalid ifc type {ifcType} for product type {ProductType.Target96}"),
         };
     }
 
@@ -328,14 +328,14 @@ internal static class IfcMappings
     {
         return ifcType switch
         {
-            IfcType.Focus_Ifc =>
+            IfcType.Ifc192x24_169x =>
             [
                 new PlateAssayIfcMapping
                 {
                     // The inlet is the position plus one, not the well number. For example,
                     // AssayIndex 3 maps to well 13 and inlet 4. Both entries are identical,
                     // matching the two sample plates.
-                    PlateSplitType = PlateSplitType.NoSplit,
+                    PlateSplitType = PlateSplitType.None,
                     AssayIfcMappings = FOCUS_ASSAY.Select((w, i) => (w, i)).ToDictionary(
                         t => new AssayIndex(t.i),
                         t => new AssayIfcMapping
@@ -346,7 +346,7 @@ internal static class IfcMappings
                 },
                 new PlateAssayIfcMapping
                 {
-                    PlateSplitType = PlateSplitType.NoSplit,
+                    PlateSplitType = PlateSplitType.None,
                     AssayIfcMappings = FOCUS_ASSAY.Select((w, i) => (w, i)).ToDictionary(
                         t => new AssayIndex(t.i),
                         t => new AssayIfcMapping
@@ -364,13 +364,13 @@ internal static class IfcMappings
     {
         // The NoSplit table uses the well number as the inlet. For example, AssayIndex 6 maps to
         // well 13 and inlet 13.
-        if (mappingAction == CustomMappingAction.NoSplit && ifcType == IfcType.Full_Ifc)
+        if (mappingAction == CustomMappingAction.NoSplit && ifcType == IfcType.Ifc96x96_136x)
         {
             return
             [
                 new PlateAssayIfcMapping
                 {
-                    PlateSplitType = PlateSplitType.NoSplit,
+                    PlateSplitType = PlateSplitType.None,
                     AssayIfcMappings = T48_AND_FLEX_NO_SPLIT_ASSAY.Select((w, i) => (w, i)).ToDictionary(
                         t => new AssayIndex(t.i),
                         t => new AssayIfcMapping
@@ -384,7 +384,7 @@ internal static class IfcMappings
 
         return ifcType switch
         {
-            IfcType.Full_Ifc =>
+            IfcType.Ifc96x96_136x =>
             [
                 new PlateAssayIfcMapping
                 {
@@ -412,7 +412,7 @@ internal static class IfcMappings
                        })
                 }
             ],
-            IfcType.Half_Ifc =>
+            IfcType.Ifc48x48_113x =>
             [
                 new PlateAssayIfcMapping
                 {
@@ -428,11 +428,11 @@ internal static class IfcMappings
                         })
                 }
             ],
-            IfcType.Half_Ifc_Reverse_Order =>
+            IfcType.Ifc48x48cs_124x =>
             [
                 new PlateAssayIfcMapping
                 {
-                    // Same table as Half_Ifc. The reverse order affects only the sample
+                    // Same table as Ifc48x48_113x. The reverse order affects only the sample
                     // configuration.
                     PlateSplitType = PlateSplitType.Left,
                     AssayIfcMappings = LEFT_SIDE_96_PLATE_ASSAY.Select((w, i) => (w, i)).ToDictionary(

@@ -18,7 +18,7 @@ public static class SampleManifestImport
     public static IEnumerable<PlateLayout> ReadManifestFile(string file, ProductType productType, out SampleManifestFileType type)
     {
         var manifest = new List<PlateLayout>();
-        type = SampleManifestFileType.Unknown;
+        type = SampleManifestFileType.None;
 
         if (Path.GetExtension(file.ToLower()) == ".xlsx")
         {
@@ -92,13 +92,13 @@ public static class SampleManifestImport
         if (header.StartsWith("File Format"))
         {
             // BioMark
-            type = SampleManifestFileType.BioMark;
+            type = SampleManifestFileType.CsvBioMark;
             return ReadFromBiomarkCsv(file, productType);
         }
         else
         {
             // Target R
-            type = SampleManifestFileType.TargetR;
+            type = SampleManifestFileType.CsvTargetR;
             return ReadFromTargetRCsv(file, productType);
         }
     }

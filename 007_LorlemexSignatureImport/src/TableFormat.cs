@@ -9,7 +9,7 @@ internal static class TableFormat
     {
         var layout = GetFileLayout(ifcType);
         // Start lines are 1-based, hence the minus one; each table holds one row for each sample
-        // and assay pair, for example 96 × 96 = 9216 rows for HD96.
+        // and assay pair, for example 96 × 96 = 9216 rows for Ifc96x96_136x.
         var rows = lines
             .Skip(layout.DataTableStartLine - 1)
             .Take(layout.NumAssays * layout.NumSamples)
@@ -135,7 +135,7 @@ internal static class TableFormat
         FileLayout fileLayout;
         switch (ifcType)
         {
-            case IfcType.HD96:
+            case IfcType.Ifc96x96_136x:
                 fileLayout = new FileLayout
                 {
                     NumAssays = 96,
@@ -145,7 +145,7 @@ internal static class TableFormat
                     AmpCurveTableStartLine = 46113
                 };
                 break;
-            case IfcType.HD48:
+            case IfcType.Ifc48x48_113x:
                 fileLayout = new FileLayout
                 {
                     NumAssays = 48,
@@ -155,8 +155,8 @@ internal static class TableFormat
                     AmpCurveTableStartLine = 11553,
                 };
                 break;
-            // EP1 uses the same layout as HD48.
-            case IfcType.EP1:
+            // Ifc48x48cs_124x uses the same layout as Ifc48x48_113x.
+            case IfcType.Ifc48x48cs_124x:
                 fileLayout = new FileLayout
                 {
                     NumAssays = 48,
@@ -166,8 +166,8 @@ internal static class TableFormat
                     AmpCurveTableStartLine = 11553,
                 };
                 break;
-            case IfcType.XEP:
-                // XEP has 192 samples × 24 assays = 4608 rows in each table.
+            case IfcType.Ifc192x24_169x:
+                // Ifc192x24_169x has 192 samples × 24 assays = 4608 rows in each table.
                 fileLayout = new FileLayout
                 {
                     NumAssays = 24,

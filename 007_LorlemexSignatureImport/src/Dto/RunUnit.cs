@@ -34,7 +34,7 @@ public class RunUnit
         DetectedPlateId = null;
         foreach (var plateLayout in plateLayouts)
         {
-            foreach (var well in plateLayout.Wells.Where(w => w.SampleType is not SampleType.Empty))
+            foreach (var well in plateLayout.Wells.Where(w => w.SampleType is not SampleType.NotUsed))
             {
                 if (!sampleAnnotationsOnPlate.ContainsKey(well.WellIndex) || well.SampleId.Value != sampleAnnotationsOnPlate[well.WellIndex])
                 {
