@@ -10,5 +10,6 @@ namespace Lorlemex.Signature.Common
         Ifc48x48cs_124x = 2,
         Ifc48x48_113x = 3,
         Ifc192x24_169x = 4,
+        Biomark = 5,
     }
 }

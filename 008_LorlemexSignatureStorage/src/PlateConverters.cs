@@ -24,7 +24,7 @@ internal static class PlateConverters
             Samples = plate.Samples.Select(x => x.Into()).ToList(),
             IfcType = string.IsNullOrEmpty(plate.IfcType)
                 ? Common.IfcType.Biomark
-                : Enum.Parse<Common.IfcType>(plate.IfcType),
+                : System.Enum.Parse<Common.IfcType>(plate.IfcType),
             HasAllDatapoints = (Common.domain.enumerations.DataStatus)plate.HasAllDatapoints
         };
     }
@@ -48,7 +48,7 @@ internal static class PlateConverters
             PanelLotId = plateInformation.PanelLotId,
             RerunOf = new Common.RerunOf(plateInformation.RerunOf),
             FluidigmFile = plateInformation.FluidigmFile,
-            PlateSplitType = Enum.Parse<Common.PlateSplitType>(plateInformation.PlateSplitType, true)
+            PlateSplitType = System.Enum.Parse<Common.PlateSplitType>(plateInformation.PlateSplitType, true)
         };
     }
 
@@ -76,21 +76,21 @@ internal static class PlateConverters
                 x => new Common.LorlemexId(x.LorlemexId),
                 x => new ManualQcEntry
                 {
-                    Flag = Enum.Parse<Common.ManualQcFlag>(x.Flag, true),
+                    Flag = System.Enum.Parse<Common.ManualQcFlag>(x.Flag, true),
                     Reason = x.Reason
                 }),
             Samples = state.Samples.ToDictionary(
                 x => new Common.WellIndex(x.WellIndex),
                 x => new ManualQcEntry
                 {
-                    Flag = Enum.Parse<Common.ManualQcFlag>(x.Flag, true),
+                    Flag = System.Enum.Parse<Common.ManualQcFlag>(x.Flag, true),
                     Reason = x.Reason
                 }),
             DataPoints = state.Datapoints.ToDictionary(
                 x => (new Common.WellIndex(x.WellIndex), new Common.LorlemexId(x.LorlemexId)),
                 x => new ManualQcEntry
                 {
-                    Flag = Enum.Parse<Common.ManualQcFlag>(x.Flag, true),
+                    Flag = System.Enum.Parse<Common.ManualQcFlag>(x.Flag, true),
                     Reason = x.Reason
                 })
         };
@@ -115,7 +115,7 @@ internal static class PlateConverters
         return new Dto.Sample
         {
             SampleId = new Common.SampleId(sample.Id),
-            SampleType = Enum.Parse<Common.SampleType>(sample.SampleType, true),
+            SampleType = System.Enum.Parse<Common.SampleType>(sample.SampleType, true),
             WellIndex = new Common.WellIndex(sample.WellIndex),
             IfcInlet = sample.IfcInlet == 0 ? null : new Common.IfcInlet(sample.IfcInlet),
             IfcInletChipOrder = sample.IfcInletChipOrder == 0 ? null : new Common.IfcInlet(sample.IfcInletChipOrder),
@@ -133,7 +133,7 @@ internal static class PlateConverters
         {
             LorlemexId = new Common.LorlemexId(dataPoint.LorlemexId == "" ? "OID0000000" : dataPoint.LorlemexId),
             CtRaw = dataPoint.CtRaw,
-            QualityResult = Enum.Parse<Common.QualityResult>(dataPoint.QualityResult, true),
+            QualityResult = System.Enum.Parse<Common.QualityResult>(dataPoint.QualityResult, true),
             AssayIndex = dataPoint.AssayIndex
         };
     }

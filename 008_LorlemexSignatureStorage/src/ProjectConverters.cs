@@ -31,8 +31,8 @@ internal static class ProjectConverters
 			Id = new ProjectId(Guid.Parse(project.Id)),
 			Version = project.Version,
 			Name = new ProjectName(project.Name),
-			ProductType = Enum.Parse<ProductType>(project.ProductType, true),
-			NormalizationMethod = Enum.Parse<NormalizationMethod>(project.NormalizationMethod, true),
+			ProductType = System.Enum.Parse<ProductType>(project.ProductType, true),
+			NormalizationMethod = System.Enum.Parse<NormalizationMethod>(project.NormalizationMethod, true),
 			History = historyDto,
 			ReportInformation = project.ReportInformation.Into(),
 			Migration202Verified = project.Migration202Verified,
@@ -89,7 +89,7 @@ internal static class ProjectConverters
 		return new Common.Well
 		{
 			SampleId = new SampleId(well.SampleId),
-			SampleType = Enum.Parse<SampleType>(well.SampleType, true),
+			SampleType = System.Enum.Parse<SampleType>(well.SampleType, true),
 			WellIndex = new WellIndex(well.WellIndex),
 			SampleAnnotations = well.CustomAnnotations.ToDictionary(x => x.Key, x => x.Value)
 		};

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Text;
 using static System.Environment;
 using NormalizationMethod = Lorlemex.Signature.Common.NormalizationMethod;
-using PlateType = Lorlemex.Signature.Common.PlateType;
+using PlateType = Lorlemex.Signature.Storage.Legacy.PlateType;
 using CommonProductType = Lorlemex.Signature.Common.ProductType;
 using CommonQualityResult = Lorlemex.Signature.Common.QualityResult;
 
@@ -16,16 +16,16 @@ namespace Lorlemex.Signature.Storage.Legacy
     public static class EnumExtensions
     {
         /// <summary>
-        /// IPCNormalised and CalibratorNormalized both become None, and only
-        /// SampleIntensityNormalized becomes SampleIntensity. Any value outside the four named ones
+        /// IPCNormalised and CalibratorNormalized both become PlateControlNormalized, and only
+        /// SampleIntensityNormalized becomes IntensityNormalized. Any value outside the four named ones
         /// throws, which aborts the whole project conversion.
         /// </summary>
         internal static NormalizationMethod Into(this NormalisationMethod normalizationMethod) => normalizationMethod switch
         {
-            NormalisationMethod.None => NormalizationMethod.None,
-            NormalisationMethod.IPCNormalised => NormalizationMethod.None,
-            NormalisationMethod.SampleIntensityNormalized => NormalizationMethod.SampleIntensity,
-            NormalisationMethod.CalibratorNormalized => NormalizationMethod.None,
+            NormalisationMethod.None => NormalizationMethod.PlateControlNormalized,
+            NormalisationMethod.IPCNormalised => NormalizationMethod.PlateControlNormalized,
+            NormalisationMethod.SampleIntensityNormalized => NormalizationMethod.IntensityNormalized,
+            NormalisationMethod.CalibratorNormalized => NormalizationMethod.PlateControlNormalized,
             _ => throw new InvalidOperationException($"Unable to convert {nameof(NormalisationMethod)} with value {normalizationMethod}"),
         };
 
@@ -176,7 +176,7 @@ namespace Lorlemex.Signature.Storage.Legacy
                 Id = ProjectId.New(),
                 Name = new ProjectName("No Name Provided"),
                 ProductType = oafFile.ProductType.Into(),
-                NormalizationMethod = NormalizationMethod.None,
+                NormalizationMethod = NormalizationMethod.PlateControlNormalized,
                 ReportInformation = new Dto.ReportInformation(),
                 Migration202Verified = true,
                 History = history
@@ -457,7 +457,7 @@ namespace Lorlemex.Signature.Storage.Legacy
                 UserId = User.CurrentUser.Id,
                 Username = User.CurrentUser.Name,
                 Reason = migrationHeader,
-                AuditAction = AuditAction.ConversionOfOdFile,
+                AuditAction = AuditAction.Migration,
                 SoftwareVersion = AppInfo.SoftwareVersion,
                 PanelDataArchiveFileNames = []
             };
@@ -505,7 +505,7 @@ namespace Lorlemex.Signature.Storage.Legacy
                     UserId = auditItem.User?.SID ?? "",
                     Username = auditItem.User?.UserName ?? "",
                     Reason = originalReason.Length > AuditMaxCharLimit ? $"(*) {truncatedReason}" : truncatedReason,
-                    AuditAction = AuditAction.None,
+                    AuditAction = AuditAction.Unknown,
                     SoftwareVersion = "Unknown",
                     PanelDataArchiveFileNames = []
                 });
@@ -519,7 +519,7 @@ namespace Lorlemex.Signature.Storage.Legacy
                         UserId = auditItem.User?.SID ?? "",
                         Username = auditItem.User?.UserName ?? "",
                         Reason = $"***Audit:(*) action/event text truncated during migration due to exceeding {AuditMaxCharLimit} characters.***",
-                        AuditAction = AuditAction.ConversionOfOdFile,
+                        AuditAction = AuditAction.Migration,
                         SoftwareVersion = "Unknown",
                         PanelDataArchiveFileNames = []
                     });
@@ -529,13 +529,13 @@ namespace Lorlemex.Signature.Storage.Legacy
         }
 
         /// <summary>
-        /// The project gets None if any plate maps to None. It gets SampleIntensity only when no
-        /// plate maps to None.
+        /// The project gets PlateControlNormalized if any plate maps to it. It gets IntensityNormalized only when no
+        /// plate maps to PlateControlNormalized.
         /// </summary>
         private static void UpdateNormalizationMethod(this Dto.Project project, OAFFile oafFile)
         {
             List<NormalizationMethod> normalizationMethods = [.. oafFile.Plates.Select(x => x.NormalisationMethod.Into()).Distinct()];
-            project.NormalizationMethod = normalizationMethods.Contains(NormalizationMethod.None) ? NormalizationMethod.None : NormalizationMethod.SampleIntensity;
+            project.NormalizationMethod = normalizationMethods.Contains(NormalizationMethod.PlateControlNormalized) ? NormalizationMethod.PlateControlNormalized : NormalizationMethod.IntensityNormalized;
         }
     }
 

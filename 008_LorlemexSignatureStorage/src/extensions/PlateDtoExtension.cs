@@ -15,19 +15,19 @@ public static class PlateDtoExtension
     {
         var numberOfDatapoints = plate.Samples.Sum(s => s.DataPoints.Count);
         // Target96 is full at 9216 datapoints, the other listed types at 2304; any other product
-        // type is NoData, even when datapoints exist.
+        // type is Unknown, even when datapoints exist.
         plate.HasAllDatapoints = panel.ProductType switch
         {
-            ProductType.FocusFlex => numberOfDatapoints == 2304 ? DataStatus.Full : DataStatus.Condensed,
-            ProductType.Flex => numberOfDatapoints == 2304 ? DataStatus.Full : DataStatus.Condensed,
-            ProductType.Target48 => numberOfDatapoints == 2304 ? DataStatus.Full : DataStatus.Condensed,
-            ProductType.Target96 => numberOfDatapoints == 9216 ? DataStatus.Full : DataStatus.Condensed,
-            _ => DataStatus.NoData
+            ProductType.Focus => numberOfDatapoints == 2304 ? DataStatus.All : DataStatus.Partial,
+            ProductType.Flex => numberOfDatapoints == 2304 ? DataStatus.All : DataStatus.Partial,
+            ProductType.Target48 => numberOfDatapoints == 2304 ? DataStatus.All : DataStatus.Partial,
+            ProductType.Target96 => numberOfDatapoints == 9216 ? DataStatus.All : DataStatus.Partial,
+            _ => DataStatus.Unknown
         };
 
-        // The equal-count check runs only on plates that are not Full and have samples; a Full
+        // The equal-count check runs only on plates that are not All and have samples; an All
         // plate is not checked.
-        if (!plate.HasAllDatapoints.Equals(DataStatus.Full) && plate.Samples.Count > 0)
+        if (!plate.HasAllDatapoints.Equals(DataStatus.All) && plate.Samples.Count > 0)
         {
             var assaysCount = plate.Samples[0].DataPoints.Count();
             foreach (var s in plate.Samples)
