@@ -5,6 +5,6 @@ namespace Lorlemex.Signature.Common
     /// </summary>
     public enum NormalizerType
     {
-        A, B, C
+        A, B, C, Undefined
     }
 }

@@ -10,5 +10,6 @@ namespace Lorlemex.Signature.Common
         SampleControl2,
         SampleControl3,
         SampleControl4,
+        Sample,
     }
 }

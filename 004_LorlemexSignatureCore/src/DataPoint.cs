@@ -53,10 +53,10 @@ namespace Lorlemex.Signature.Core
         public static bool IsNaN(this DataPoint dataPoint, DisplayType displayType) => displayType switch
         {
             DisplayType.NpxValue => double.IsNaN(dataPoint.NpxValue),
-            DisplayType.QuantifiedValue => double.IsNaN(dataPoint.QuantifiedValue),
-            DisplayType.CtRaw => double.IsNaN(dataPoint.CtRaw),
-            DisplayType.CtCap => double.IsNaN(dataPoint.CtCap),
-            DisplayType.LinearNpxValue => double.IsNaN(dataPoint.LinearNpxValue),
+            DisplayType.Quantified => double.IsNaN(dataPoint.QuantifiedValue),
+            DisplayType.CtValue => double.IsNaN(dataPoint.CtRaw),
+            DisplayType.CtCapValue => double.IsNaN(dataPoint.CtCap),
+            DisplayType.NpxLinear => double.IsNaN(dataPoint.LinearNpxValue),
             _ => throw new NotSupportedException($"Display type {displayType} not supported")
         };
 
@@ -75,7 +75,7 @@ namespace Lorlemex.Signature.Core
                 return double.NaN;
             }
             // This relies on the enum order, where every failure value comes after Passed.
-            if (dataPoint.DataPointQcFail > DataPointQcFail.Passed)
+            if (dataPoint.DataPointQcFail > DataPointQcFail.Pass)
             {
                 return double.NaN;
             }
@@ -115,7 +115,7 @@ namespace Lorlemex.Signature.Core
 
         public static double GetAnovaValue(this DataPoint dp, DisplayType displayType, Plate plate)
         {
-            if (displayType == DisplayType.CtRaw)
+            if (displayType == DisplayType.CtValue)
             {
                 return dp.CtRaw;
             }

@@ -52,9 +52,9 @@ namespace Lorlemex.Signature.Core
         {
             // Ct and Npx are tested separately, giving six independent significance tallies per
             // panel.
-            CalculateAnova(DisplayType.Ct, plates, panel, out var plateAnovaCt, out var rowAnovaCt,
+            CalculateAnova(DisplayType.CtValue, plates, panel, out var plateAnovaCt, out var rowAnovaCt,
                 out var colAnovaCt);
-            CalculateAnova(DisplayType.Npx, plates, panel, out var plateAnovaNpx, out var rowAnovaNpx,
+            CalculateAnova(DisplayType.NpxValue, plates, panel, out var plateAnovaNpx, out var rowAnovaNpx,
                 out var colAnovaNpx);
 
             var interCvs = CvCalculations.InterCv(plates, panel);
@@ -68,10 +68,10 @@ namespace Lorlemex.Signature.Core
             {
                 NumberOfPlates = plates.Count,
                 NumberOfCustomerSamples =
-                    plates.Sum(p => p.Samples.Count(s => s.Type == SampleType.Customer)),
+                    plates.Sum(p => p.Samples.Count(s => s.Type == SampleType.Sample)),
                 InterCv = interCvs,
                 NumberOfValidCustomerSamples = plates.Sum(p =>
-                    p.Samples.Count(s => s.Type == SampleType.Customer && s.IsValid)),
+                    p.Samples.Count(s => s.Type == SampleType.Sample && s.IsValid)),
                 AverageInterCv = CvCalculations.AverageCv(interCvs),
                 AverageIntraCv = CvCalculations.PanelIntraCvAverage(plates, panel),
                 PlateAnovaCt = plateAnovaCt,
@@ -85,8 +85,8 @@ namespace Lorlemex.Signature.Core
                 ProteinsAboveLod = fractionAboveLod.DetectedAboveLod(),
                 NumberOfValidAssays = plates.Sum(plate => panel.Assays
                     .Count(assay =>
-                        plate.QcResult.AssayQcWarn.GetValueOrDefault(assay.LorlemexId) == AssayQcWarn.NoWarning &&
-                        plate.QcResult.AssayQcFail.GetValueOrDefault(assay.LorlemexId) == AssayQcFail.NoFail)),
+                        plate.QcResult.AssayQcWarn.GetValueOrDefault(assay.LorlemexId) == AssayQcWarn.Pass &&
+                        plate.QcResult.AssayQcFail.GetValueOrDefault(assay.LorlemexId) == AssayQcFail.Pass)),
                 NumberOfWarnedOrFailedCustomerSamples = plates.Sum(plate => plate.QcResult.WarnedOrFailedSampleCount),
             };
             return panelMetrics;
@@ -99,18 +99,18 @@ namespace Lorlemex.Signature.Core
         {
             var plateMetrics = new PlateMetrics
             {
-                NumberOfCustomerSamples = plate.Samples.Count(s => s.Type == SampleType.Customer),
+                NumberOfCustomerSamples = plate.Samples.Count(s => s.Type == SampleType.Sample),
                 NumberOfValidCustomerSamples =
-                    plate.Samples.Count(s => s.Type == SampleType.Customer && s.IsValid),
+                    plate.Samples.Count(s => s.Type == SampleType.Sample && s.IsValid),
                 NumberOfWarnedOrFailedCustomerSamples = plate.QcResult.WarnedOrFailedSampleCount,
                 NumberOfAssays = panel.Assays.Count(assay => !assay.InternalControl),
                 NumberOfValidAssays = panel.Assays.Count(assay =>
-                    plate.QcResult.AssayQcWarn.GetValueOrDefault(assay.LorlemexId) == AssayQcWarn.NoWarning &&
-                    plate.QcResult.AssayQcFail.GetValueOrDefault(assay.LorlemexId) == AssayQcFail.NoFail),
-                ColumnAnovaCt = plate.CalculateColumnAnova(DisplayType.Ct),
-                RowAnovaCt = plate.CalculateRowAnova(DisplayType.Ct),
-                ColumnAnovaNpx = plate.CalculateColumnAnova(DisplayType.Npx),
-                RowAnovaNpx = plate.CalculateRowAnova(DisplayType.Npx),
+                    plate.QcResult.AssayQcWarn.GetValueOrDefault(assay.LorlemexId) == AssayQcWarn.Pass &&
+                    plate.QcResult.AssayQcFail.GetValueOrDefault(assay.LorlemexId) == AssayQcFail.Pass),
+                ColumnAnovaCt = plate.CalculateColumnAnova(DisplayType.CtValue),
+                RowAnovaCt = plate.CalculateRowAnova(DisplayType.CtValue),
+                ColumnAnovaNpx = plate.CalculateColumnAnova(DisplayType.NpxValue),
+                RowAnovaNpx = plate.CalculateRowAnova(DisplayType.NpxValue),
                 InternalControlCtRanges = SetInternalControlCtRanges(plate, panel),
                 AverageIntraCv = CvCalculations.PlateIntraCvAverage(plate)
             };
@@ -168,7 +168,7 @@ namespace Lorlemex.Signature.Core
 
                 try
                 {
-                    var rowAnova = Statistics.Anova(plates, assay, AnovaType.Rows, dt);
+                    var rowAnova = Statistics.Anova(plates, assay, AnovaType.Row, dt);
                     if (!double.IsNaN(rowAnova) && rowAnova < 0.05)
                         lock (lockObj)
                         {
@@ -180,7 +180,7 @@ namespace Lorlemex.Signature.Core
                 }
                 try
                 {
-                    var colAnova = Statistics.Anova(plates, assay, AnovaType.Columns, dt);
+                    var colAnova = Statistics.Anova(plates, assay, AnovaType.Column, dt);
                     if (!double.IsNaN(colAnova) && colAnova < 0.05)
                         lock (lockObj)
                         {

@@ -94,7 +94,7 @@ public class Plate : IDisposable
         LqlPcNormNpx = [];
         LqlQuant = [];
 
-        var samples = Samples.Where(s => s.Type == SampleType.NegativeControl && s.IsValid)
+        var samples = Samples.Where(s => s.Type == SampleType.NegCtrl && s.IsValid)
             .ToList();
 
         foreach (var assay in _panel.Assays)
@@ -125,7 +125,7 @@ public class Plate : IDisposable
             
             // Quantified limits exist only for ratio-normalized panels. For other panels LodQuant
             // and LqlQuant stay empty, so lookups into them must be guarded.
-            if (_panel.NormalizationType == NormalizationType.Ratio)
+            if (_panel.NormalizationType == NormalizationType.AbsQ)
             {
                 LodQuant.Add(assay.LorlemexId, Statistics.Calculate4Pl(lodNpx, assay));
                 
@@ -240,7 +240,7 @@ public class Plate : IDisposable
         var validSampleControls = samples.Where(s => SampleTypes.AllSampleControls.Contains(s.Type))
             .ToList();
 
-        var validNegativeControls = samples.Where(s => SampleType.NegativeControl == s.Type)
+        var validNegativeControls = samples.Where(s => SampleType.NegCtrl == s.Type)
             .ToList();
 
         var validPlateControls = samples.Where(s => SampleTypes.AllPlateControls.Contains(s.Type))
@@ -306,7 +306,7 @@ public class Plate : IDisposable
         var assays = _panel.Assays.Where(ass => !ass.InternalControl);
         foreach (var assay in assays)
         {
-            var sampleControl = assay.SampleControlContext.Get(SampleControlType.IPc);
+            var sampleControl = assay.SampleControlContext.Get(SampleControlType.Sample);
             
             SampleControlPrecision(validSampleControls, sampleControl, assay);
         }
@@ -348,7 +348,7 @@ public class Plate : IDisposable
     {
         var numberOfValidNegativeControlReplicates = validNegativeControls
             .SelectMany(smpl => smpl.GetAllDataPoints(false).Where(dp => dp.Assay.LorlemexId == assay.LorlemexId))
-            .Count(dp => dp.CtQcStatus == CtQcStatus.Ok);
+            .Count(dp => dp.CtQcStatus == CtQcStatus.Pass);
                 
         QcResult.ValidNegativeControlReplicates.Add(assay, numberOfValidNegativeControlReplicates);
     }
@@ -466,7 +466,7 @@ public class Plate : IDisposable
     private void NumberOfWarnedOrFailedAssays()
     {
         var warnPlus = 0;
-        var assays = _panel.Assays.Where(a => a.Category.Equals(AssayCategory.Customer));
+        var assays = _panel.Assays.Where(a => a.Category.Equals(AssayCategory.Category0));
         foreach (var assay in assays)
         {
             // An assay is counted once even if it both fails and warns, because the continue skips
@@ -486,7 +486,7 @@ public class Plate : IDisposable
         QcResult.WarnedOrFailedAssaysCount = warnPlus;
         // The threshold is one ninth of the customer assays, rounded down. For example, 92 assays
         // give floor(10.22) = 10.
-        QcResult.WarnedOrFailedAssaysThreshold = (int)Math.Floor(_panel.Assays.Count(a => a.Category.Equals(AssayCategory.Customer)) * 0.1111111111111111);
+        QcResult.WarnedOrFailedAssaysThreshold = (int)Math.Floor(_panel.Assays.Count(a => a.Category.Equals(AssayCategory.Category0)) * 0.1111111111111111);
     }
     
     private void NumberOfValidSampleControlReplicates()
@@ -515,7 +515,7 @@ public class Plate : IDisposable
 
     private void NumberOfValidNegativeControlReplicates()
     {
-        QcResult.NegativeControlCount = Samples.Count(s => s.Type == SampleType.NegativeControl && s.IsValid);
+        QcResult.NegativeControlCount = Samples.Count(s => s.Type == SampleType.NegCtrl && s.IsValid);
     }
 
     /// <summary>
@@ -600,7 +600,7 @@ public class Plate : IDisposable
         // Single throws if a sample has no data point, or more than one, for the control assay.
         var dataPoint = sample.GetAllDataPoints(false).Single(dp => dp.Assay.LorlemexId == lorlemexId);
         // Only data points whose Ct QC status is at most Ok get a deviation; all others get NaN.
-        return dataPoint.CtQcStatus <= CtQcStatus.Ok ? dataPoint.NpxPcNorm - median : double.NaN;
+        return dataPoint.CtQcStatus <= CtQcStatus.Pass ? dataPoint.NpxPcNorm - median : double.NaN;
     }
 
     /// <summary>

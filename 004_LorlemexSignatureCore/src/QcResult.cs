@@ -4,7 +4,6 @@ using Lorlemex.Signature.Common.domain.enumerations;
 using Lorlemex.Signature.Common.DataModel;
 using Lorlemex.Signature.Core.Calculations;
 using Lorlemex.Signature.Core.DataModel;
-using Lorlemex.Signature.DataImport.Domain;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -55,7 +54,7 @@ namespace Lorlemex.Signature.Core
         public Dictionary<(Assay, SampleControlType), int> ValidSampleControlReplicates { get; } = new Dictionary<(Assay, SampleControlType), int>();
         public Dictionary<Assay, int> ValidNegativeControlReplicates { get; } = new Dictionary<Assay, int>();
         public Dictionary<(Assay, NormalizerType), int> ValidPlateControlReplicates { get; } = new Dictionary<(Assay, NormalizerType), int>();
-        public Dictionary<(Assay, SampleControlType), double> SampleControlCv { get; } = new Dictionary<(Assay, SampleControlType), double>();
+        public Dictionary<(Assay Assay, SampleControlType SampleControlType), double> SampleControlCv { get; } = new Dictionary<(Assay, SampleControlType), double>();
         public Dictionary<(Assay, SampleControlType), double> SampleControlCvThreshold { get; } = new Dictionary<(Assay, SampleControlType), double>();
         public Dictionary<(Assay, SampleControlType), double> SampleControlAccuracyThreshold { get; } = new Dictionary<(Assay, SampleControlType), double>();
         public Dictionary<(Assay, SampleControlType), double> SampleControlAccuracy { get; } = new Dictionary<(Assay, SampleControlType), double>();
@@ -96,7 +95,7 @@ namespace Lorlemex.Signature.Core
                     // Each readout starts from no flags so that repeated QC runs do not carry over
                     // flags from an earlier pass; the checks below only OR flags in, so without
                     // this reset a cleared manual fail would stay set.
-                    dp.DataPointQcFail = DataPointQcFail.None;
+                    dp.DataPointQcFail = DataPointQcFail.Na;
 
                     DataPointQcInstrumentFail(dp);
                     DataPointQcValueFail(dp);
@@ -146,11 +145,11 @@ namespace Lorlemex.Signature.Core
 
             foreach (var sample in Samples)
             {
-                SampleFailQc(lineInChipFailedSamples, sample, SampleQcFail.Line_in_chip_check_failed);
-                SampleFailQc(extensionControlNaFailedSamples, sample, SampleQcFail.Extension_NA);
+                SampleFailQc(lineInChipFailedSamples, sample, Common.domain.enumerations.SampleQcFail.QcSampleLineInChip);
+                SampleFailQc(extensionControlNaFailedSamples, sample, Common.domain.enumerations.SampleQcFail.QcSampleExtNa);
 
-                SampleInternalControlMedianDeviationQc(IncCtrlMedianDeviation, sample, SampleQcWarn.Median_Deviation_IC);
-                SampleInternalControlMedianDeviationQc(DetCtrlMedianDeviation, sample, SampleQcWarn.Median_Deviation_DC);
+                SampleInternalControlMedianDeviationQc(IncCtrlMedianDeviation, sample, Common.domain.enumerations.SampleQcWarn.QcSampleAbsDevInc);
+                SampleInternalControlMedianDeviationQc(DetCtrlMedianDeviation, sample, Common.domain.enumerations.SampleQcWarn.QcSampleAbsDevDet);
                 
                 // Marking as passed has to come after both the fail and the deviation checks
                 // above; called earlier, a sample could be marked passed and then still pick up
@@ -204,7 +203,7 @@ namespace Lorlemex.Signature.Core
         {
             dp.DataPointQcFail |= (dp.QualityResult == Common.QualityResult.Critical ||
                                                              dp.QualityResult == Common.QualityResult.Fail)
-                                                             ? DataPointQcFail.InstrumentFail : DataPointQcFail.None;
+                                                             ? DataPointQcFail.QcDataPointInstrumentFail : DataPointQcFail.Na;
         }
 
         private void DataPointQcValueFail(DataPoint dp)
@@ -212,7 +211,7 @@ namespace Lorlemex.Signature.Core
             // A raw Ct of exactly 999 marks the readout as a value fail; any other value, NaN
             // included, does not set this flag.
             dp.DataPointQcFail |= dp.CtRaw == 999d
-                                    ? DataPointQcFail.ValueFail : DataPointQcFail.None;
+                                    ? DataPointQcFail.QcDataPointValue999 : DataPointQcFail.Na;
         }
 
         private void DataPointQcManualFail(Sample sample, DataPoint dp, ManualQcState state)
@@ -220,7 +219,7 @@ namespace Lorlemex.Signature.Core
             // Manual flags are looked up by well index and assay id, so two samples that share a
             // well index share their manual state.
             dp.DataPointQcFail = state.IsDataPointFailed(sample.WellIndex, dp.Assay.LorlemexId)
-                ? dp.DataPointQcFail | DataPointQcFail.ManualFail : dp.DataPointQcFail;
+                ? dp.DataPointQcFail | DataPointQcFail.QcDataPointManualFail : dp.DataPointQcFail;
         }
 
         private void SampleFailQc(ISet<Sample> samples, Sample sample, SampleQcFail sampleQcFail)
@@ -246,14 +245,14 @@ namespace Lorlemex.Signature.Core
         private void SampleQcManualFail(Sample sample, ManualQcState state)
         {
             SampleQcFail[sample] = state.IsSampleFailed(sample.WellIndex)
-                ? SampleQcFail[sample] | SampleQcFail.Failed_by_user
+                ? SampleQcFail[sample] | Common.domain.enumerations.SampleQcFail.QcSampleManualFail
                 : SampleQcFail[sample];
         }
         
         private void SampleQcManualWarn(Sample sample, ManualQcState state)
         {
             SampleQcWarn[sample] = state.IsSampleWarned(sample.WellIndex)
-                ? SampleQcWarn[sample] | SampleQcWarn.Warned_by_user
+                ? SampleQcWarn[sample] | Common.domain.enumerations.SampleQcWarn.QcSampleManualWarn
                 : SampleQcWarn[sample];
         }
         #endregion
@@ -262,14 +261,14 @@ namespace Lorlemex.Signature.Core
         private void AssayQcManualFail(Assay assay, ManualQcState state)
         {
             AssayQcFail[assay.LorlemexId] = state.IsAssayFailed(assay.LorlemexId)
-                ? AssayQcFail[assay.LorlemexId] | AssayQcFail.Manual_Fail
+                ? AssayQcFail[assay.LorlemexId] | Common.domain.enumerations.AssayQcFail.QcAssayManualFail
                 : AssayQcFail[assay.LorlemexId];
         }
 
         private void AssayQcManualWarn(Assay assay, ManualQcState state)
         {
             AssayQcWarn[assay.LorlemexId] = state.IsAssayWarned(assay.LorlemexId)
-                ? AssayQcWarn[assay.LorlemexId] | AssayQcWarn.Manual_Warn : AssayQcWarn[assay.LorlemexId];
+                ? AssayQcWarn[assay.LorlemexId] | Common.domain.enumerations.AssayQcWarn.QcAssayManualWarn : AssayQcWarn[assay.LorlemexId];
         }
 
         private void AssayQcValidSampleControlReplicates(Assay assay)
@@ -290,7 +289,7 @@ namespace Lorlemex.Signature.Core
         {
             if (ValidNegativeControlReplicates.TryGetValue(assay, out var noControlSamples))
             {
-                AssayQcWarn[assay.LorlemexId] = noControlSamples < 2 ? AssayQcWarn[assay.LorlemexId] | AssayQcWarn.Not_enough_valid_control_negative : AssayQcWarn[assay.LorlemexId];
+                AssayQcWarn[assay.LorlemexId] = noControlSamples < 2 ? AssayQcWarn[assay.LorlemexId] | Common.domain.enumerations.AssayQcWarn.QcAssayValidRepNc : AssayQcWarn[assay.LorlemexId];
             }
         }
 
@@ -366,26 +365,26 @@ namespace Lorlemex.Signature.Core
             // Customer samples use a 0.23 limit and control samples use 0.25. NaN is tested
             // separately because a NaN comparison is false and would otherwise pass the run.
             RunQcStatus = IncCtrlMedianAbsoluteDeviationCustomerSamples > 0.23 || double.IsNaN(IncCtrlMedianAbsoluteDeviationCustomerSamples)
-                ? RunQcStatus | RunQcWarn.Median_Absolute_Dev_IC : RunQcStatus;
+                ? RunQcStatus | RunQcWarn.QcRunMadIncSamples : RunQcStatus;
             RunQcStatus = DetCtrlMedianAbsoluteDeviationCustomerSamples > 0.23 || double.IsNaN(DetCtrlMedianAbsoluteDeviationCustomerSamples)
-                ? RunQcStatus | RunQcWarn.Median_Absolute_Dev_DC : RunQcStatus;
+                ? RunQcStatus | RunQcWarn.QcRunMadDetSamples : RunQcStatus;
             
             RunQcStatus = IncCtrlMedianAbsoluteDeviationControlSamples > 0.25 || double.IsNaN(IncCtrlMedianAbsoluteDeviationControlSamples)
-                ? RunQcStatus | RunQcWarn.Median_Absolute_Dev_IC_control_Samples : RunQcStatus;
+                ? RunQcStatus | RunQcWarn.QcRunMadIncCtrlStrip : RunQcStatus;
             RunQcStatus = DetCtrlMedianAbsoluteDeviationControlSamples > 0.25 || double.IsNaN(DetCtrlMedianAbsoluteDeviationControlSamples)
-                ? RunQcStatus | RunQcWarn.Median_Absolute_Dev_DC_control_Samples : RunQcStatus;
+                ? RunQcStatus | RunQcWarn.QcRunMadDetCtrlStrip : RunQcStatus;
         }
 
         private void RunQcNumberOfWarnedSamples()
         {
             // The comparison is strict, so a count equal to the threshold passes. The check uses
             // the configured threshold, not the number 60 in the flag name.
-            RunQcStatus = WarnedOrFailedSampleCount > WarnedOrFailedSampleThreshold ? RunQcStatus | RunQcWarn.More_than_60_samples_warned_and_failed : RunQcStatus;
+            RunQcStatus = WarnedOrFailedSampleCount > WarnedOrFailedSampleThreshold ? RunQcStatus | RunQcWarn.QcRunFlaggedSamples : RunQcStatus;
         }
 
         private void RunQcNumberOfWarnedAssays()
         {
-            RunQcStatus = WarnedOrFailedAssaysCount > WarnedOrFailedAssaysThreshold ? RunQcStatus | RunQcWarn.More_than_60_assays_warned_and_failed : RunQcStatus;
+            RunQcStatus = WarnedOrFailedAssaysCount > WarnedOrFailedAssaysThreshold ? RunQcStatus | RunQcWarn.QcRunFlaggedAssays : RunQcStatus;
         }
 
         private void RunQcNumberOfValidSampleControls()
@@ -416,7 +415,7 @@ namespace Lorlemex.Signature.Core
         {
             // Unlike the per-type checks above, this one is unconditional, so a run with zero
             // negative controls always warns.
-            RunQcStatus = NegativeControlCount < 2 ? RunQcStatus | RunQcWarn.Not_enough_valid_control_negative : RunQcStatus;
+            RunQcStatus = NegativeControlCount < 2 ? RunQcStatus | RunQcWarn.QcRunValidRepNc : RunQcStatus;
         }
         #endregion
     }

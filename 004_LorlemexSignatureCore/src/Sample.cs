@@ -25,9 +25,9 @@ public class Sample : IDisposable
     /// Failed and Warned test for any state above PASS, so they depend on PASS being the lowest
     /// value of each enumeration.
     /// </summary>
-    public bool Failed => SampleQcFail > SampleQcFail.PASS;
-    public bool Warned => SampleQcWarn > SampleQcWarn.PASS;
-    public bool IsValid => SampleQcWarn == SampleQcWarn.PASS && SampleQcFail == SampleQcFail.PASS;
+    public bool Failed => SampleQcFail > SampleQcFail.Pass;
+    public bool Warned => SampleQcWarn > SampleQcWarn.Pass;
+    public bool IsValid => SampleQcWarn == SampleQcWarn.Pass && SampleQcFail == SampleQcFail.Pass;
 
     public WellIndex WellIndex { get; init; }
     public IfcInlet? IfcInlet { get; init; }
@@ -45,7 +45,7 @@ public class Sample : IDisposable
 
         return _dataPoints
             .Where(dp =>
-                dp.Assay.Category is AssayCategory.Valid or AssayCategory.PLATE_CONTROL)
+                dp.Assay.Category is AssayCategory.Category0 or AssayCategory.Category1)
             .ToList();
     }
     /// <summary>

@@ -54,12 +54,12 @@ public class Statistics
             // The group is added before filtering so that index j stays aligned with the current
             // plate.
             data.Add([]);
-            var allSamples = plate.Samples.Where(sample => sample.Type == SampleType.Customer && sample.IsValid);
+            var allSamples = plate.Samples.Where(sample => sample.Type == SampleType.Sample && sample.IsValid);
             foreach (var sample in allSamples)
             {
                 var sampleDataPoint = sample.DataPointForAssay(assay.LorlemexId);
 
-                if (sampleDataPoint.CtQcStatus == CtQcStatus.NoControlSignalDetected)
+                if (sampleDataPoint.CtQcStatus == CtQcStatus.Pass)
                 {
                     data[j].AddIfNotNaN(DatapointExtention.GetAnovaValue(sampleDataPoint, displayType, plate));
                 }
@@ -89,7 +89,7 @@ public class Statistics
     public static double Anova(IEnumerable<Plate> plates, Assay assay, AnovaType anovaType, DisplayType displayType)
     {
         var dataSet = new List<List<double>>();
-        if (anovaType == AnovaType.Rows)
+        if (anovaType == AnovaType.Row)
         {
             for (var i = 1; i <= 8; i++)
             {
@@ -99,20 +99,20 @@ public class Statistics
             foreach (var plate in plates)
             {
                 // Load data
-                var allSamples = plate.Samples.Where(sample => sample.Type == SampleType.Customer && sample.IsValid);
+                var allSamples = plate.Samples.Where(sample => sample.Type == SampleType.Sample && sample.IsValid);
                 foreach (var sample in allSamples)
                 {
                     var row = sample.WellIndex.Row;
                     var sampleDataPoint = sample.DataPointForAssay(assay.LorlemexId);
 
-                    if (sampleDataPoint.CtQcStatus == CtQcStatus.NoControlSignalDetected)
+                    if (sampleDataPoint.CtQcStatus == CtQcStatus.Pass)
                     {
                         dataSet[row - 1].AddIfNotNaN(DatapointExtention.GetAnovaValue(sampleDataPoint, displayType, plate));
                     }
                 }
             }
         }
-        else if (anovaType == AnovaType.Columns)
+        else if (anovaType == AnovaType.Column)
         {
             for (var i = 1; i <= 12; i++)
             {
@@ -121,13 +121,13 @@ public class Statistics
 
             foreach (var plate in plates)
             {
-                var allSamples = plate.Samples.Where(sample => sample.Type == SampleType.Customer && sample.IsValid);
+                var allSamples = plate.Samples.Where(sample => sample.Type == SampleType.Sample && sample.IsValid);
                 foreach (var sample in allSamples)
                 {
                     var column = sample.WellIndex.Column;
                     var sampleDataPoint = sample.DataPointForAssay(assay.LorlemexId);
 
-                    if (sampleDataPoint.CtQcStatus == CtQcStatus.NoControlSignalDetected)
+                    if (sampleDataPoint.CtQcStatus == CtQcStatus.Pass)
                     {
                         dataSet[column - 1].AddIfNotNaN(DatapointExtention.GetAnovaValue(sampleDataPoint, displayType, plate));
                     }

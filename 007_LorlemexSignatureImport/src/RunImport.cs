@@ -40,7 +40,7 @@ public class RunImport : IRunImport
             RunFile = runFile,
             ChipBarcode = HeaderValue("ChipBarcode"),
             InstrumentId = HeaderValue("InstrumentId"),
-            RunDate = DateTime.Parse(HeaderValue("RunDate"), CultureInfo.InvariantCulture),
+            RunDate = DateTime.Parse(HeaderValue("RunDate"), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal),
             ProductType = productType,
             IfcType = ifcType
         };

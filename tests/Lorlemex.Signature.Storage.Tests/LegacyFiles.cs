@@ -16,20 +16,21 @@ internal static class LegacyFiles
 
     /// <summary>
     /// The .oaf part: header texts are SampleMatrix, Comment, ReportComment, CustomerName, CustomerEmail,
-    /// BDM name and email, lab name and email, PerformedBy, Reviewer. All plates use panel "FOC" v2.
+    /// BDM name and email, lab name and email, PerformedBy, Reviewer. All plates use the given panel (by default "FOC" v2).
     /// </summary>
-    internal static void WriteOaf(BinaryWriter w, int version, string name, string[] texts, Plate[] plates)
+    internal static void WriteOaf(BinaryWriter w, int version, string name, string[] texts, Plate[] plates,
+        string panel = "FOC", int panelVersion = 2, int productType = 3)
     {
         w.Write(version);
         w.Write(name);
-        w.Write(3); // Legacy ProductType.Focus
+        w.Write(productType); // Legacy ProductType, 3 is Focus
         foreach (var text in texts) w.Write(text);
         w.Write(plates.Length);
         foreach (var plate in plates)
         {
             w.Write(plate.Name);
-            w.Write("FOC");
-            w.Write(2);
+            w.Write(panel);
+            w.Write(panelVersion);
             w.Write(plate.PlateType);
             w.Write(plate.RightSide);
             w.Write(plate.Normalisation);

@@ -13,7 +13,7 @@ public static class FractionsAboveLod
     public static IEnumerable<FractionAboveLod> CalculateFractionsAboveLod(this Project project, PanelId panelId)
     {
         // Only plates that pass the project's plate filter and belong to the given panel are used.
-        var plates = project.GetPlates(filter: PlateFilter.FilteredPlates).Where(p => p.PanelId == panelId);
+        var plates = project.GetPlates(filter: PlateFilter.IncludedPlates).Where(p => p.PanelId == panelId);
         var samples = plates.SelectMany(p => p.Samples);
         var panel = project.GetSelectedPanel(panelId);
         return Calculate(panel.Assays, samples);
@@ -31,7 +31,7 @@ public static class FractionsAboveLod
     public static List<FractionAboveLod> Calculate(IEnumerable<Assay> assays, IEnumerable<Sample> samples)
     {
         // Only Target and Control assays are reported; other categories get no entry.
-        var filteredAssays = assays.Where(a => a.Category == AssayCategory.Target || a.Category == AssayCategory.Control);
+        var filteredAssays = assays.Where(a => a.Category == AssayCategory.Category0 || a.Category == AssayCategory.Category1);
 
         var filteredSamples = samples.Where(s => s.Type == SampleType.Sample).ToArray();
         var n = filteredSamples.Length;

@@ -7,7 +7,7 @@ namespace Lorlemex.Signature.Core.Converters;
 public static class ImportAmpCurveToStorageAmpCurveConverter
 {
     public static AmpCurvePlate ConvertToStorageAmpCurvePlate(
-        this Dictionary<WellIndex, Import.Dto.AmpCurveSample> ampCurveSamples,
+        this Dictionary<WellIndex, global::Lorlemex.Signature.Import.Dto.AmpCurveSample> ampCurveSamples,
         RunUnitId runUnitId)
     {
         // Each well becomes one storage sample and each assay one datapoint, so two wells with
@@ -16,7 +16,7 @@ public static class ImportAmpCurveToStorageAmpCurveConverter
         {
             Id = runUnitId,
             Samples = ampCurveSamples
-                .Select(sample => new Storage.Dto.AmpCurveSample
+                .Select(sample => new global::Lorlemex.Signature.Storage.Dto.AmpCurveSample
                 {
                     WellIndex = sample.Key,
                     Datapoints = sample.Value.Assays.Select(dp => new AmpCurveDatapoint

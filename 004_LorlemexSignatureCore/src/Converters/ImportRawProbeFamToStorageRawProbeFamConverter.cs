@@ -7,7 +7,7 @@ namespace Lorlemex.Signature.Core.Converters;
 public static class ImportRawProbeFamToStorageRawProbeFamConverter
 {
     public static RawProbeFamPlate ConvertToStorageRawProbeFamPlate(
-        this Dictionary<WellIndex, Import.Dto.RawProbeFamSample> rawProbeFamSamples,
+        this Dictionary<WellIndex, global::Lorlemex.Signature.Import.Dto.RawProbeFamSample> rawProbeFamSamples,
         RunUnitId runUnitId)
     {
         // Each well becomes one storage sample and each assay one datapoint; an empty dictionary
@@ -16,7 +16,7 @@ public static class ImportRawProbeFamToStorageRawProbeFamConverter
         {
             Id = runUnitId,
             Samples = rawProbeFamSamples
-                .Select(sample => new Storage.Dto.RawProbeFamSample
+                .Select(sample => new global::Lorlemex.Signature.Storage.Dto.RawProbeFamSample
                 {
                     WellIndex = sample.Key, 
                     Datapoints = sample.Value.Assays.Select(dp => new RawProbeFamDatapoint

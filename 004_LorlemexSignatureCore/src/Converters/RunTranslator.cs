@@ -60,7 +60,7 @@ public static class RunTranslator
 
         // A data point flagged TooLowCount shows NaN instead of its raw Ct, even when CtRaw holds
         // a number.
-        vm.CtValue = dp.DataPointQcFail.HasFlag(DataPointQcFail.TooLowCount) ? double.NaN : dp.CtRaw;  // V1.X would set Ct to NaN for DataPointQcFail.TooLowCount
+        vm.CtValue = dp.DataPointQcFail.HasFlag(DataPointQcFail.QcDataPointValue999) ? double.NaN : dp.CtRaw;  // V1.X would set Ct to NaN for DataPointQcFail.QcDataPointValue999
         vm.NpxValue = dp.NpxValue;
         vm.LinearNpxValue = dp.LinearNpxValue;
         vm.QuantifiedValue = dp.QuantifiedValue;

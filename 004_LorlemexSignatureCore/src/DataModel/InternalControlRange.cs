@@ -20,7 +20,7 @@ public class InternalControlRange
     /// </summary>
     private void SetCtRange(Plate plate)
     {
-        var ics = plate.Samples.Where(s => s.Type == SampleType.IC);
+        var ics = plate.Samples.Where(s => s.Type == SampleType.Ipc);
         var ctCaps = ics.Select(s => s.DataPointForAssay(LorlemexId).CtCap).Where(ctCap => !Double.IsNaN(ctCap)).ToList();
 
         if (ctCaps.Count == 0) return;

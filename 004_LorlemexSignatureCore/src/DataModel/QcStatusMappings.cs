@@ -15,10 +15,10 @@ public static class QcStatusMappings
     /// </summary>
     public static List<(RunQcWarn runQcWarn, SampleControlType sampleControlType)> QcRunValidRepScMappings => new()
         {
-            (RunQcWarn.BelowLodPc, SampleControlType.Invalid),
-            (RunQcWarn.BelowLodSc, SampleControlType.Negative),
-            (RunQcWarn.WarnPlatecorr, SampleControlType.Nonconformer),
-            (RunQcWarn.WarnDrift, SampleControlType.Inclusion),
+            (RunQcWarn.QcRunValidRepSc1, SampleControlType.SampleControl1),
+            (RunQcWarn.QcRunValidRepSc2, SampleControlType.SampleControl2),
+            (RunQcWarn.QcRunValidRepSc3, SampleControlType.SampleControl3),
+            (RunQcWarn.QcRunValidRepSc4, SampleControlType.SampleControl4),
         };
 
     /// <summary>
@@ -26,9 +26,9 @@ public static class QcStatusMappings
     /// </summary>
     public static List<(RunQcWarn runQcWarn, NormalizerType sampleControlType)> QcRunValidRepPcMappings => new()
         {
-            (RunQcWarn.WarnAntibody, NormalizerType.Extension),
-            (RunQcWarn.WarnAmp, NormalizerType.Incubation),
-            (RunQcWarn.WarnDetection, NormalizerType.Detection),
+            (RunQcWarn.QcRunValidRepPcA, NormalizerType.A),
+            (RunQcWarn.QcRunValidRepPcB, NormalizerType.B),
+            (RunQcWarn.QcRunValidRepPcC, NormalizerType.C),
         };
 
     /// <summary>
@@ -36,18 +36,18 @@ public static class QcStatusMappings
     /// </summary>
     public static List<(AssayQcWarn runQcWarn, SampleControlType sampleControlType)> QcAssayValidRepScMappings => new()
         {
-            (AssayQcWarn.LoqInvalid, SampleControlType.Invalid),
-            (AssayQcWarn.LoqNeg, SampleControlType.Negative),
-            (AssayQcWarn.LoqNonconf, SampleControlType.Nonconformer),
-            (AssayQcWarn.LoqIncl, SampleControlType.Inclusion),
+            (AssayQcWarn.QcAssayValidRepSc1, SampleControlType.SampleControl1),
+            (AssayQcWarn.QcAssayValidRepSc2, SampleControlType.SampleControl2),
+            (AssayQcWarn.QcAssayValidRepSc3, SampleControlType.SampleControl3),
+            (AssayQcWarn.QcAssayValidRepSc4, SampleControlType.SampleControl4),
         };
 
     public static List<(AssayQcWarn assayQcWarn, SampleControlType sampleControlType)> QcAssayCvScMappings => new()
         {
-            (AssayQcWarn.CvWarnInvalid, SampleControlType.Invalid),
-            (AssayQcWarn.CvWarnNeg, SampleControlType.Negative),
-            (AssayQcWarn.CvWarnNonconf, SampleControlType.Nonconformer),
-            (AssayQcWarn.CvWarnIncl, SampleControlType.Inclusion),
+            (AssayQcWarn.QcAssayCvSc1, SampleControlType.SampleControl1),
+            (AssayQcWarn.QcAssayCvSc2, SampleControlType.SampleControl2),
+            (AssayQcWarn.QcAssayCvSc3, SampleControlType.SampleControl3),
+            (AssayQcWarn.QcAssayCvSc4, SampleControlType.SampleControl4),
         };
 
     /// <summary>
@@ -57,10 +57,10 @@ public static class QcStatusMappings
     public static List<(AssayQcWarn assayQcWarn, SampleControlType sampleControlType)> QcAssayAccuracyScMappings =>
         new()
         {
-            (AssayQcWarn.AccWarnInvalid, SampleControlType.Invalid),
-            (AssayQcWarn.AccWarnNeg, SampleControlType.Negative),
-            (AssayQcWarn.AccWarnNonconf, SampleControlType.Nonconformer),
-            (AssayQcWarn.AccWarnIncl, SampleControlType.Inclusion),
+            (AssayQcWarn.QcAssayAccuracySc1, SampleControlType.SampleControl1),
+            (AssayQcWarn.QcAssayAccuracySc2, SampleControlType.SampleControl2),
+            (AssayQcWarn.QcAssayAccuracySc3, SampleControlType.SampleControl3),
+            (AssayQcWarn.QcAssayAccuracySc4, SampleControlType.SampleControl4),
         };
 
     /// <summary>
@@ -69,15 +69,15 @@ public static class QcStatusMappings
     /// </summary>
     public static List<(AssayQcFail assayQcFail, NormalizerType sampleControlType)> QcAssayValidRepPcMappings => new()
         {
-            (AssayQcFail.LoqDeviationPc, NormalizerType.Extension),
-            (AssayQcFail.LoqDeviationIc, NormalizerType.Incubation),
-            (AssayQcFail.LoqDeviationDc, NormalizerType.Detection),
+            (AssayQcFail.QcAssayValidRepPcA, NormalizerType.A),
+            (AssayQcFail.QcAssayValidRepPcB, NormalizerType.B),
+            (AssayQcFail.QcAssayValidRepPcC, NormalizerType.C),
         };
 
     public static List<(AssayQcWarn assayQcWarn, NormalizerType sampleControlType)> QcAssayCvPcMappings => new()
         {
-            (AssayQcWarn.CvWarnPc, NormalizerType.Extension),
-            (AssayQcWarn.CvWarnIc, NormalizerType.Incubation),
-            (AssayQcWarn.CvWarnDc, NormalizerType.Detection),
+            (AssayQcWarn.QcAssayCvPcA, NormalizerType.A),
+            (AssayQcWarn.QcAssayCvPcB, NormalizerType.B),
+            (AssayQcWarn.QcAssayCvPcC, NormalizerType.C),
         };
 }

@@ -22,10 +22,10 @@ public static class ExportConverters
         record.IncubationCtrl2CtRange = MapperInternalControlCtRange(panel.IncCtrl2OrDefault(), metrics);
 
         // Sample Control intra CV
-        record.AverageIntraCvSc1Plate = metrics.AverageIntraCv.GetValueOrDefault(SampleControlType.Sc1, double.NaN);
-        record.AverageIntraCvSc2Plate = metrics.AverageIntraCv.GetValueOrDefault(SampleControlType.Sc2, double.NaN);
-        record.AverageIntraCvSc3Plate = metrics.AverageIntraCv.GetValueOrDefault(SampleControlType.Sc3, double.NaN);
-        record.AverageIntraCvSc4Plate = metrics.AverageIntraCv.GetValueOrDefault(SampleControlType.Sc4, double.NaN);
+        record.AverageIntraCvSc1Plate = metrics.AverageIntraCv.GetValueOrDefault(SampleControlType.SampleControl1, double.NaN);
+        record.AverageIntraCvSc2Plate = metrics.AverageIntraCv.GetValueOrDefault(SampleControlType.SampleControl2, double.NaN);
+        record.AverageIntraCvSc3Plate = metrics.AverageIntraCv.GetValueOrDefault(SampleControlType.SampleControl3, double.NaN);
+        record.AverageIntraCvSc4Plate = metrics.AverageIntraCv.GetValueOrDefault(SampleControlType.SampleControl4, double.NaN);
 
         // Anova
         record.AnovaFlaggedColCt = metrics.ColumnAnovaCt.AssayCount;
@@ -44,16 +44,16 @@ public static class ExportConverters
     public static void PanelMetricConverter(this RecordDto record, PanelMetrics metrics)
     {
         // Sample control INTER
-        record.AverageInterCvSc1 = MapperInterCv(metrics, SampleControlType.Sc1);
-        record.AverageInterCvSc2 = MapperInterCv(metrics, SampleControlType.Sc2);
-        record.AverageInterCvSc3 = MapperInterCv(metrics, SampleControlType.Sc3);
-        record.AverageInterCvSc4 = MapperInterCv(metrics, SampleControlType.Sc4);
+        record.AverageInterCvSc1 = MapperInterCv(metrics, SampleControlType.SampleControl1);
+        record.AverageInterCvSc2 = MapperInterCv(metrics, SampleControlType.SampleControl2);
+        record.AverageInterCvSc3 = MapperInterCv(metrics, SampleControlType.SampleControl3);
+        record.AverageInterCvSc4 = MapperInterCv(metrics, SampleControlType.SampleControl4);
 
         // Sample control INTRA per project
-        record.AverageIntraCvSc1Panel = MapperPanelIntraCv(metrics, SampleControlType.Sc1);
-        record.AverageIntraCvSc2Panel = MapperPanelIntraCv(metrics, SampleControlType.Sc2);
-        record.AverageIntraCvSc3Panel = MapperPanelIntraCv(metrics, SampleControlType.Sc3);
-        record.AverageIntraCvSc4Panel = MapperPanelIntraCv(metrics, SampleControlType.Sc4);
+        record.AverageIntraCvSc1Panel = MapperPanelIntraCv(metrics, SampleControlType.SampleControl1);
+        record.AverageIntraCvSc2Panel = MapperPanelIntraCv(metrics, SampleControlType.SampleControl2);
+        record.AverageIntraCvSc3Panel = MapperPanelIntraCv(metrics, SampleControlType.SampleControl3);
+        record.AverageIntraCvSc4Panel = MapperPanelIntraCv(metrics, SampleControlType.SampleControl4);
 
         // Anova
         record.AnovaFlaggedColCtProject = metrics.ColumnAnovaCt.AssayCount;

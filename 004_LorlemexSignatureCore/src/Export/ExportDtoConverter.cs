@@ -31,7 +31,7 @@ public class ExportDtoConverter
         // Metrics must be refreshed before Convert reads PlateMetrics and PanelMetrics. Without
         // this, the exported counts and frequencies may be stale or missing, and the dictionary
         // lookups below can throw for panels or plates that were never computed.
-        Metrics.UpdateProjectMetrics(proj,proj.GetAllUsedPanelsInProject().ToList(), proj.GetPlates(PlateFilter.CheckedForAnalysis).ToList() );
+        Metrics.UpdateProjectMetrics(proj,proj.GetAllUsedPanelsInProject().ToList(), proj.GetPlates(PlateFilter.IncludedPlates).ToList() );
         Records = Convert(proj, proj.PlateMetrics, proj.PanelMetrics, version);
     }
     
@@ -47,7 +47,7 @@ public class ExportDtoConverter
         
         // Uses the same CheckedForAnalysis filter as the metrics update, so every plate here has
         // an entry in plateMetrics and panelMetrics.
-        var plates = project.GetPlates(PlateFilter.CheckedForAnalysis);
+        var plates = project.GetPlates(PlateFilter.IncludedPlates);
         
         foreach (var plate in plates)
         {
@@ -128,14 +128,14 @@ public class ExportDtoConverter
                         AssayQc = MapperAssayQc(qcResult, assay),
                         RunQc = MapperRunQc(qcResult),
                         
-                        AccuracySampleControl1 = qcResult.SampleControlAccuracy.GetValueOrDefault((assay, SampleControlType.Bridge), double.NaN),
-                        AccuracySampleControl2 = qcResult.SampleControlAccuracy.GetValueOrDefault((assay, SampleControlType.Center), double.NaN),
-                        AccuracySampleControl3 = qcResult.SampleControlAccuracy.GetValueOrDefault((assay, SampleControlType.Negative), double.NaN),
-                        AccuracySampleControl4 = qcResult.SampleControlAccuracy.GetValueOrDefault((assay, SampleControlType.Amplification), double.NaN),
-                        CvSampleControl1 = qcResult.SampleControlCv.GetValueOrDefault((assay, SampleControlType.Bridge), double.NaN),
-                        CvSampleControl2 = qcResult.SampleControlCv.GetValueOrDefault((assay, SampleControlType.Center), double.NaN),
-                        CvSampleControl3 = qcResult.SampleControlCv.GetValueOrDefault((assay, SampleControlType.Negative), double.NaN),
-                        CvSampleControl4 = qcResult.SampleControlCv.GetValueOrDefault((assay, SampleControlType.Amplification), double.NaN),
+                        AccuracySampleControl1 = qcResult.SampleControlAccuracy.GetValueOrDefault((assay, SampleControlType.SampleControl1), double.NaN),
+                        AccuracySampleControl2 = qcResult.SampleControlAccuracy.GetValueOrDefault((assay, SampleControlType.SampleControl2), double.NaN),
+                        AccuracySampleControl3 = qcResult.SampleControlAccuracy.GetValueOrDefault((assay, SampleControlType.SampleControl3), double.NaN),
+                        AccuracySampleControl4 = qcResult.SampleControlAccuracy.GetValueOrDefault((assay, SampleControlType.SampleControl4), double.NaN),
+                        CvSampleControl1 = qcResult.SampleControlCv.GetValueOrDefault((assay, SampleControlType.SampleControl1), double.NaN),
+                        CvSampleControl2 = qcResult.SampleControlCv.GetValueOrDefault((assay, SampleControlType.SampleControl2), double.NaN),
+                        CvSampleControl3 = qcResult.SampleControlCv.GetValueOrDefault((assay, SampleControlType.SampleControl3), double.NaN),
+                        CvSampleControl4 = qcResult.SampleControlCv.GetValueOrDefault((assay, SampleControlType.SampleControl4), double.NaN),
                         CvPlateControlA = qcResult.PlateControlCv.GetValueOrDefault((assay, NormalizerType.A), double.NaN),
                         CvPlateControlB = qcResult.PlateControlCv.GetValueOrDefault((assay, NormalizerType.B), double.NaN),
                         CvPlateControlC = qcResult.PlateControlCv.GetValueOrDefault((assay, NormalizerType.C), double.NaN),
@@ -150,7 +150,7 @@ public class ExportDtoConverter
                         RunQcWarn = (long)qcResult.RunQcStatus,
                         SampleQcWarn = (long)sample.SampleQcWarn,
                         SampleQcFail = (long)sample.SampleQcFail,
-                        AssayQcStatusHuman = qcResult.AssayQcWarn.GetValueOrDefault(dp.Assay.LorlemexId, AssayQcWarn.HasNoFlags).ToString() + qcResult.AssayQcFail.GetValueOrDefault(dp.Assay.LorlemexId, AssayQcFail.Pass).ToString(),
+                        AssayQcStatusHuman = qcResult.AssayQcWarn.GetValueOrDefault(dp.Assay.LorlemexId, AssayQcWarn.Pass).ToString() + qcResult.AssayQcFail.GetValueOrDefault(dp.Assay.LorlemexId, AssayQcFail.Pass).ToString(),
                         RunQcStatusHuman = qcResult.RunQcStatus.ToString(),
                         SampleQcStatusFlagsHuman = MapperSampleQcHuman(sample.SampleQcWarn, sample.SampleQcFail),
                         IncCtrlMadControlSamples = qcResult.IncCtrlMedianAbsoluteDeviationControlSamples,
@@ -208,25 +208,25 @@ public class ExportDtoConverter
     /// Every non-customer sample type gets the control-sample median.
     /// </summary>
     private static double MapperDetMedian(QcResult qcResult, Sample sample) => 
-        sample.Type != SampleType.Customer ? qcResult.DetCtrlControlSamplesMedian : qcResult.DetCtrlCustomerSamplesMedian;
+        sample.Type != SampleType.Sample ? qcResult.DetCtrlControlSamplesMedian : qcResult.DetCtrlCustomerSamplesMedian;
 
     private static double MapperIncMedian(QcResult qcResult, Sample sample) => 
-        sample.Type != SampleType.Customer ? qcResult.IncCtrlControlSamplesMedian : qcResult.IncCtrlCustomerSamplesMedian;
+        sample.Type != SampleType.Sample ? qcResult.IncCtrlControlSamplesMedian : qcResult.IncCtrlCustomerSamplesMedian;
 
     /// <summary>
     /// Only BespokePea products carry IPC-normalized values. For every other product this is NaN.
     /// </summary>
     private static double MapperLodIpcNormNpx(ProductType product, double lodIpc) => 
-        product == ProductType.BespokePea ? lodIpc : double.NaN;
+        product == ProductType.Target96 ? lodIpc : double.NaN;
 
     private static double MapperIpcNormNpx(ProductType product, double dpNpxPcNorm) => 
-        product == ProductType.BespokePea ? dpNpxPcNorm : double.NaN;
+        product == ProductType.Target96 ? dpNpxPcNorm : double.NaN;
     
     public static string MapperNormalization(ProductType product, NormalizationMethod method, bool bimodal)
     {
         // Bimodal assays always use calibrator normalization, whatever method the project has set.
-        var normMethod = bimodal ? NormalizationMethod.CalibratorReferenceNormalized : method;
-        if (product == ProductType.BespokePea && normMethod == NormalizationMethod.CalibratorReferenceNormalized)
+        var normMethod = bimodal ? NormalizationMethod.PlateControlNormalized : method;
+        if (product == ProductType.Target96 && normMethod == NormalizationMethod.PlateControlNormalized)
         {
             return "IPC Normalized";
         }
@@ -234,8 +234,8 @@ public class ExportDtoConverter
         // One record like this aborts the whole export.
         return product != default(ProductType) ? normMethod switch
         {
-            NormalizationMethod.CalibratorReferenceNormalized => "Calibrator Normalized",
-            NormalizationMethod.IntensityNormalizationV3 => "Intensity Normalized (v.3)",
+            NormalizationMethod.PlateControlNormalized => "Calibrator Normalized",
+            NormalizationMethod.IntensityNormalized => "Intensity Normalized (v.3)",
             _ => throw new SignatureException("Could not map normalization method to export.")
         } : throw new SignatureException("Could not map normalization method to export.");
     }
@@ -282,9 +282,9 @@ public class ExportDtoConverter
         var sampleQcFail = qcResult.SampleQcFail.GetValueOrDefault(sample, SampleQcFail.Pass);
         // Checks run from most to least severe, and the first match decides the verdict: Failed,
         // Flag, Warning, Suspicious, then Pass or Normal.
-        if (sampleQcFail.HasFlag(SampleQcFail.HasDeviatingMedians))
+        if (sampleQcFail.HasFlag(SampleQcFail.QcSampleManualFail))
         {
-            return QcStatus.Failed.GetDisplayName();
+            return QcStatus.ManualFail.GetDisplayName();
         }
 
         // Any fail flag with a numeric value above 1 counts as a flag; values 0 and 1 fall through
@@ -293,24 +293,24 @@ public class ExportDtoConverter
         var sampleQcFailFlagsSet = (long)sampleQcFail > 1;
         if (sampleQcFailFlagsSet)
         {
-            return QcStatus.Flag.GetDisplayName();
+            return QcStatus.Fail.GetDisplayName();
         }
 
-        var sampleStatusWarn = qcResult.SampleQcWarn.GetValueOrDefault(sample, SampleQcWarn.HasNoFlags);
-        if (sampleStatusWarn.HasFlag(SampleQcWarn.HasDeviatingMedians))
+        var sampleStatusWarn = qcResult.SampleQcWarn.GetValueOrDefault(sample, SampleQcWarn.Pass);
+        if (sampleStatusWarn.HasFlag(SampleQcWarn.QcSampleManualWarn))
         {
-            return QcStatus.Warning.GetDisplayName();
+            return QcStatus.ManualWarn.GetDisplayName();
         }
 
         var sampleQcWarnFlagsSet = (long)sampleStatusWarn > 1;
         if (sampleQcWarnFlagsSet)
         {
-            return QcStatus.Suspicious.GetDisplayName();
+            return QcStatus.Warn.GetDisplayName();
         }
         // Pass only when neither dictionary has a flag for the sample. A fail or warn value of
         // exactly 1 that isn't the Pass or HasNoFlags member ends up as Normal.
-        var noFlagsSet = sampleQcFail == SampleQcFail.Pass && sampleStatusWarn == SampleQcWarn.HasNoFlags;
-        return noFlagsSet ? QcStatus.Pass.GetDisplayName() : QcStatus.Normal.GetDisplayName();
+        var noFlagsSet = sampleQcFail == SampleQcFail.Pass && sampleStatusWarn == SampleQcWarn.Pass;
+        return noFlagsSet ? QcStatus.Pass.GetDisplayName() : QcStatus.Na.GetDisplayName();
     }
 
     private static string MapperAssayQc(QcResult qcResult, Assay assay)
@@ -318,30 +318,30 @@ public class ExportDtoConverter
         var assayQcFail = qcResult.AssayQcFail.GetValueOrDefault(assay.LorlemexId, AssayQcFail.Pass);
         // Same severity ladder as MapperSampleQc. AssayNotInProject takes the place of deviating
         // medians as the failing flag, and WarnDueToFail as the warning flag.
-        if (assayQcFail.HasFlag(AssayQcFail.AssayNotInProject))
+        if (assayQcFail.HasFlag(AssayQcFail.QcAssayManualFail))
         {
-            return QcStatus.Failed.GetDisplayName();
+            return QcStatus.ManualFail.GetDisplayName();
         }
 
         var assayQcFailFlagsSet = (long)assayQcFail > 1;
         if (assayQcFailFlagsSet)
         {
-            return QcStatus.Flag.GetDisplayName();
+            return QcStatus.Fail.GetDisplayName();
         }
 
-        var assayStatusWarn = qcResult.AssayQcWarn.GetValueOrDefault(assay.LorlemexId, AssayQcWarn.HasNoFlags);
-        if (assayStatusWarn.HasFlag(AssayQcWarn.WarnDueToFail))
+        var assayStatusWarn = qcResult.AssayQcWarn.GetValueOrDefault(assay.LorlemexId, AssayQcWarn.Pass);
+        if (assayStatusWarn.HasFlag(AssayQcWarn.QcAssayManualWarn))
         {
-            return QcStatus.Warning.GetDisplayName();
+            return QcStatus.ManualWarn.GetDisplayName();
         }
 
         var assayQcWarnFlagsSet = (long)assayStatusWarn > 1;
         if (assayQcWarnFlagsSet)
         {
-            return QcStatus.Suspicious.GetDisplayName();
+            return QcStatus.Warn.GetDisplayName();
         }
-        var assayQcFlagsSet = assayQcFail == AssayQcFail.Pass && assayStatusWarn == AssayQcWarn.HasNoFlags;
-        return assayQcFlagsSet ? QcStatus.Pass.GetDisplayName() : QcStatus.Normal.GetDisplayName();
+        var assayQcFlagsSet = assayQcFail == AssayQcFail.Pass && assayStatusWarn == AssayQcWarn.Pass;
+        return assayQcFlagsSet ? QcStatus.Pass.GetDisplayName() : QcStatus.Na.GetDisplayName();
     }
 
     private static string MapperRunQc(QcResult qcResult)
@@ -351,9 +351,9 @@ public class ExportDtoConverter
         // Suspicious.
         if ((long)runQcFail > 1)
         {
-            return QcStatus.Suspicious.GetDisplayName();
+            return QcStatus.Warn.GetDisplayName();
         }
         var noFlagsSet = runQcFail == RunQcWarn.Pass;
-        return noFlagsSet ? QcStatus.Pass.GetDisplayName() : QcStatus.Normal.GetDisplayName();
+        return noFlagsSet ? QcStatus.Pass.GetDisplayName() : QcStatus.Na.GetDisplayName();
     }
 }

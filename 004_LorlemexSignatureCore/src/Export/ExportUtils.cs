@@ -50,7 +50,7 @@ public static class ExportUtils
             using (var stream = File.OpenRead(filePath))
             {
                 string md5Hash = BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", "").ToLowerInvariant();
-                project.Audit(AuditItem.Create($"Analysis Report exported to '{filePath}' (MD5='{md5Hash}').", AuditAction.AnalysisReportExported));
+                project.Audit(AuditItem.Create($"Analysis Report exported to '{filePath}' (MD5='{md5Hash}').", AuditAction.ExportAnalysisReport));
                 // Stamped in UTC and only after the audit entry is added, so a failed read leaves
                 // the previous timestamp in place.
                 project.AnalysisReportGenerated = DateTime.UtcNow;
@@ -126,22 +126,22 @@ public static class ExportUtils
 
             case CsvFormat.ExtendedAbsQ:
                 exporter.Export<Extended>(converter.Records, Quantification.Absolute);
-                project.Audit(AuditItem.Create("Extended data exported", AuditAction.ExtendedDataExported));
+                project.Audit(AuditItem.Create("Extended data exported", AuditAction.ExportedExtended));
                 break;
 
             case CsvFormat.ExtendedRelQ:
                 exporter.Export<Extended>(converter.Records, Quantification.Relative);
-                project.Audit(AuditItem.Create("Extended data exported", AuditAction.ExtendedDataExported));
+                project.Audit(AuditItem.Create("Extended data exported", AuditAction.ExportedExtended));
                 break;
 
             case CsvFormat.StandardAbsQ:
                 exporter.Export<Standard>(converter.Records, Quantification.Absolute);
-                project.Audit(AuditItem.Create("Standard data exported", AuditAction.StandardDataExported));
+                project.Audit(AuditItem.Create("Standard data exported", AuditAction.ExportedStandard));
                 break;
 
             case CsvFormat.StandardRelQ:
                 exporter.Export<Standard>(converter.Records, Quantification.Relative);
-                project.Audit(AuditItem.Create("Standard data exported", AuditAction.StandardDataExported));
+                project.Audit(AuditItem.Create("Standard data exported", AuditAction.ExportedStandard));
                 break;
 
             case CsvFormat.QcSummary:

@@ -21,7 +21,7 @@ public static class RunDtoConverter
         {
             var plate = new Plate
             {
-                HasAllDatapoints = DataStatus.Complete,
+                HasAllDatapoints = DataStatus.All,
                 FluidigmFile = run.RunFile,
                 ChipBarcode = run.ChipBarcode,
                 PlateSplitType = runUnit.PlateSplitType,

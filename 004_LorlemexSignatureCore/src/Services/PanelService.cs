@@ -30,10 +30,10 @@ public class PanelService : IPanelService
                 panelDto,
                 version,
                 [
-                    AssayCategory.Normalization,
-                    AssayCategory.SampleLevelControls
+                    AssayCategory.Category0,
+                    AssayCategory.Category1
                 ]).Cast<Assay>().ToList(),
-            ExcludedAssays = MapAssaysDto(panelDto, version, [AssayCategory.HybridisationControls, AssayCategory.Spikes])
+            ExcludedAssays = MapAssaysDto(panelDto, version, [AssayCategory.Category2, AssayCategory.Category3])
                 .Cast<Assay>().ToList(),
             UndefinedAssays = MapAssaysDto(panelDto, version, null),
             ProductType = ConvertProductType(panelDto.ProductType),
@@ -54,8 +54,8 @@ public class PanelService : IPanelService
         // MapPanelInfo fails the same way for any panel that holds such a value.
         return normalizationType.ToUpper() switch
         {
-            "ABS_Q" => NormalizationType.Absolute,
-            "REL_Q" => NormalizationType.Relative,
+            "ABS_Q" => NormalizationType.AbsQ,
+            "REL_Q" => NormalizationType.RelQ,
             _ => throw new ArgumentOutOfRangeException(normalizationType, "Invalid normalization type.")
         };
     }
@@ -129,7 +129,7 @@ public class PanelService : IPanelService
         // throwing.
         if (!Enum.TryParse(productTypeString, true, out ProductType productType))
         {
-            return ProductType.Unknown;
+            return ProductType.None;
         }
         return productType;
     }
@@ -222,7 +222,7 @@ public class PanelService : IPanelService
         };
         // Curve, normalizer, normalization and sample-control parameters are read only for these
         // two categories; other assays keep the defaults of a new assay.
-        if ((AssayCategory)assayParameter.Category == AssayCategory.Normalization || (AssayCategory)assayParameter.Category == AssayCategory.SampleLevelControls)
+        if ((AssayCategory)assayParameter.Category == AssayCategory.Category0 || (AssayCategory)assayParameter.Category == AssayCategory.Category1)
         {
             MapFourPlParamsDto(assay, assayParameter.FourPlParams);
             MapNormalizersDto(assay, assayParameter.Normalizers);
@@ -262,7 +262,7 @@ public class PanelService : IPanelService
             "inc_ctrl_2" => AssayType.IncCtrl2,
             "ext_ctrl" => AssayType.ExtCtrl,
             "det_ctrl" => AssayType.DetCtrl,
-            _ => AssayType.Unknown
+            _ => AssayType.None
         };
     }
 

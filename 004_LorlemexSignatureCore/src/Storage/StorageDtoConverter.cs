@@ -1,15 +1,14 @@
 using Lorlemex.Signature.Common;
 using Lorlemex.Signature.Common.domain;
 using Lorlemex.Signature.Common.domain.DataModel;
+using Lorlemex.Signature.Common.domain.enumerations;
 using Lorlemex.Signature.Core.Domain;
 using Lorlemex.Signature.Storage.extensions;
 using AuditItem = Lorlemex.Signature.Common.AuditItem;
 using Dto = Lorlemex.Signature.Storage.Dto;
-using ManualQcState = Lorlemex.Signature.Common.ManualQcState;
-using LorlemexMatrix = Lorlemex.Signature.Common.domain.BaseClasses.LorlemexMatrix;
+using ManualQcState = Lorlemex.Signature.Common.DataModel.ManualQcState;
 using Panel = Lorlemex.Signature.Common.domain.DataModel.Panel;
 using Project = Lorlemex.Signature.Core.Project;
-using RunMetadata = Lorlemex.Signature.Common.domain.RunMetadata;
 using User = Lorlemex.Signature.Common.User;
 
 namespace Lorlemex.Signature.Core.Storage;
@@ -162,7 +161,7 @@ public static class StorageDtoConverter
         Panel panel = project.GetSelectedPanel(plate.PlateInformation.PanelId);
         // Plates saved with status INVALID get their status set from the panel before it is copied
         // into the result.
-        if (plate.HasAllDatapoints == DataStatus.INVALID)
+        if (plate.HasAllDatapoints == DataStatus.Unknown)
         {
             // Set data status of "legacy" projects imported without DataImport input config.
             plate.SetDataStatus(panel);
@@ -226,7 +225,7 @@ public static class StorageDtoConverter
         Panel panel
     )
     {
-        if (currentProject.ProductType == ProductType.UNKNOWN)
+        if (currentProject.ProductType == ProductType.None)
         {
             currentProject.ProductType = panel.ProductType;
         }

@@ -33,7 +33,7 @@ public static class PanelFiles
             foreach (var a in all)
             {
                 sb.Append($"      <assay_parameters sn=\"{a.Sn}\" category=\"{(a.Type == "assay" ? 0 : 1)}\"><unit>pg/mL</unit>");
-                sb.Append("<normalization_params><param type=\"fix_sd\">0.25</param><param type=\"correction_factor\">1</param><param type=\"bg_cap\">0.5</param></normalization_params>");
+                sb.Append("<normalization_params><param type=\"fix_sd\">0.25</param><param type=\"correction_factor\">1</param><param type=\"bg_cap\">25</param></normalization_params>");
                 sb.Append("<normalizers><normalizer type=\"A\" use=\"true\"><param type=\"precision_cv\">20</param></normalizer></normalizers>");
                 if (first)
                     sb.Append("<four_pl_params><param type=\"A\">1.2</param><param type=\"B\">1</param><param type=\"C\">1</param><param type=\"D\">10</param><param type=\"lloq\">0.1</param><param type=\"uloq\">1000</param><param type=\"llod\">0.05</param></four_pl_params>");
