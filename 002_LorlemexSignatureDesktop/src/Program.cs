@@ -125,7 +125,7 @@ public static class Program
         services.AddTransient<IPanelService, Core.Services.PanelService>();
     }
 
-    private static Logger CreateLogger(ApplicationConfig applicationConfig)
+    private static Serilog.Core.Logger CreateLogger(ApplicationConfig applicationConfig)
     {
         // With a daily rolling interval, Serilog inserts the date after the underscore, giving one
         // file per day named log_yyyyMMdd.txt.

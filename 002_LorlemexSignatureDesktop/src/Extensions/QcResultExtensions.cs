@@ -360,7 +360,7 @@ public static class QcResultExtensions
             PrefixRecommendedValue = "≥",
             Result = qcResult.ValidPlateControlReplicates[(assay, pcType)],
             DescriptionShort = "Too few valid " + localizedSampleControlString + " replicates",
-            Status = Status.Fail,
+            Status = Status.Failed,
         };
     }
 

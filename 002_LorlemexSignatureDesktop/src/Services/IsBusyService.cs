@@ -21,7 +21,7 @@ public class IsBusyService : ObservableRecipient
     /// <param name="indeterminate">The progress bar indeterminate or less than 100%</param>
     public void SetBusy(bool indeterminate)
     {
-        Messenger.Send(new ToggleOverlayMessage(indeterminate ? OverlayView.Indeterminate : OverlayView.Progress));
+        Messenger.Send(new ToggleOverlayMessage(indeterminate ? OverlayView.ProgressBarIndeterminate : OverlayView.ProgressBar));
         IsBusy = true;
     }
 

@@ -6,15 +6,12 @@ using Lorlemex.Signature.Common.Services.PanelService;
 using Lorlemex.Signature.Core;
 using Lorlemex.Signature.Core.Calculations;
 using Lorlemex.Signature.Core.Domain;
-using Lorlemex.Signature.Core.Entities;
 using Lorlemex.Signature.Core.Interface;
 using Lorlemex.Signature.Desktop.Common;
 using Lorlemex.Signature.Desktop.Extensions;
 using Lorlemex.Signature.Desktop.Infrastructure;
 using Lorlemex.Signature.Desktop.Messages;
 using Lorlemex.Signature.Desktop.Models;
-using Lorlemex.Signature.Desktop.Utilities;
-using Lorlemex.Signature.Domain;
 using Lorlemex.Signature.Import;
 using Lorlemex.Signature.Import.Dto;
 using Lorlemex.Verity.Controls;
@@ -26,6 +23,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using AlertType = Lorlemex.Verity.Controls.AlertType;
 using Project = Lorlemex.Signature.Core.Project;
+
+using Plate = Lorlemex.Signature.Core.Plate;
 
 namespace Lorlemex.Signature.Desktop.Services;
 
@@ -125,7 +124,7 @@ public class ProjectService : ObservableRecipient, IProjectService
             // Passed into every ImportSampleManifest call, so the same list is shared by all files
             // in the batch.
             List<SampleManifestFileType>
-                importedSuccessfully = [SampleManifestFileType.Manifest, SampleManifestFileType.PlateSetup];
+                importedSuccessfully = [SampleManifestFileType.Xlsx, SampleManifestFileType.CsvBioMark, SampleManifestFileType.CsvTargetR];
 
             foreach (var manifestPath in manifestPaths)
                 try

@@ -18,7 +18,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels;
 /// Overlay where staff enter the recipients and comment for the analysis report; each text field is
 /// validated on every change and the combined result gates saving and export.
 /// </summary>
-public class AnalysisReportInputOverlayViewModel : OverlayViewModelBase, IOverlayView
+public partial class AnalysisReportInputOverlayViewModel : OverlayViewModelBase, IOverlayView
 {
     private readonly IProjectService _projectService;
     private readonly ProjectManager _projectManager;

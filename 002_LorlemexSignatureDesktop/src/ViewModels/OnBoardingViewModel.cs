@@ -81,10 +81,25 @@ public partial class OnBoardingViewModel : ViewModelBase, INavigableView, Commun
         }
     }
 
+    /// <summary>
+    /// Leaves the current step and goes back to the one before it.
+    /// </summary>
+    public void Remove() => NavigatePrevious();
+
+    /// <summary>
+    /// Goes back to the first step of the wizard.
+    /// </summary>
+    public void ReloadWelcomeView() => this.CurrentPage = this._pages[0];
+
+    /// <summary>
+    /// Goes to the step where run data files and sample manifests are added.
+    /// </summary>
+    public void ShowFileUpload() => this.CurrentPage = this._pages[2];
+
     public void Receive(ToggleOverlayMessage message)
     {
         // Any overlay other than None dims the screen.
-        this.OverlayShown = message.OverlayView != ToggleOverlayMessage.OverlayViewEnum.None;
+        this.OverlayShown = message.OverlayView != OverlayView.None;
     }
 
     public async Task<bool> OverwriteExistingProject(string filePath)
@@ -99,7 +114,7 @@ public partial class OnBoardingViewModel : ViewModelBase, INavigableView, Commun
 
             // Any result other than No counts as consent, so a dismissed or cancelled dialog still
             // allows the overwrite.
-            return overwriteConfirmation != IConfirmationService.ConfirmationResult.No;
+            return overwriteConfirmation != ConfirmationResult.No;
         }
 
         // No folder exists yet, so there is nothing to overwrite and no dialog is shown.

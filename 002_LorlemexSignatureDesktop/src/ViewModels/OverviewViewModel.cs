@@ -16,11 +16,11 @@ using Lorlemex.Signature.Desktop.Infrastructure;
 using Lorlemex.Signature.Desktop.Messages;
 using Lorlemex.Signature.Desktop.Models;
 using Lorlemex.Signature.Desktop.Services;
-using Lorlemex.Signature.Desktop.Services.Abstraction;
 using Lorlemex.Signature.Desktop.ViewModels.QCViews;
 using Lorlemex.Signature.Desktop.ViewModels;
-using Lorlemex.Signature.Desktop.ViewModels.Abstraction;
 using Lorlemex.Verity.Controls;
+
+using Plate = Lorlemex.Signature.Core.Plate;
 
 namespace Lorlemex.Signature.Desktop.ViewModels;
 

@@ -35,7 +35,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
         [ObservableProperty]
         private ObservableCollection<PlateDataPlateModel> _plates;
         private readonly ProjectManager _projectManager;
-        private List<Common.domain.legacy.SampleVM> Samples { get; set; }
+        private List<Lorlemex.Signature.Common.domain.legacy.SampleVM> Samples { get; set; }
 
         private PlateDataAssayModel _selectedAssay;
 

@@ -10,26 +10,22 @@ using CommunityToolkit.Mvvm.Messaging;
 using Lorlemex.Signature.Common;
 using Lorlemex.Signature.Core;
 using Lorlemex.Signature.Core.Interface;
-using Lorlemex.Signature.Core.Reports;
-using Lorlemex.Signature.Core.Commands;
 using Lorlemex.Signature.Desktop.Enums;
 using Lorlemex.Signature.Desktop.Extensions;
-using Lorlemex.Signature.Desktop.Helpers;
 using Lorlemex.Signature.Desktop.Messages;
 using Lorlemex.Signature.Desktop.Services;
 using System.ComponentModel.DataAnnotations;
 using Avalonia.Threading;
-using NPX_Signature.Resources;
 using Lorlemex.Signature.Desktop.Assets;
 using Lorlemex.Signature.Desktop.Infrastructure;
 using Lorlemex.Signature.Desktop.Models;
 using Lorlemex.Verity.Controls;
 using Lorlemex.Verity.Controls.ViewModels;
 using Lorlemex.Signature.Common.domain.DataModel;
-using Lorlemex.Signature.Core.Constants;
-using Lorlemex.Signature.Common.domain.DataModel.NpxDataFile;
 using Lorlemex.Verity.Controls.Enumerations;
 using Lorlemex.Verity.Controls.Models;
+
+using Plate = Lorlemex.Signature.Core.Plate;
 
 namespace Lorlemex.Signature.Desktop.ViewModels
 {

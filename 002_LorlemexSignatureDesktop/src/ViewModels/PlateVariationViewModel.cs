@@ -142,7 +142,7 @@ public partial class PlateVariationViewModel : MultipleRunUnitsViewModelBase, IA
         _isUpdatingSelection = true;
         if (currentContext.SelectionType == SelectionType.RunUnit)
             UpdateSelection(project.GetPlateByRunUnitId(currentContext.RunUnitId!.Value), project.NormalizationMethod);
-        if (currentContext.SelectionType == SelectionType.Experiment)
+        if (currentContext.SelectionType == SelectionType.Panel)
             UpdateSelection(
                 project.GetPlates().First(p => p.PanelId == currentContext.PanelId),
                 project.NormalizationMethod);

@@ -5,7 +5,6 @@ using Lorlemex.Signature.Desktop.Models.Plots.Scatter;
 using Lorlemex.Signature.Desktop.Models.SampleQc;
 using System.Globalization;
 using Lorlemex.Signature.Desktop.Enums;
-using Lorlemex.Signature.Desktop.Models.Common.Wrappers;
 
 namespace Lorlemex.Signature.Desktop.ViewModels;
 

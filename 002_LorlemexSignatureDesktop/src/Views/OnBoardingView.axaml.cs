@@ -18,7 +18,7 @@ namespace Lorlemex.Signature.Desktop.Views;
 /// <summary>
 ///     Interaction logic for OnBoardingView, responsible for managing the onboarding process and project setup.
 /// </summary>
-public class OnBoardingView : BaseWindow
+public partial class OnBoardingView : BaseWindow
 {
     private readonly ProjectManager _projectManager;
     private readonly IConfirmationService _confirmationService;
@@ -231,15 +231,4 @@ public class OnBoardingView : BaseWindow
         return await OverwriteExistingProject(fullPath);
     }
 
-    /// <summary>
-    /// Initializes the component by loading the XAML.
-    /// </summary>
-    [ExcludeFromCodeCoverage(Justification = "IDE Generated Code!")]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-    }
 }

@@ -10,11 +10,7 @@ using Lorlemex.Signature.Core;
 using System.Web;
 using System.Text.Json.Nodes;
 using Microsoft.Extensions.Configuration;
-using Lorlemex.Signature.Desktop.Views.Controls;
-using Lorlemex.Signature.Desktop.ViewModels.DataEntryAndValidation;
-using Lorlemex.Signature.Export.Events;
 using ScottPlot.Plottables;
-using Lorlemex.Signature.Common.Exceptions;
 
 namespace Lorlemex.Signature.Desktop.Views
 {

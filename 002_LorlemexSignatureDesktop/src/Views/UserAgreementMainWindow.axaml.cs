@@ -1,7 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Lorlemex.Signature.Desktop.Assets;
-using Lorlemex.Signature.Core.Settings;
 
 namespace Lorlemex.Signature.Desktop.Views
 {

@@ -7,7 +7,6 @@ using Avalonia.Xaml.Interactivity;
 using Lorlemex.Signature.Desktop.Behavior;
 using Lorlemex.Signature.Desktop.Components;
 using Lorlemex.Signature.Desktop.Models.Workspace;
-using Lorlemex.Signature.Desktop.ViewModels.Workspace;
 
 namespace Lorlemex.Signature.Desktop.Views;
 

@@ -9,7 +9,6 @@ using Avalonia.Xaml.Interactivity;
 using Lorlemex.Signature.Desktop.Behavior;
 using Lorlemex.Signature.Desktop.Components;
 using Lorlemex.Signature.Desktop.Models.Workspace;
-using Lorlemex.Signature.Desktop.Types;
 
 namespace Lorlemex.Signature.Desktop.Views;
 
@@ -46,8 +45,10 @@ public partial class WorkspaceView : ViewBase
         return button;
     }
 
+#if WORKSPACE_VIEW_4_REPEAT // Repeats CreateVerticalItemsPanel of WorkspaceView.3; that copy is the one built.
     private static VirtualizingStackPanel CreateVerticalItemsPanel() =>
         new VirtualizingStackPanel { Orientation = Orientation.Vertical };
+#endif
 
     private static TextBlock CreateRowHeader()
     {

@@ -1,7 +1,7 @@
 namespace Lorlemex.Signature.Desktop.Models.AmplificationCurves;
 
 using CommunityToolkit.Mvvm.ComponentModel;
-using Common.domain.DataModel;
+using Lorlemex.Signature.Common.domain.DataModel;
 using Desktop.Common.Interfaces;
 
 public partial class AssayHeaderModel : ObservableObject, IHeaderCell

@@ -1,7 +1,7 @@
 namespace Lorlemex.Signature.Desktop.Models.AmplificationCurves;
 
 using CommunityToolkit.Mvvm.ComponentModel;
-using Common;
+using Lorlemex.Signature.Common;
 using Desktop.Common.Interfaces;
 
 public partial class DataPointModel : ObservableObject, IDataPointCell

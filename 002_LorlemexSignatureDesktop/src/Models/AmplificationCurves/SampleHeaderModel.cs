@@ -1,8 +1,8 @@
 namespace Lorlemex.Signature.Desktop.Models.AmplificationCurves;
 
 using CommunityToolkit.Mvvm.ComponentModel;
-using Common;
-using Common.domain.DataModel;
+using Lorlemex.Signature.Common;
+using Lorlemex.Signature.Common.domain.DataModel;
 using Desktop.Common.Interfaces;
 
 public partial class SampleHeaderModel : ObservableObject, ISampleHeader

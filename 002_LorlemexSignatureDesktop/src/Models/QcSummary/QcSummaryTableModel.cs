@@ -2,14 +2,12 @@ namespace Lorlemex.Signature.Desktop.Models.QcSummary;
 
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
-using Common;
-using Common.domain.DataModel;
+using Lorlemex.Signature.Common;
+using Lorlemex.Signature.Common.domain.DataModel;
 using Core.Interface;
 using Extensions;
 using Infrastructure;
 using Verity.Controls;
-using static Extensions.PlateIdExtensions;
-using static Extensions.RunUnitIdExtensions;
 using Assets = Assets.Resources;
 using EventType = Enums.EventType;
 

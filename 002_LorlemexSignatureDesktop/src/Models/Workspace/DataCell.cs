@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using Lorlemex.Signature.Common;
-using Lorlemex.Signature.Desktop.Common.Constants;
 using Lorlemex.Signature.Desktop.Common.Interfaces;
 
 namespace Lorlemex.Signature.Desktop.Models.Workspace;

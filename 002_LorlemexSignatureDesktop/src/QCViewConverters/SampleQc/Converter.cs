@@ -16,7 +16,7 @@ namespace Lorlemex.Signature.Desktop.QCViewConverters.SampleQc
                 Result = (FormattedResult(qcCriterion) + (string.IsNullOrEmpty(qcCriterion.PostfixResult) ? "" : " " + qcCriterion.PostfixResult)).Trim(),
                 Recommended = ((string.IsNullOrEmpty(qcCriterion.PrefixRecommendedValue) ? "" : qcCriterion.PrefixRecommendedValue + " ") + FormattedRecommended(qcCriterion) + (string.IsNullOrEmpty(qcCriterion.PostfixRecommendedValue) ? "" : " " + qcCriterion.PostfixRecommendedValue)).Trim(),
                 Failed = qcCriterion.Status == Status.Failed,
-                Warned = qcCriterion.Status == Status.Warned,
+                Warned = qcCriterion.Status == Status.Warning,
                 Pass = qcCriterion.Status == Status.Pass,
             };
         }

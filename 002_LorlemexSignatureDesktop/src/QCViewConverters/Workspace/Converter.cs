@@ -10,6 +10,7 @@ using Lorlemex.Signature.Desktop.Extensions;
 using Lorlemex.Signature.Desktop.Infrastructure;
 using Lorlemex.Signature.Desktop.Models;
 using Lorlemex.Signature.Desktop.Models.Workspace;
+using LodEntry = Lorlemex.Signature.Desktop.Models.Workspace.LodEntry;
 
 namespace Lorlemex.Signature.Desktop.QCViewConverters.Workspace
 {

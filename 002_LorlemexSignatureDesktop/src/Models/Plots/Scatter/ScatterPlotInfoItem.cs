@@ -1,6 +1,6 @@
 namespace Lorlemex.Signature.Desktop.Models.Plots.Scatter;
 
-using Common;
+using Lorlemex.Signature.Common;
 
 /// <summary>
 /// Immutable data for one sample point. Positional order must match the constructor parameters,

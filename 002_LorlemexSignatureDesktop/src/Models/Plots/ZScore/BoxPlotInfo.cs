@@ -1,7 +1,7 @@
 namespace Lorlemex.Signature.Desktop.Models.Plots.ZScore;
 
 using Core;
-using Common;
+using Lorlemex.Signature.Common;
 
 using ScottPlot;
 

@@ -1,0 +1,8 @@
+namespace Lorlemex.Signature.Desktop.Common;
+
+public enum WorkSpaceAction
+{
+    Fail,
+    Reset,
+    Cancel,
+}

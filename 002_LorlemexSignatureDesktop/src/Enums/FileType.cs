@@ -1,0 +1,9 @@
+namespace Lorlemex.Signature.Desktop.Enums;
+
+public enum FileType
+{
+    StandardReport,
+    ExtendedReport,
+    InternalReport,
+    AnalysisReport,
+}

@@ -1,0 +1,13 @@
+namespace Lorlemex.Signature.Desktop.Enums;
+
+public enum OverlayView
+{
+    None,
+    EmptyOverlay,
+    ProgressBar,
+    ProgressBarIndeterminate,
+    ImportRunData,
+    SetProjectVersion,
+    AnalysisReportInput,
+    SampleQcStatus,
+}

@@ -1,0 +1,7 @@
+namespace Lorlemex.Signature.Desktop.Enums;
+
+public enum SidebarState
+{
+    Expanded,
+    Collapsed,
+}

@@ -1,0 +1,8 @@
+namespace Lorlemex.Signature.Desktop.Extensions;
+
+public enum QcResultType
+{
+    RunQc,
+    AssayQc,
+    Both,
+}

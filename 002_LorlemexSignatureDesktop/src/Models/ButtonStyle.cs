@@ -1,0 +1,9 @@
+namespace Lorlemex.Signature.Desktop.Models;
+
+public enum ButtonStyle
+{
+    Primary,
+    Secondary,
+    Tertiary,
+    Urgent,
+}

@@ -1,0 +1,8 @@
+namespace Lorlemex.Signature.Desktop.Models;
+
+public enum HeatmapSortOrder
+{
+    Chip,
+    Row,
+    Column,
+}
