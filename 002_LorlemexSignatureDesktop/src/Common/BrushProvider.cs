@@ -58,7 +58,7 @@ public static class BrushProvider
         
         // Custom is overwritten after the loop so it always gets a transparent background,
         // whatever colour the loop assigned.
-        SampleTypeBackgroundBrushes[SampleType.Custom] = TransparentBrush;
+        SampleTypeBackgroundBrushes[SampleType.NotUsed] = TransparentBrush;
     }
     
     public static SolidColorBrush ManualFailBrush(bool isManualFail)

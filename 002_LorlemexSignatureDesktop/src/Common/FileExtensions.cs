@@ -16,7 +16,7 @@ public static class FileExtensions
     /// </summary>
     /// <param name="filePath">the path to examine</param>
     /// <returns>true if the path has a migration extension</returns>
-    public static bool HasMigrationExtension(string filePath)
+    public static bool HasMigrationExtension(this string filePath)
     {
         // Path.GetExtension keeps the leading dot, which is why the set entries include it.
         return MigrationExtensions.Contains(Path.GetExtension(filePath));
@@ -31,7 +31,7 @@ public static class FileExtensions
     /// -contains an amplification_curves directory
     /// </summary>
     /// <param name="filePath">the path of a file inside the folder to examine</param>
-    public static bool IsValidProjectFolder(string filePath)
+    public static bool IsValidProjectFolder(this string filePath)
     {
         // Get the folder containing our potential project
         var directory =
@@ -53,7 +53,7 @@ public static class FileExtensions
     /// <param name="projectFile">the path to the "project.osp" file to get the project folder from</param>
     /// <returns>The project folder path</returns>
     /// <exception cref="ArgumentException">thrown if the project folder is invalid</exception>
-    public static string GetProjectFolder(string projectFile)
+    public static string GetProjectFolder(this string projectFile)
     {
         // Any file inside a valid folder passes, not just project.osp, because only its directory
         // is examined.

@@ -2,6 +2,7 @@ using Avalonia;
 
 using Lorlemex.Signature.Common;
 using Lorlemex.Signature.Desktop.ViewModels;
+using Lorlemex.Signature.Desktop.Views;
 
 namespace Lorlemex.Signature.Desktop.Common;
 

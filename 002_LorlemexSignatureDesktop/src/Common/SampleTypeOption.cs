@@ -45,7 +45,7 @@ public class SampleTypeOption
         ObservableCollection<SampleTypeOption> availableSampleTypes,
         IEnumerable<SampleType> uniqueSampleTypes)
     {
-        foreach (var type in uniqueSampleTypes.Where(t => t != SampleType.Buffer))
+        foreach (var type in uniqueSampleTypes.Where(t => t != SampleType.NotUsed))
         {
             availableSampleTypes.Add(new SampleTypeOption(
                 type.GetDisplayName(),
@@ -58,6 +58,6 @@ public class SampleTypeOption
         IEnumerable<SampleType> uniqueSampleTypes)
     {
         // Buffer is left out of the All option too, so choosing All never includes buffer samples.
-        availableSampleTypes.Add(new SampleTypeOption("All", uniqueSampleTypes.Where(st => st != SampleType.Buffer).ToArray()));
+        availableSampleTypes.Add(new SampleTypeOption("All", uniqueSampleTypes.Where(st => st != SampleType.NotUsed).ToArray()));
     }
 }

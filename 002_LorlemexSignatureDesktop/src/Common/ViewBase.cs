@@ -2,7 +2,7 @@ using System;
 
 using Avalonia.Controls;
 
-namespace Lorlemex.Signature.Desktop.Common;
+namespace Lorlemex.Signature.Desktop.Views;
 
 public abstract class ViewBase : UserControl
 {

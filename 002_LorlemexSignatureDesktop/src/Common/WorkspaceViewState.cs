@@ -24,13 +24,13 @@ public class WorkspaceViewState
                 return label;
             }
 
-            return DisplayType.Label;
+            return DisplayType.NpxValue;
         }
         set => AppContext.SetData(DisplayTypeStateKey, value);
     }
     
     public void Reset()
     {
-        DisplayType = DisplayType.Label;
+        DisplayType = DisplayType.NpxValue;
     }
 }

@@ -77,7 +77,7 @@ public static class QcResultExtensions
             QcStatusMappings.QcRunValidRepScMappings
                 .Where(m => qcResult.RunQcStatus.HasFlag(m.Status))
                 .Select(m => qcResult.QcRunValidRepSc(m.ControlType)));
-        if (qcResult.RunQcStatus.HasFlag(RunQcWarn.SsrNcReplicatesFail))
+        if (qcResult.RunQcStatus.HasFlag(RunQcWarn.QcRunValidRepNc))
         {
             criteria.Add(qcResult.QcRunValidRepNc());
         }
@@ -114,7 +114,7 @@ public static class QcResultExtensions
                         .Where(m => assayQcWarn.HasFlag(m.Status))
                         .Select(m => qcResult.QcAssayAccuracySc(assay, m.ControlType)));
 
-                if (assayQcWarn.HasFlag(AssayQcWarn.NegativeControlReplicatesFail))
+                if (assayQcWarn.HasFlag(AssayQcWarn.QcAssayValidRepNc))
                 {
                     criteria.Add(qcResult.QcAssayValidRepNc(assay));
                 }
@@ -147,7 +147,7 @@ public static class QcResultExtensions
             Name = "Number of warned/failed Samples",
             Recommended = qcResult.WarnedOrFailedSampleThreshold,
             Result = qcResult.WarnedOrFailedSampleCount,
-            Status = qcResult.RunQcStatus.HasFlag(RunQcWarn.WarnOrFailSampleThresholdExceeded)
+            Status = qcResult.RunQcStatus.HasFlag(RunQcWarn.QcRunFlaggedSamples)
                 ? Status.Warning : Status.Pass,
         };
     }
@@ -159,7 +159,7 @@ public static class QcResultExtensions
             Name = "Number of warned/failed assays",
             Recommended = qcResult.WarnedOrFailedAssaysThreshold,
             Result = qcResult.WarnedOrFailedAssaysCount,
-            Status = qcResult.RunQcStatus.HasFlag(RunQcWarn.WarnOrFailAssayThresholdExceeded)
+            Status = qcResult.RunQcStatus.HasFlag(RunQcWarn.QcRunFlaggedAssays)
                 ? Status.Warning : Status.Pass,
         };
     }
@@ -177,7 +177,7 @@ public static class QcResultExtensions
             DescriptionShort = "Median absolute deviation",
             Result = Math.Round(qcResult.IncCtrlMedianAbsoluteDeviationCustomerSamples, 2),
             Status = qcResult.RunQcStatus.HasFlag(
-                RunQcWarn.IncubationControlBarcodeMedianAbsoluteDeviationCustomerSamplesWarn)
+                RunQcWarn.QcRunMadIncSamples)
                 ? Status.Warning : Status.Pass,
         };
     }
@@ -191,7 +191,7 @@ public static class QcResultExtensions
             DescriptionShort = "Median absolute deviation",
             Result = Math.Round(qcResult.DetCtrlMedianAbsoluteDeviationCustomerSamples, 2),
             Status = qcResult.RunQcStatus.HasFlag(
-                RunQcWarn.DetectionControlBarcodeMedianAbsoluteDeviationCustomerSamplesWarn)
+                RunQcWarn.QcRunMadDetSamples)
                 ? Status.Warning : Status.Pass,
         };
     }
@@ -205,7 +205,7 @@ public static class QcResultExtensions
             DescriptionShort = "Median absolute deviation",
             Result = Math.Round(qcResult.IncCtrlMedianAbsoluteDeviationControlSamples, 2),
             Status = qcResult.RunQcStatus.HasFlag(
-                RunQcWarn.IncubationControlBarcodeMedianAbsoluteDeviationControlSamplesWarn)
+                RunQcWarn.QcRunMadIncCtrlStrip)
                 ? Status.Warning : Status.Pass,
         };
     }
@@ -219,7 +219,7 @@ public static class QcResultExtensions
             DescriptionShort = "Median absolute deviation",
             Result = Math.Round(qcResult.DetCtrlMedianAbsoluteDeviationControlSamples, 2),
             Status = qcResult.RunQcStatus.HasFlag(
-                RunQcWarn.DetectionControlBarcodeMedianAbsoluteDeviationControlSamplesWarn)
+                RunQcWarn.QcRunMadDetCtrlStrip)
                 ? Status.Warning : Status.Pass,
         };
     }
@@ -248,10 +248,10 @@ public static class QcResultExtensions
         return new QcCriterion
         {
             Type = typeof(int),
-            Name = "Number of " + SampleType.NegativeControl.GetDisplayName(),
+            Name = "Number of " + SampleType.NegCtrl.GetDisplayName(),
             PrefixRecommendedValue = "≥",
             Recommended = 2,
-            DescriptionShort = "Too few valid replicates of " + SampleType.NegativeControl.GetDisplayName(),
+            DescriptionShort = "Too few valid replicates of " + SampleType.NegCtrl.GetDisplayName(),
             Result = qcResult.NegativeControlCount,
             Status = Status.Warning,
         };
@@ -335,7 +335,7 @@ public static class QcResultExtensions
     {
         return new QcCriterion
         {
-            DescriptionShort = "Too few valid " + SampleType.NegativeControl.GetDisplayName() + " replicates",
+            DescriptionShort = "Too few valid " + SampleType.NegCtrl.GetDisplayName() + " replicates",
             Name = assay.DisplayName ?? "",
             PrefixRecommendedValue = "≥",
             Recommended = 2,

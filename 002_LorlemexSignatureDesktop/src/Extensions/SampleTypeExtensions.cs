@@ -16,19 +16,19 @@ public static class SampleTypeExtensions
     /// </summary>
     public static string ToSampleTypeAbbrv(this SampleType sampleType) => sampleType switch
     {
-        SampleType.STD => "S",
-        SampleType.RP => "IPC",
-        SampleType.NEG => "NC",
-        SampleType.NA => "",
-        SampleType.EC => "SC",
-        SampleType.Cal1 => "CAL A",
-        SampleType.Cal2 => "CAL B",
-        SampleType.Cal3 => "CAL C",
-        SampleType.EC1 => "SC1",
-        SampleType.EC2 => "SC2",
-        SampleType.EC3 => "SC3",
-        SampleType.EC4 => "SC4",
-        SampleType.Cal => "CAL",
+        SampleType.Sample => "S",
+        SampleType.Ipc => "IPC",
+        SampleType.NegCtrl => "NC",
+        SampleType.NotUsed => "",
+        SampleType.Control => "SC",
+        SampleType.CalibratorA => "CAL A",
+        SampleType.CalibratorB => "CAL B",
+        SampleType.CalibratorC => "CAL C",
+        SampleType.Control1 => "SC1",
+        SampleType.Control2 => "SC2",
+        SampleType.Control3 => "SC3",
+        SampleType.Control4 => "SC4",
+        SampleType.Calibrator => "CAL",
         _ => throw new ArgumentException($"Sample type \"{sampleType}\" not recognized")
     };
 
@@ -37,19 +37,19 @@ public static class SampleTypeExtensions
     /// </summary>
     public static (string line1, string line2) ToSampleType2LineText(this SampleType sampleType) => sampleType switch
     {
-        SampleType.STD => ("SAMPLE", ""),
-        SampleType.RP => ("INTER PLATE", "CONTROL"),
-        SampleType.NEG => ("NEGATIVE", "CONTROL"),
-        SampleType.NA => ("Not used", ""),
-        SampleType.EC => ("SAMPLE", "CONTROL"),
-        SampleType.Cal1 => ("CALIBRATOR A", ""),
-        SampleType.Cal2 => ("CALIBRATOR B", ""),
-        SampleType.Cal3 => ("CALIBRATOR C", ""),
-        SampleType.EC1 => ("SAMPLE", "CONTROL 1"),
-        SampleType.EC2 => ("SAMPLE", "CONTROL 2"),
-        SampleType.EC3 => ("SAMPLE", "CONTROL 3"),
-        SampleType.EC4 => ("SAMPLE", "CONTROL 4"),
-        SampleType.Cal => ("CALIBRATOR", ""),
+        SampleType.Sample => ("SAMPLE", ""),
+        SampleType.Ipc => ("INTER PLATE", "CONTROL"),
+        SampleType.NegCtrl => ("NEGATIVE", "CONTROL"),
+        SampleType.NotUsed => ("Not used", ""),
+        SampleType.Control => ("SAMPLE", "CONTROL"),
+        SampleType.CalibratorA => ("CALIBRATOR A", ""),
+        SampleType.CalibratorB => ("CALIBRATOR B", ""),
+        SampleType.CalibratorC => ("CALIBRATOR C", ""),
+        SampleType.Control1 => ("SAMPLE", "CONTROL 1"),
+        SampleType.Control2 => ("SAMPLE", "CONTROL 2"),
+        SampleType.Control3 => ("SAMPLE", "CONTROL 3"),
+        SampleType.Control4 => ("SAMPLE", "CONTROL 4"),
+        SampleType.Calibrator => ("CALIBRATOR", ""),
         _ => throw new ArgumentException($"Sample type \"{sampleType}\" not recognized")
     };
 
@@ -59,19 +59,19 @@ public static class SampleTypeExtensions
     /// </summary>
     public static VerityColor GetBackGroundColor(this SampleType sampleType) => sampleType switch
     {
-        SampleType.STD => VerityColor.Purple400,
-        SampleType.RP => VerityColor.Red400,
-        SampleType.NEG => VerityColor.Orange400,
-        SampleType.NA => VerityColor.Gray300,
-        SampleType.EC => VerityColor.Yellow100,
-        SampleType.Cal1 => VerityColor.Red400,
-        SampleType.Cal2 => VerityColor.Red300,
-        SampleType.Cal3 => VerityColor.Red200,
-        SampleType.EC1 => VerityColor.Yellow100,
-        SampleType.EC2 => VerityColor.Yellow150,
-        SampleType.EC3 => VerityColor.Yellow200,
-        SampleType.EC4 => VerityColor.Yellow250,
-        SampleType.Cal => VerityColor.Red400,
+        SampleType.Sample => VerityColor.Purple400,
+        SampleType.Ipc => VerityColor.Red400,
+        SampleType.NegCtrl => VerityColor.Orange400,
+        SampleType.NotUsed => VerityColor.Gray300,
+        SampleType.Control => VerityColor.Yellow100,
+        SampleType.CalibratorA => VerityColor.Red400,
+        SampleType.CalibratorB => VerityColor.Red300,
+        SampleType.CalibratorC => VerityColor.Red200,
+        SampleType.Control1 => VerityColor.Yellow100,
+        SampleType.Control2 => VerityColor.Yellow150,
+        SampleType.Control3 => VerityColor.Yellow200,
+        SampleType.Control4 => VerityColor.Yellow250,
+        SampleType.Calibrator => VerityColor.Red400,
         _ => throw new ArgumentException($"Sample type \"{sampleType}\" not recognized")
     };
 }

@@ -131,7 +131,7 @@ public class ProjectManager
     {
         return Task.Run(() =>
         {
-            var selectedPath = FileOperations.GetProjectFolder(projectPath);
+            var selectedPath = FileExtensions.GetProjectFolder(projectPath);
             var loadedProject = ProjectFactory.LoadProject(selectedPath, _panelService);
             SetCurrentProject(loadedProject);
             // Normalization runs after SetCurrentProject because it works on CurrentProject.
@@ -147,7 +147,7 @@ public class ProjectManager
     {
         return Task.Run(() =>
         {
-            return ProjectFactory.LoadProject(FileOperations.GetProjectFolder(projectPath), _panelService);
+            return ProjectFactory.LoadProject(FileExtensions.GetProjectFolder(projectPath), _panelService);
         });
     }
 
@@ -190,7 +190,7 @@ public class ProjectManager
         var project = CurrentProject as Project;
         var sourceProjectPath = project.ProjectPath;
 
-        project.Audit(AuditItem.Create($"Creating anonymized project copy '{project.ProjectPath + "_anonymized"}'", AuditAction.ProjectAnonymized));
+        project.Audit(AuditItem.Create($"Creating anonymized project copy '{project.ProjectPath + "_anonymized"}'", AuditAction.CreatingProjectAnonymizedCopy));
         project.Save();
 
         var currentProject = await GetProjectOnFile(sourceProjectPath);

@@ -17,7 +17,7 @@ public class ProjectStatusDto
     /// </summary>
     public ProjectStatusDto(IProject project)
     {
-        var plates = project.GetPlates(PlateFilter.AllIncludingRemoved).ToList();
+        var plates = project.GetPlates(PlateFilter.All).ToList();
         var count = plates.Count;
         // Percentage of plates with review done, floored, e.g. 2 of 3 gives 66; zero plates give
         // 0. Removed plates are counted.

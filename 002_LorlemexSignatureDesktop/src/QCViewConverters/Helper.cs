@@ -22,20 +22,20 @@ namespace Lorlemex.Signature.Desktop.QCViewConverters
         /// </summary>
         public static bool LessThanLod(DataPoint d) => d.BelowLod() ?? false;
         public static bool IsMissing(DataPoint d) => double.IsNaN(d.NpxValue);
-        public static bool IsAutoFailed(DataPoint d) => d.DataPointQcFail.HasFlag(DataPointQcFail.AssayFailDataNotPresent) || d.DataPointQcFail.HasFlag(DataPointQcFail.AssayFailMissingData);
+        public static bool IsAutoFailed(DataPoint d) => d.DataPointQcFail.HasFlag(DataPointQcFail.QcDataPointInstrumentFail) || d.DataPointQcFail.HasFlag(DataPointQcFail.QcDataPointValue999);
 
         public static string DataToDisplay(DataPoint dataPoint, DisplayType displayType, bool isDataPoint999Fail) =>
             displayType switch
             {
-                DisplayType.Npx => ToDisplayValue(dataPoint.NpxValue),
-                DisplayType.Ct => ToDisplayValue(dataPoint.CtRaw, isDataPoint999Fail),
+                DisplayType.NpxValue => ToDisplayValue(dataPoint.NpxValue),
+                DisplayType.CtValue => ToDisplayValue(dataPoint.CtRaw, isDataPoint999Fail),
                 DisplayType.Quantified => ToDisplayValue(dataPoint.QuantifiedValue),
                 _ => throw new SwitchExpressionException(displayType)
             };
 
         public static string CtToDisplay(DataPoint dataPoint) 
         {
-            bool isDataPoint999Fail = dataPoint.DataPointQcFail.HasFlag(DataPointQcFail.AssayFailMissingData);
+            bool isDataPoint999Fail = dataPoint.DataPointQcFail.HasFlag(DataPointQcFail.QcDataPointValue999);
             return ToDisplayValue(dataPoint.CtRaw, isDataPoint999Fail);
         }
 

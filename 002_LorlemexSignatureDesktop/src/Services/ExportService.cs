@@ -41,7 +41,7 @@ public class ExportService : ObservableRecipient, IExportService
                         throw new SignatureException(REPORT_NOT_EXPORTABLE);
                     }
 
-                    var isBridging = project.GetAllUsedPanelsInProject().First().NormalizationType == NormalizationType.Bridging;
+                    var isBridging = project.GetAllUsedPanelsInProject().First().NormalizationType == NormalizationType.AbsQ;
                     CsvFormat exportFormat = type.ToCsvFormat(isBridging);
                     ExportUtils.ExportFromDesktop(project, filePath, exportFormat, SoftwareVersion);
                     project.Save();

@@ -330,7 +330,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             // normalizable plates of the panel. The list is then reduced to plates that have
             // curves.
             var plates = context.SelectionType != SelectionType.RunUnit ?
-                      GetPlates(PlateFilter.Normalizable) : new List<Plate>(1) { _projectManager.CurrentProject.GetPlateByRunUnitId(context.RunUnitId!.Value) };
+                      GetPlates(PlateFilter.All) : new List<Plate>(1) { _projectManager.CurrentProject.GetPlateByRunUnitId(context.RunUnitId!.Value) };
 
             return plates.Where(plate => _allAmplificationCurves.ContainsKey(plate.PlateId)).ToList();
         }

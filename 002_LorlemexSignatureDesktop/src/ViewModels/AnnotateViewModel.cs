@@ -238,7 +238,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             // Plates already in the project for this panel are also excluded. Both sources are
             // removed from the list in the last step, except the unit's own current ID.
             IEnumerable<string> platesFromProject = _projectManager.CurrentProject
-                .GetPlates(PlateFilter.NoControl)
+                .GetPlates(PlateFilter.All)
                 .Where(p => p.PanelId == panelId)
                 .Select(p => p.PlateId.ToString())
                 .Concat(assignedPlateIds);

@@ -110,7 +110,7 @@ public partial class HeatMapViewModel : MultipleRunUnitsViewModelBase, IApplicat
             if (_selectedDisplayType is not null)
             {
                 SelectedDataUnit = value.DisplayType;
-                RawIntensitySelected = value.DisplayType is DisplayType.OriginalScaleCount or DisplayType.LogCount;
+                RawIntensitySelected = value.DisplayType is DisplayType.RawIntensity1 or DisplayType.RawIntensity2;
                 UpdateHeatmapAsync();
             }
         }
@@ -127,14 +127,14 @@ public partial class HeatMapViewModel : MultipleRunUnitsViewModelBase, IApplicat
     private void PopulateDisplayTypeComboBox()
     {
         DisplayTypes.Clear();
-        DisplayTypes.Add(new DisplayTypeOption(DisplayType.NPX));
-        DisplayTypes.Add(new DisplayTypeOption(DisplayType.PCNormalized));
+        DisplayTypes.Add(new DisplayTypeOption(DisplayType.NpxValue));
+        DisplayTypes.Add(new DisplayTypeOption(DisplayType.CtValue));
         if (QuantAvailable)
         {
-            DisplayTypes.Add(new DisplayTypeOption(DisplayType.Raw));
+            DisplayTypes.Add(new DisplayTypeOption(DisplayType.Quantified));
         }
-        DisplayTypes.Add(new DisplayTypeOption(DisplayType.OriginalScaleCount));
-        DisplayTypes.Add(new DisplayTypeOption(DisplayType.LogCount));
+        DisplayTypes.Add(new DisplayTypeOption(DisplayType.RawIntensity1));
+        DisplayTypes.Add(new DisplayTypeOption(DisplayType.RawIntensity2));
 
         // Keeps the previously chosen unit if it is still offered, for example after switching to
         // a panel without Quant; otherwise falls back to the first entry, NPX.
@@ -230,7 +230,7 @@ public partial class HeatMapViewModel : MultipleRunUnitsViewModelBase, IApplicat
     private HeatMapModel? GenerateHeatmapData()
     {
         var project = _projectManager.CurrentProject as Project;
-        var plates = project.GetPlates(PlateFilter.Active);
+        var plates = project.GetPlates(PlateFilter.IncludedPlates);
         if (!plates.Any())
         {
             return null;
@@ -326,7 +326,7 @@ public partial class HeatMapViewModel : MultipleRunUnitsViewModelBase, IApplicat
         // selection must carry a panel id or this throws.
         var panel = _projectManager.CurrentProject.GetSelectedPanel(selectionContext.PanelId!.Value);
         HasPlates = HasPlatesToDisplay(_projectManager.CurrentProject, selectionContext);
-        QuantAvailable = panel.NormalizationType == NormalizationType.Quant;
+        QuantAvailable = panel.NormalizationType == NormalizationType.AbsQ;
         // Raw counts are offered only when at least one plate in scope has non-empty raw probe
         // values and the first active plate has a sample with an inlet chip order.
         RawIntensityAvailable = HasRawIntensityData(_projectManager.CurrentProject, selectionContext) && HasChipOrder();
@@ -372,7 +372,7 @@ public partial class HeatMapViewModel : MultipleRunUnitsViewModelBase, IApplicat
     private bool HasChipOrder()
     {
         // DefaultIfEmpty with Take(1) examines only the first active plate.
-        return _projectManager.CurrentProject.GetPlates(PlateFilter.Active).DefaultIfEmpty().Take(1)
+        return _projectManager.CurrentProject.GetPlates(PlateFilter.IncludedPlates).DefaultIfEmpty().Take(1)
             .Any(p => p.Samples.Any(s => s.IfcInletChipOrder.HasValue));
     }
 

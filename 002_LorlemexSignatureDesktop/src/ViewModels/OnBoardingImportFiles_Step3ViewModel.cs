@@ -150,21 +150,21 @@ namespace Lorlemex.Signature.Desktop.ViewModels
                     _sampleManifestTemplatesBasedOnProject.Add(SampleManifestTemplate.Target96);
                     break;
                 case ProductType.Flex:
-                    _sampleManifestTemplatesBasedOnProject.Add(SampleManifestTemplate.Flex);
-                    _sampleManifestTemplatesBasedOnProject.Add(SampleManifestTemplate.Reveal);
+                    _sampleManifestTemplatesBasedOnProject.Add(SampleManifestTemplate.Flex48Left);
+                    _sampleManifestTemplatesBasedOnProject.Add(SampleManifestTemplate.Flex48Right);
                     break;
                 case ProductType.Focus:
-                    _sampleManifestTemplatesBasedOnProject.Add(SampleManifestTemplate.Focus);
-                    _sampleManifestTemplatesBasedOnProject.Add(SampleManifestTemplate.FocusLorlemexLogo);
+                    _sampleManifestTemplatesBasedOnProject.Add(SampleManifestTemplate.FocusPlate1);
+                    _sampleManifestTemplatesBasedOnProject.Add(SampleManifestTemplate.FocusPlate2);
                     break;
                 case ProductType.Target48:
-                    _sampleManifestTemplatesBasedOnProject.Add(SampleManifestTemplate.Target48);
-                    _sampleManifestTemplatesBasedOnProject.Add(SampleManifestTemplate.Target48Lorlemex);
+                    _sampleManifestTemplatesBasedOnProject.Add(SampleManifestTemplate.Target48Left);
+                    _sampleManifestTemplatesBasedOnProject.Add(SampleManifestTemplate.Target48Right);
                     break;
                 // These product types have no templates, so the list stays empty and export writes
                 // nothing.
-                case ProductType.Undefined:
-                case ProductType.ExternalProbeQc:
+                case ProductType.None:
+                case ProductType.FlexFootprint:
                     break;
                 default:
                     // Any other product type is rejected rather than silently offering no

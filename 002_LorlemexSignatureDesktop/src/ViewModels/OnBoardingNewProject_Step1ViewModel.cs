@@ -55,10 +55,10 @@ public partial class OnBoardingNewProject_Step1ViewModel : ViewModelBase, ILaunc
     /// True only for the four listed product types, a valid name, and a sample matrix that is valid
     /// or empty. An unselected or other type keeps it false.
     /// </summary>
-    public bool ProjectTypeAndNameValid => SelectedProjectType is (ProductType.P6072 or 
-                                               ProductType.P6102 or 
-                                               ProductType.P6104 or 
-                                               ProductType.P6312) &&
+    public bool ProjectTypeAndNameValid => SelectedProjectType is (ProductType.Target96 or 
+                                               ProductType.Target48 or 
+                                               ProductType.Flex or 
+                                               ProductType.Focus) &&
                                           !Signature.Common.ProjectName.IsInvalid(ProjectName, out var _) &&
                                           (!Signature.Common.SampleMatrix.IsInvalid(SampleMatrix, out var _) || string.IsNullOrEmpty(SampleMatrix))!;
 
@@ -66,10 +66,10 @@ public partial class OnBoardingNewProject_Step1ViewModel : ViewModelBase, ILaunc
     {
         SelectedProjectType = selectedProjectType;
         // Exactly one flag is set for a listed type. Any other type clears all four.
-        IsTarget48Selected = SelectedProjectType == ProductType.P6102;
-        IsTarget96Selected = SelectedProjectType == ProductType.P6072;
-        IsFocusSelected = SelectedProjectType == ProductType.P6312;
-        IsFlexSelected = SelectedProjectType == ProductType.P6104;
+        IsTarget48Selected = SelectedProjectType == ProductType.Target48;
+        IsTarget96Selected = SelectedProjectType == ProductType.Target96;
+        IsFocusSelected = SelectedProjectType == ProductType.Focus;
+        IsFlexSelected = SelectedProjectType == ProductType.Flex;
 
         // Dropping the current project on a type change makes Next create a new project with the
         // new type, instead of renaming one of the old type.

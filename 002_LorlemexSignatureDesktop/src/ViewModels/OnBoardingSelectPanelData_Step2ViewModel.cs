@@ -45,10 +45,10 @@ public partial class OnBoardingSelectPanelData_Step2ViewModel : ViewModelBase, I
     /// </summary>
     private void ShowProductTypeIcon(ProductType type)
     {
-        IsVisibleFlexIcon = type is ProductType.P6104;
-        IsVisibleFocusIcon = type is ProductType.P6312;
-        IsVisibleTarget48Icon = type is ProductType.P6102;
-        IsVisibleTarget96Icon = type is ProductType.P6072;
+        IsVisibleFlexIcon = type is ProductType.Flex;
+        IsVisibleFocusIcon = type is ProductType.Focus;
+        IsVisibleTarget48Icon = type is ProductType.Target48;
+        IsVisibleTarget96Icon = type is ProductType.Target96;
     }
 
     [RelayCommand]

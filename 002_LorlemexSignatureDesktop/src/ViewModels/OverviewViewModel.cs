@@ -140,7 +140,7 @@ public partial class OverviewViewModel : ViewModelBase, IApplicationView, IRecip
     private void PopulateFields()
     {
         var project = _projectManager.CurrentProject;
-        var allIncludedPlates = project.GetPlates(PlateFilter.Included).ToList();
+        var allIncludedPlates = project.GetPlates(PlateFilter.IncludedPlates).ToList();
         UpdateProjectName();
         UpdateSampleMatrix();
         UpdateInternalNotes();

@@ -91,7 +91,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
                 var panel = currentProject.GetSelectedPanel(runVm.PanelId);
 
                 // Quantification is only useful for NPX data.
-                QuantAvailable = panel.NormalizationType == NormalizationType.Npx;
+                QuantAvailable = panel.NormalizationType == NormalizationType.AbsQ;
 
                 HasData = true;
                 // PopulateAssayComboBox sets SelectedAssay, which triggers PopulatePlates before
@@ -163,14 +163,14 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             // DataPoints number assays from one, while the combo box uses zero-based indexes, so
             // assay index 0 matches AssayIndex 1.
             int index = assayIndex + 1;
-            var values = Samples.Where(s => s.SampleType != SampleType.Empty).SelectMany(s => s.DataPoints).Where(d => d.AssayIndex == index);
+            var values = Samples.Where(s => s.SampleType != SampleType.NotUsed).SelectMany(s => s.DataPoints).Where(d => d.AssayIndex == index);
 
             // get the relevant values for calculations
             List<double> plateValues = SelectedDataUnit switch
             {
-                DisplayType.Ct => values.Select(x => x.CtValue).Where(v => !double.IsNaN(v)).ToList(),
-                DisplayType.Npx => values.Select(x => x.NpxValue).Where(v => !double.IsNaN(v)).ToList(),
-                DisplayType.Concentration => values.Select(x => x.QuantifiedValue).Where(v => !double.IsNaN(v)).ToList(),
+                DisplayType.CtValue => values.Select(x => x.CtValue).Where(v => !double.IsNaN(v)).ToList(),
+                DisplayType.NpxValue => values.Select(x => x.NpxValue).Where(v => !double.IsNaN(v)).ToList(),
+                DisplayType.Quantified => values.Select(x => x.QuantifiedValue).Where(v => !double.IsNaN(v)).ToList(),
                 _ => throw new ArgumentException("Display type not supported in view"),
             };
 
@@ -196,7 +196,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
 
             foreach (var sample in Samples)
             {
-                if (sample.SampleType == SampleType.Empty)
+                if (sample.SampleType == SampleType.NotUsed)
                 {
                     yield return new TransparentWellModel(sample.PlateRow, sample.PlateColumn);
                 }
@@ -208,9 +208,9 @@ namespace Lorlemex.Signature.Desktop.ViewModels
 
                     double dataValue = SelectedDataUnit switch
                     {
-                        DisplayType.Ct => value.CtValue,
-                        DisplayType.Npx => value.NpxValue,
-                        DisplayType.Concentration => value.QuantifiedValue,
+                        DisplayType.CtValue => value.CtValue,
+                        DisplayType.NpxValue => value.NpxValue,
+                        DisplayType.Quantified => value.QuantifiedValue,
                         _ => throw new ArgumentException("Display type not supported in view"),
                     };
 

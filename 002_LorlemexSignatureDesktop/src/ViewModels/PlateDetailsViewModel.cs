@@ -111,7 +111,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
 
         public static string NegCtrl => SampleType.NegCtrl.GetDisplayName();
 
-        public static string SampleControl => SampleType.SampleControl.GetDisplayName();
+        public static string SampleControl => SampleType.Control.GetDisplayName();
 
         public static string Calibrator => SampleType.Calibrator.GetDisplayName();
 
@@ -402,7 +402,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             var allPlateLayouts = project.GetAllPlateLayouts();
             // Excluded plates are included here, so a layout used by an excluded plate of the same
             // panel stays reserved and cannot be given to this plate.
-            var plateLayoutInUse = project.GetPlates(PlateFilter.IncludeExcluded)
+            var plateLayoutInUse = project.GetPlates(PlateFilter.All)
                 .Where(p => p.PanelId == _currentPlate?.PanelId && p.Id != _currentPlate?.Id)
                 .Select(p => p.PlateId)
                 .ToList();
@@ -508,7 +508,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
                 string newRerunOf = RerunOf.Trim();
                 _currentPlate.RerunOf = new RerunOf(newRerunOf); 
                 _projectManager.CurrentProject.Audit(AuditItem.Create($"Rerun of '{newRerunOf}' applied for plate '{_currentPlate}'",
-                    AuditAction.PlateRerun));
+                    AuditAction.RerunApplied));
                 _projectManager.OnProjectAndSelectionChanged(
                     EventType.RunUnitModified, InstanceId, [_currentPlate.Id]);
             }
@@ -528,7 +528,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
         {
             HasSample = sampleTypes.Contains(SampleType.Sample);
             HasIpc = sampleTypes.Contains(SampleType.Ipc);
-            HasSampleControl = sampleTypes.Contains(SampleType.SampleControl);
+            HasSampleControl = sampleTypes.Contains(SampleType.Control);
             HasCalibrator = sampleTypes.Contains(SampleType.Calibrator);
             HasNegCtrl = sampleTypes.Contains(SampleType.NegCtrl);
 
@@ -536,7 +536,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             // sample control legend entry, drawn chequered. This relies on the enum's declaration
             // order, so reordering SampleType changes which wells land here.
             if (sampleTypes.Any(x =>
-                    x > SampleType.SampleControl &&
+                    x > SampleType.Control &&
                     x < SampleType.Calibrator))
             {
                 HasSampleControl = true;

@@ -40,7 +40,7 @@ public partial class PlateVariationViewModel : MultipleRunUnitsViewModelBase, IA
     [ObservableProperty]
     private List<string> _assays;
 
-    private DisplayType _displayType = DisplayType.VariationFromMedian;
+    private DisplayType _displayType = DisplayType.NpxValue;
     private string _selectedAssayName;
     private bool _isUpdatingSelection;
 
@@ -96,10 +96,10 @@ public partial class PlateVariationViewModel : MultipleRunUnitsViewModelBase, IA
         Assays = assays;
         SelectedAssayName = Assays[0];
 
-        IsAbsQuant = panel.NormalizationType == NormalizationType.AbsoluteQuantification;
-        if (!IsAbsQuant && (DisplayType == DisplayType.Npq))
+        IsAbsQuant = panel.NormalizationType == NormalizationType.AbsQ;
+        if (!IsAbsQuant && (DisplayType == DisplayType.Quantified))
         {
-            DisplayType = DisplayType.VariationFromMedian;
+            DisplayType = DisplayType.NpxValue;
         }
     }
 

@@ -21,7 +21,7 @@ public partial class SampleQcStatusOverlayViewModel : OverlayViewModelBase, IOve
 
         // First throws if no plate or well matches, so the identifier must point at an existing
         // sample.
-        var plate = projectManager.CurrentProject.GetPlates(PlateFilter.OmitPooledInputPlates)
+        var plate = projectManager.CurrentProject.GetPlates(PlateFilter.All)
             .First(p => p.Id == sampleIdentifier.RunUnitId);
         var sample = plate.Samples.First(s => s.WellIndex == sampleIdentifier.WellIndex);
         SampleId = sample.SampleId.Value;
@@ -33,7 +33,7 @@ public partial class SampleQcStatusOverlayViewModel : OverlayViewModelBase, IOve
     {
         // A manual fail reason is looked up only when the Manual flag is set; otherwise null is
         // passed through.
-        var sampleFailedReason = sample.SampleQcFail.HasFlag(SampleQcFail.Manual)
+        var sampleFailedReason = sample.SampleQcFail.HasFlag(SampleQcFail.QcSampleManualFail)
             ? plate.GetManualQcState().GetSampleFailedReason(sample.WellIndex)
             : null;
 

@@ -84,7 +84,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             // Everything that is not a study sample or a Plate-type entry goes after the split, in
             // the same column-then-row order.
             firstItems.AddRange(plate.Samples
-                .Where(s => s.Type != SampleType.Sample && s.Type != SampleType.Plate)
+                .Where(s => s.Type != SampleType.Sample && s.Type != SampleType.Ipc)
                 .OrderBy(s => s.WellIndex.GetColumn())
                 .ThenBy(s => s.WellIndex.GetRow()));
 
@@ -103,8 +103,8 @@ namespace Lorlemex.Signature.Desktop.ViewModels
                 if (double.IsNaN(median) || double.IsNaN(disease))
                     y = -0.3;
 
-                var hasMedianWarn = sampleWarns.HasFlag(SampleQcWarn.SuspectedMedianOutlier);
-                var hasDiseaseWarn = sampleWarns.HasFlag(SampleQcWarn.AboveDiseaseQcLimit);
+                var hasMedianWarn = sampleWarns.HasFlag(SampleQcWarn.QcSampleAbsDevInc);
+                var hasDiseaseWarn = sampleWarns.HasFlag(SampleQcWarn.QcSampleAbsDevDet);
 
                 scatterPlotInfoItems.Add(new ScatterPlotInfoItem(plate.Id, sample.WellIndex, sample.SampleId.Value,
                     sample.Type.GetDisplayName(), median, disease, hasMedianWarn, hasDiseaseWarn, y, sample.Failed, sample.Warned));

@@ -45,8 +45,8 @@ public partial class TopBarViewModel : ViewModelBase, IRecipient<ContextChangedM
     /// These names depend on the current product type, so they need a current project when the view
     /// reads them.
     /// </summary>
-    public string PlateControlNormalizationName => NormalizationMethod.PlateControl.ToPanelSpecificName(_projectManager.CurrentProject.ProductType);
-    public string IntensityNormalizationName => NormalizationMethod.Intensity.ToPanelSpecificName(_projectManager.CurrentProject.ProductType);
+    public string PlateControlNormalizationName => NormalizationMethod.PlateControlNormalized.ToPanelSpecificName(_projectManager.CurrentProject.ProductType);
+    public string IntensityNormalizationName => NormalizationMethod.IntensityNormalized.ToPanelSpecificName(_projectManager.CurrentProject.ProductType);
 
     public TopBarViewModel(SidebarCollapseService sidebarCollapseService, IProjectService projectService, IsBusyService isBusyService, IExportService exportService, IConfirmationService confirmationService, ProjectManager projectManager)
     {
@@ -76,7 +76,7 @@ public partial class TopBarViewModel : ViewModelBase, IRecipient<ContextChangedM
         ProjectName = project.Name.Value.ToUpperInvariant();
         ProductDisplayType = project.ProductType.GetDisplayText().ToUpperInvariant();
         IsTarget96 = project.ProductType == ProductType.Target96;
-        IsIntensityNormalized = project.NormalizationMethod == NormalizationMethod.Intensity;
+        IsIntensityNormalized = project.NormalizationMethod == NormalizationMethod.IntensityNormalized;
         Exportable = _exportService.IsReportExportable(project);
     }
 

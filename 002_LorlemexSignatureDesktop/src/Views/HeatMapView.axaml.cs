@@ -6,10 +6,8 @@ using Lorlemex.Signature.Desktop.ViewModels;
 
 namespace Lorlemex.Signature.Desktop.Views;
 
-public class HeatMapView : ViewBase
+public partial class HeatMapView : ViewBase
 {
-    // Named UI elements
-    internal NoData? NoDataControl;
     private HeatMapViewModel? _viewModel;
 
     public HeatMapView()
@@ -22,20 +20,5 @@ public class HeatMapView : ViewBase
         base.OnLoaded(e);
         // The view model is read here rather than in the constructor.
         _viewModel = this.GetDataContext<HeatMapViewModel>();
-    }
-
-    /// <summary>
-    /// When loadXaml is false, the XAML is not loaded, but NoDataControl is still looked up in
-    /// whatever name scope already exists.
-    /// </summary>
-    [ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-
-        NoDataControl = this.FindNameScope()?.Find<NoData>("NoDataControl");
     }
 }

@@ -25,7 +25,7 @@ public partial class OnBoardingNewProject_Step1View : ViewBase
             // Restores the highlight for a type already chosen, e.g. when returning to this step
             // with an existing project.
             ProductType productType = ((OnBoardingNewProject_Step1ViewModel)DataContext).SelectedProjectType;
-            if (productType != ProductType.Unassigned)
+            if (productType != ProductType.None)
             {
                 UpdateSelectedButton(SelectedButton(productType));
             }
@@ -101,10 +101,10 @@ public partial class OnBoardingNewProject_Step1View : ViewBase
         // Any product type without a button here, including Unassigned, throws.
         return type switch
         {
-            ProductType.NPXS => FlexButton,
+            ProductType.Flex => FlexButton,
             ProductType.Focus => FocusButton,
-            ProductType.NPX_T48 => Target48Button,
-            ProductType.NPX_T96 => Target96Button,
+            ProductType.Target48 => Target48Button,
+            ProductType.Target96 => Target96Button,
             _ => throw new NotImplementedException(),
         };
     }
@@ -115,10 +115,10 @@ public partial class OnBoardingNewProject_Step1View : ViewBase
         // this mapping.
         return button.Name switch
         {
-            "FlexButton" => ProductType.NPXS,
+            "FlexButton" => ProductType.Flex,
             "FocusButton" => ProductType.Focus,
-            "Target48Button" => ProductType.NPX_T48,
-            "Target96Button" => ProductType.NPX_T96,
+            "Target48Button" => ProductType.Target48,
+            "Target96Button" => ProductType.Target96,
             _ => throw new NotImplementedException(),
         };
     }

@@ -9,10 +9,8 @@ using Lorlemex.Signature.Desktop.Assets;
 
 namespace Lorlemex.Signature.Desktop.Views;
 
-public class OnBoardingSelectPanelData_Step2View: ViewBase
+public partial class OnBoardingSelectPanelData_Step2View: ViewBase
 {
-    [System.CodeDom.Compiler.GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "11.1.3.0")]
-    internal global::Avalonia.Controls.Button? ImportFilesButton;
 
     public OnBoardingSelectPanelData_Step2View() 
     {
@@ -50,17 +48,5 @@ public class OnBoardingSelectPanelData_Step2View: ViewBase
         );
 
         onBoardingView.GoToWelcomeWindow(toastMessage);
-    }
-
-    [System.CodeDom.Compiler.GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "11.1.3.0")]
-    [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
-        }
-
-        ImportFilesButton = this.FindNameScope()?.Find<global::Avalonia.Controls.Button>("ImportFilesButton");
     }
 }

@@ -13,7 +13,7 @@ namespace Lorlemex.Signature.Desktop.Views;
 /// View for sample QC; its XAML binds by reflection, so the DataContext must expose
 /// ToggleHelpTextCommand, ShowHelpText, HasData and both view models.
 /// </summary>
-public class SampleQcView 
+public partial class SampleQcView 
     : ViewBase
 {
     public SampleQcView()
@@ -21,17 +21,5 @@ public class SampleQcView
         // Loads the XAML, including the merged HelpTexts dictionary that SampleQcHelpText is
         // resolved from.
         this.InitializeComponent();
-    }
-    
-    /// <summary>
-    /// Initialize the component.
-    /// </summary>
-    [ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
     }
 }

@@ -287,9 +287,9 @@ public partial class WorkspaceView : ViewBase
         // The "as" cast gives null if the resource is missing or is not a converter. The buttons
         // then bind with no converter.
         var comparisonConverter = LookupResource("ComparisonConverter") as IValueConverter;
-        dataUnitButtons.Children.Add(CreateDataUnitButton(70, "SetDataUnitCt", AppResources.HeatMapOptionDataUnitCt, DisplayType.CT, comparisonConverter));
-        dataUnitButtons.Children.Add(CreateDataUnitButton(70, "SetDataUnitNpx", AppResources.HeatMapOptionDataUnitNpx, DisplayType.NPX, comparisonConverter));
-        var quantButton = CreateDataUnitButton(110, "SetDataUnitQuant", AppResources.HeatMapOptionDataUnitQuant, DisplayType.PEAK_AREA, comparisonConverter);
+        dataUnitButtons.Children.Add(CreateDataUnitButton(70, "SetDataUnitCt", AppResources.HeatMapOptionDataUnitCt, DisplayType.CtValue, comparisonConverter));
+        dataUnitButtons.Children.Add(CreateDataUnitButton(70, "SetDataUnitNpx", AppResources.HeatMapOptionDataUnitNpx, DisplayType.NpxValue, comparisonConverter));
+        var quantButton = CreateDataUnitButton(110, "SetDataUnitQuant", AppResources.HeatMapOptionDataUnitQuant, DisplayType.Quantified, comparisonConverter);
         // The quant option stays greyed out unless QuantAvailable is true. Its check state is
         // still bound like the others.
         quantButton.Bind(IsEnabledProperty, new Binding("QuantAvailable"));

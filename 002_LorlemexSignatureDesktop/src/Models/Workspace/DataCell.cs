@@ -48,9 +48,9 @@ public partial class DataCell : ObservableObject, IDataPointCell
     {
         Data = dataUnit switch
         {
-            DisplayType.Ct => Ct,
-            DisplayType.Npx => Npx,
-            DisplayType.Quant => Quant,
+            DisplayType.CtValue => Ct,
+            DisplayType.NpxValue => Npx,
+            DisplayType.Quantified => Quant,
             _ => throw new ArgumentOutOfRangeException(nameof(dataUnit), dataUnit, "Data cannot be set")
         };
 
@@ -58,9 +58,9 @@ public partial class DataCell : ObservableObject, IDataPointCell
         // limits are flagged only for non-internal-control assays.
         IsOutOfBounds = dataUnit switch
         {
-            DisplayType.Ct => false,
-            DisplayType.Npx => IsBelowLod,
-            DisplayType.Quant => IsOutsideLoq && !IsInternalControl,
+            DisplayType.CtValue => false,
+            DisplayType.NpxValue => IsBelowLod,
+            DisplayType.Quantified => IsOutsideLoq && !IsInternalControl,
             _ => throw new ArgumentOutOfRangeException(nameof(dataUnit), dataUnit, "IsOutOfBounds cannot be set")
         };
     }

@@ -38,7 +38,7 @@ public static class Converter
             {
                 // MaxQc samples get no row at all, so row counts can be smaller than the well
                 // count.
-                if (sample.Type == SampleType.MaxQc)
+                if (sample.Type == SampleType.NotUsed)
                 {
                     continue;
                 }

@@ -19,7 +19,7 @@ public static class Converter
         // The cast to Project means any other IProject implementation throws InvalidCastException
         // here; only disease assays are kept.
         var missingFrequencies = MissingFrequencies.CalculateMissingFrequency((Project)project, panelId)
-            .Where(a => a.Assay.AssayType == AssayType.Disease);
+            .Where(a => a.Assay.AssayType == AssayType.Assay);
         result.AddRange(missingFrequencies.Select(frequency => frequency.Into()));
 
         return result;
@@ -56,9 +56,9 @@ public static class Converter
 
 
         var panel = project.GetSelectedPanel(panelId);
-        var assays = panel.Assays.Where(a => (a.Category == AssayCategory.Human || a.Category == AssayCategory.Verification) && (a.AssayType == AssayType.Disease)).ToList();
+        var assays = panel.Assays.Where(a => (a.Category == AssayCategory.Category0 || a.Category == AssayCategory.Category1) && (a.AssayType == AssayType.Assay)).ToList();
 
-        var plates = project.GetPlates(PlateFilter.SelectedPlates).Where(p => p.PanelId == panel.PanelId);
+        var plates = project.GetPlates(PlateFilter.IncludedPlates).Where(p => p.PanelId == panel.PanelId);
 
         overview.Headers.AddRange(assays.Select(assay => assay.DisplayName));
 

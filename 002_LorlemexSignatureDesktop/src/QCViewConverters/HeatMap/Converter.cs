@@ -33,7 +33,7 @@ internal static class Converter
             return [project.GetPlateByRunUnitId(selectionContext.RunUnitId!.Value)];
 
         // Default behavior when no run units are selected
-        return project.GetPlates(PlateFilter.AllActivePlates)
+        return project.GetPlates(PlateFilter.IncludedPlates)
                       .Where(p => p.PanelId == selectionContext.PanelId)
                       .OrderBy(p => p.SortOrderHelper)
                       .ToList();
@@ -45,7 +45,7 @@ internal static class Converter
         switch (selectionContext.SelectionType)
         {
             case SelectionType.None:
-                plates = project.GetPlates(PlateFilter.AllActivePlates)
+                plates = project.GetPlates(PlateFilter.IncludedPlates)
                                 .Where(p => p.PanelId == selectionContext.PanelId)
                                 .OrderBy(p => p.SortOrderHelper)
                                 .ToList();
@@ -162,8 +162,8 @@ internal static class Converter
 
                     var value = dataUnit switch
                     {
-                        DisplayType.RawProbeFam => rawProbeFam.Values[4],
-                        DisplayType.RawProbeFamWithDedup => rawProbeFam.Values.Last(),
+                        DisplayType.RawIntensity1 => rawProbeFam.Values[4],
+                        DisplayType.RawIntensity2 => rawProbeFam.Values.Last(),
                         _ => throw new ArgumentException("Invalid data unit for raw intensity heatmap.")
                     };
                     var doubleValue = (double)value;
@@ -367,9 +367,9 @@ internal static class Converter
     {
         return type switch
         {
-            DisplayType.Npx => dataPoint.NpxValue,
-            DisplayType.Ct => dataPoint.CtQcModified(sample, assay, manualQcState),
-            DisplayType.QuantifiedValue => dataPoint.QuantifiedValue
+            DisplayType.NpxValue => dataPoint.NpxValue,
+            DisplayType.CtValue => dataPoint.CtQcModified(sample, assay, manualQcState),
+            DisplayType.Quantified => dataPoint.QuantifiedValue
         };
     }
 

@@ -50,15 +50,15 @@ public static class Converter
                     FailedSamples = $"{val.Plate.Samples.Count(s => s.Failed && s.Type == SampleType.Sample)}/{val.Plate.Samples.Count(s => s.Type == SampleType.Sample)}",
                     FailedSamplesFraction = (double)val.Plate.Samples.Count(s => s.Failed && s.Type == SampleType.Sample) /
                                             val.Plate.Samples.Count(s => s.Type == SampleType.Sample),
-                    WarnedAssays = $"{val.Panel.Assays.Count(a => val.Plate.QcResult.AssayQcWarn.GetValueOrDefault(a.LorlemexId, AssayQcWarn.None) > AssayQcWarn.Passed)}/{val.Panel.Assays.Count(a => !a.InternalControl)}",
+                    WarnedAssays = $"{val.Panel.Assays.Count(a => val.Plate.QcResult.AssayQcWarn.GetValueOrDefault(a.LorlemexId, AssayQcWarn.Na) > AssayQcWarn.Pass)}/{val.Panel.Assays.Count(a => !a.InternalControl)}",
                     WarnedAssaysFraction =
                         (double)val.Panel.Assays.Count(a =>
-                            val.Plate.QcResult.AssayQcWarn.GetValueOrDefault(a.LorlemexId, AssayQcWarn.None) > AssayQcWarn.Passed) /
+                            val.Plate.QcResult.AssayQcWarn.GetValueOrDefault(a.LorlemexId, AssayQcWarn.Na) > AssayQcWarn.Pass) /
                         val.Panel.Assays.Count(a => !a.InternalControl),
-                    FailedAssays = $"{val.Panel.Assays.Count(a => val.Plate.QcResult.AssayQcFail.GetValueOrDefault(a.LorlemexId, AssayQcFail.None) > AssayQcFail.Passed)}/{val.Panel.Assays.Count(a => !a.InternalControl)}",
+                    FailedAssays = $"{val.Panel.Assays.Count(a => val.Plate.QcResult.AssayQcFail.GetValueOrDefault(a.LorlemexId, AssayQcFail.Na) > AssayQcFail.Pass)}/{val.Panel.Assays.Count(a => !a.InternalControl)}",
                     FailedAssaysFraction =
                         (double)val.Panel.Assays.Count(a =>
-                            val.Plate.QcResult.AssayQcFail.GetValueOrDefault(a.LorlemexId, AssayQcFail.None) > AssayQcFail.Passed) /
+                            val.Plate.QcResult.AssayQcFail.GetValueOrDefault(a.LorlemexId, AssayQcFail.Na) > AssayQcFail.Pass) /
                         val.Panel.Assays.Count(a => !a.InternalControl),
                     ExtCtrlRange = val.PlateMetrics.InternalControlCtRanges[val.Panel.ExtCtrl().LorlemexId].CtRange.ToDisplayValue(),
                     IncCtrlMadControlSamples = val.Plate.QcResult.IncCtrlMedianAbsoluteDeviationControlSamples.ToDisplayValue(),

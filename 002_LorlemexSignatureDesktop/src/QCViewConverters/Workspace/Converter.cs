@@ -47,7 +47,7 @@ namespace Lorlemex.Signature.Desktop.QCViewConverters.Workspace
 				foreach (var sample in enumerablePlate)
 				{
 					// Ignore Plate controls
-					if (sample.Type == SampleType.PlateControl)
+					if (sample.Type == SampleType.Ipc)
 						continue;
 
 					var plateHeader = sample.ToPlateHeader(plate.PlateId);
@@ -199,7 +199,7 @@ namespace Lorlemex.Signature.Desktop.QCViewConverters.Workspace
 			// Ct display produces no limit rows.
 			switch (displayType)
 			{
-				case DisplayType.Npx:
+				case DisplayType.NpxValue:
 					rowList.Add(new LodRow { LodType = LodType.LodNpx, DataCells = lodData.LodsNpx });
 					break;
 				case DisplayType.Quantified:

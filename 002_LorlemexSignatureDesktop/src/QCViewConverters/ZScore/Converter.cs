@@ -75,9 +75,9 @@ public static class Converter
     {
         return dataPoints.Sum(dp => displayType switch
         {
-            DisplayType.NPX => dp.NpxValue,
-            DisplayType.Concentration => dp.QuantifiedValue,
-            DisplayType.DCt => dp.CtCap,
+            DisplayType.NpxValue => dp.NpxValue,
+            DisplayType.Quantified => dp.QuantifiedValue,
+            DisplayType.CtCapValue => dp.CtCap,
             _ => throw new ArgumentException($"Invalid display type: {displayType}")
         });
     }
@@ -108,7 +108,7 @@ public static class Converter
         {
             // Equals against a null selectedPanelId matches no plate, so this branch then returns
             // an empty list.
-            plates.AddRange(project.GetPlates(PlateFilter.UserIncluded).Where(p => p.PanelId.Equals(selectedPanelId)).OrderBy(p => p.SortOrderHelper).ToList());
+            plates.AddRange(project.GetPlates(PlateFilter.IncludedPlates).Where(p => p.PanelId.Equals(selectedPanelId)).OrderBy(p => p.SortOrderHelper).ToList());
         }
 
         return plates;
