@@ -1,6 +1,7 @@
 using Lorlemex.Signature.Common;
 using Lorlemex.Signature.Common.domain;
 using Lorlemex.Signature.Common.Services.PanelService;
+using Lorlemex.Signature.Core.Interface;
 using Lorlemex.Signature.Core.Storage;
 using Lorlemex.Signature.Storage;
 
@@ -11,7 +12,7 @@ namespace Lorlemex.Signature.Core;
 /// </summary>
 public static class ProjectFactory
 {
-    public static Project CreateProject(string projectPath, IPanelService panelService, ProductType productType, ProjectName name)
+    public static IProject CreateProject(string projectPath, IPanelService panelService, ProductType productType, ProjectName name)
     {
         return new Project(projectPath, panelService, productType, name, new History(), false);
     }
@@ -19,7 +20,7 @@ public static class ProjectFactory
     /// <summary>
     /// Reads the project file and every plate file it lists, checking their checksums.
     /// </summary>
-    public static Project LoadProject(string projectPath, IPanelService panelService)
+    public static IProject LoadProject(string projectPath, IPanelService panelService)
     {
         var saver = new ProjectFileSaver(panelService);
         var projectDto = saver.LoadProject(projectPath);
@@ -32,7 +33,7 @@ public static class ProjectFactory
     /// <summary>
     /// Writes a legacy .oaf or .npx project as a project in projectPath and loads it from there.
     /// </summary>
-    public static Project MigrateProject(string oldProjectPath, string projectPath, IPanelService panelService)
+    public static IProject MigrateProject(string oldProjectPath, string projectPath, IPanelService panelService)
     {
         new ProjectFileSaver(panelService).MigrateProject(oldProjectPath, projectPath);
         return LoadProject(projectPath, panelService);

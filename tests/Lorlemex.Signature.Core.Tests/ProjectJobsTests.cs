@@ -136,7 +136,7 @@ public class ProjectJobsTests
             LegacyFiles.WriteOaf(w, 18, "Old study", Enumerable.Repeat("", 11).ToArray(), [new LegacyFiles.Plate("P1", 3, false, 6, samples)], "T48TST", 1, 2);
         var folder = Path.Combine(Directory.CreateTempSubdirectory("projects").FullName, "Old study");
 
-        var project = ProjectFactory.MigrateProject(oaf, folder, panelService);
+        var project = (Project)ProjectFactory.MigrateProject(oaf, folder, panelService);
         Normalizations.NormalizeProject(project);
 
         Assert.True(File.Exists(Path.Combine(folder, "project.osp")));

@@ -15,7 +15,7 @@ public static class ExceptionExtensions
     private static ILogger s_logger;
     private static ApplicationConfig s_applicationConfig;
     
-    public static void Configure(ILogger logger, ApplicationConfig applicationConfig)
+    public static void Configure(this ILogger logger, ApplicationConfig applicationConfig)
     {
         s_logger = logger;
         s_applicationConfig = applicationConfig;

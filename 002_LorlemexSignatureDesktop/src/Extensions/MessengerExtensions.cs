@@ -33,7 +33,7 @@ public static class MessengerExtensions
     /// </exception>
     public static void Register<TMessage>(this IMessenger messenger, IAsyncRecipient<TMessage> recipient)
         where TMessage : AsyncMessage =>
-        messenger.Register(
+        messenger.Register<IAsyncRecipient<TMessage>, TMessage>(
             recipient,
             static (r,message) =>
             {

@@ -21,8 +21,8 @@ namespace Lorlemex.Signature.Desktop.QCViewConverters
         /// A point with no LOD verdict (null) is treated as not below LOD.
         /// </summary>
         public static bool LessThanLod(DataPoint d) => d.BelowLod() ?? false;
-        public static bool IsMissing(DataPoint d) => double.IsNaN(d.NpxValue);
-        public static bool IsAutoFailed(DataPoint d) => d.DataPointQcFail.HasFlag(DataPointQcFail.QcDataPointInstrumentFail) || d.DataPointQcFail.HasFlag(DataPointQcFail.QcDataPointValue999);
+        public static bool IsMissing(this DataPoint d) => double.IsNaN(d.NpxValue);
+        public static bool IsAutoFailed(this DataPoint d) => d.DataPointQcFail.HasFlag(DataPointQcFail.QcDataPointInstrumentFail) || d.DataPointQcFail.HasFlag(DataPointQcFail.QcDataPointValue999);
 
         public static string DataToDisplay(DataPoint dataPoint, DisplayType displayType, bool isDataPoint999Fail) =>
             displayType switch
@@ -33,13 +33,13 @@ namespace Lorlemex.Signature.Desktop.QCViewConverters
                 _ => throw new SwitchExpressionException(displayType)
             };
 
-        public static string CtToDisplay(DataPoint dataPoint) 
+        public static string CtToDisplay(this DataPoint dataPoint) 
         {
             bool isDataPoint999Fail = dataPoint.DataPointQcFail.HasFlag(DataPointQcFail.QcDataPointValue999);
             return ToDisplayValue(dataPoint.CtRaw, isDataPoint999Fail);
         }
 
-        public static List<Sample> SortByColumn(Plate plate)
+        public static List<Sample> SortByColumn(this Plate plate)
         {
             var sortedList = new SortedList<int, Sample>();
             foreach (var sample in plate.Samples)
@@ -68,6 +68,15 @@ namespace Lorlemex.Signature.Desktop.QCViewConverters
             else
                 return plate.Samples.OrderByDescending(s => s.IfcInletChipOrder.Value.Value).ToList();
         }
+
+        /// <summary>
+        /// Assays in the order of their chip inlets, in the same direction as SortByChip orders the
+        /// samples.
+        /// </summary>
+        public static List<Assay> SortByChipOrder(this List<Assay> assays, ProductType productType) =>
+            productType == ProductType.Target96
+                ? assays.OrderBy(a => a.Index).ToList()
+                : assays.OrderByDescending(a => a.Index).ToList();
 
         public static string ToDisplayValue(double d, bool ctMissing = false)
         {

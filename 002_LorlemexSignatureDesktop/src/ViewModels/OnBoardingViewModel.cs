@@ -114,7 +114,7 @@ public partial class OnBoardingViewModel : ViewModelBase, INavigableView, Commun
 
             // Any result other than No counts as consent, so a dismissed or cancelled dialog still
             // allows the overwrite.
-            return overwriteConfirmation != ConfirmationResult.No;
+            return overwriteConfirmation != Models.ConfirmationResult.No;
         }
 
         // No folder exists yet, so there is nothing to overwrite and no dialog is shown.

@@ -1,3 +1,4 @@
+using CommunityToolkit.Mvvm.Messaging;
 using Lorlemex.Signature.Desktop.Enums;
 using Lorlemex.Signature.Desktop.Messages;
 

@@ -241,7 +241,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
                 yield break;
             }
 
-            var presentWells = Samples.Select(x => (x.PlateRow, x.PlateColumn));
+            var presentWells = Samples.Select(x => (row: x.PlateRow, col: x.PlateColumn));
             var cols = Enumerable.Range(1, 12).ToList();
 
             var nonPresentWells = Enumerable.Range(1, 8).SelectMany(row => cols, (row, col) => (row, col)).ToList().Except(presentWells);
@@ -295,7 +295,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             HasData = false;
             QuantAvailable = false;
             Assays = new ObservableCollection<PlateDataAssayModel>();
-            Samples = new List<Common.domain.legacy.SampleVM>();
+            Samples = new List<Lorlemex.Signature.Common.domain.legacy.SampleVM>();
             ShowCtrlAssayTitle = false;
         }
 

@@ -228,7 +228,7 @@ public partial class QcSummaryViewModel : ViewModelBase,
     {
         if (isBusy)
         {
-            _isBusyService.SetBusy(isBusy: true);
+            _isBusyService.SetBusy(indeterminate: false);
             _isBusyService.SetProgressbarText(Resources.ProgressBarProcessing);
             // Reports a fixed progress value of 1, not real progress, while the table loads.
             _isBusyService.ReportProgress(1);

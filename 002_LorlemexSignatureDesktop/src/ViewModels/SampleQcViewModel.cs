@@ -73,8 +73,8 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             // Study samples come first, ordered by column and then row, so the plot reads down
             // each column of the plate in turn.
             var firstItems = plate.Samples.Where(s => s.Type == SampleType.Sample)
-                .OrderBy(s => s.WellIndex.GetColumn())
-                .ThenBy(s => s.WellIndex.GetRow())
+                .OrderBy(s => s.WellIndex.Column)
+                .ThenBy(s => s.WellIndex.Row)
                 .ToList();
 
             // Index where study samples end and controls begin; with no study samples this is 0
@@ -85,8 +85,8 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             // the same column-then-row order.
             firstItems.AddRange(plate.Samples
                 .Where(s => s.Type != SampleType.Sample && s.Type != SampleType.Ipc)
-                .OrderBy(s => s.WellIndex.GetColumn())
-                .ThenBy(s => s.WellIndex.GetRow()));
+                .OrderBy(s => s.WellIndex.Column)
+                .ThenBy(s => s.WellIndex.Row));
 
             var scatterPlotInfoItems = new List<ScatterPlotInfoItem>();
             foreach (var sample in firstItems)

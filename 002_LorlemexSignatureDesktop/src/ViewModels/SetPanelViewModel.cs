@@ -46,7 +46,7 @@ public partial class SetPanelViewModel(
             .Select(panelNameGroup => new PanelSelectionGroupModel(
                 panelNameGroup.Key,
                 [.. panelNameGroup
-                    .Select(p => new PanelSelectionModel(p.Id, p.PanelVersion))
+                    .Select(p => new PanelSelectionModel(p.Id!.Value, p.PanelVersion!.Value))
                     .OrderBy(p => p.PanelVersion.Value)
                     .Reverse()],
                 panelNameGroup.First().NormalizationType))];

@@ -23,7 +23,7 @@ namespace Lorlemex.Signature.Desktop.Views
             base.OnLoaded(e);
 
             HeadlessViewModel? viewModel = DataContext as HeadlessViewModel ?? throw new InvalidOperationException();
-            TopLevel? topLevel = GetTopLevel(this);
+            TopLevel? topLevel = TopLevel.GetTopLevel(this);
             try
             {
                 await viewModel.OpenExistingProject();

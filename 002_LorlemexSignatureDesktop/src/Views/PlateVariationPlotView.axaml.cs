@@ -42,7 +42,7 @@ public partial class PlateVariationPlotView : ViewBase
         AvaPlot.UserInputProcessor.DoubleLeftClickBenchmark(false);
 
         var plateMetricItems = GetDataContext<PlateVariationPlotViewModel>().BoxPlotInfo;
-        var xAxisLabels = plateMetricItems.BoxPlotInfos.Select(item => item.Panel).ToList();
+        var xAxisLabels = plateMetricItems.BoxPlotInfos.Select(item => item.PlateId.Value).ToList();
         var xAxisTicks = new NumericManual();
 
         for(var i = 0; i < plateMetricItems.BoxPlotInfos.Count; ++i)
@@ -150,6 +150,24 @@ public partial class PlateVariationPlotView : ViewBase
         }
 
         return closestMatch;
+    }
+
+    /// <summary>
+    /// Shows the sample closest to the pointer within the box under it, and marks it in the plot.
+    /// </summary>
+    private void SetTooltipInfo(BoxPlotInfo boxPlotInfo, Pixel pointerPixel)
+    {
+        if (boxPlotInfo.BoxPlotInfos.Count == 0) return;
+        var x = AvaPlot.Plot.GetCoordinates(pointerPixel).X;
+        var box = boxPlotInfo.BoxPlotInfos[GetXCoordinate(x, boxPlotInfo.BoxPlotInfos.Count)];
+        if (box.SampleSumCoordinates.Count == 0) return;
+        var (sampleId, coordinates) = FindClosestDataPoint(pointerPixel, box);
+        var viewModel = GetDataContext<PlateVariationPlotViewModel>();
+        viewModel.PlateId = box.PlateId.Value;
+        viewModel.SampleId = sampleId.Value;
+        viewModel.SampleSum = coordinates.Y.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+        _highlightedMarker.Location = coordinates;
+        _highlightedMarker.IsVisible = true;
     }
 
     private static double Distance(Pixel pointerPixel, Pixel sampleDatapointPixel)

@@ -15,7 +15,7 @@ namespace Lorlemex.Signature.Desktop.Views
         {
             InitializeComponent();
             _args = args;
-            Title = Resources.AboutViewLicensingInformation;
+            Title = Assets.Resources.AboutViewLicensingInformation;
             CloseButton.IsVisible = CheckApproval();
             // The checkbox starts disabled in the markup and the submit button's enabled state is
             // bound to the checkbox, so accepting means scrolling to the end and then ticking.

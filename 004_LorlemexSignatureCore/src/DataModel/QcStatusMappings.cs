@@ -13,7 +13,7 @@ public static class QcStatusMappings
     /// Expression-bodied, so every read builds a fresh list; changing the returned list never
     /// alters the table, and each access allocates.
     /// </summary>
-    public static List<(RunQcWarn runQcWarn, SampleControlType sampleControlType)> QcRunValidRepScMappings => new()
+    public static List<(RunQcWarn Status, SampleControlType ControlType)> QcRunValidRepScMappings => new()
         {
             (RunQcWarn.QcRunValidRepSc1, SampleControlType.SampleControl1),
             (RunQcWarn.QcRunValidRepSc2, SampleControlType.SampleControl2),
@@ -21,20 +21,14 @@ public static class QcStatusMappings
             (RunQcWarn.QcRunValidRepSc4, SampleControlType.SampleControl4),
         };
 
-    /// <summary>
-    /// The second tuple element is named sampleControlType even though it holds a NormalizerType.
-    /// </summary>
-    public static List<(RunQcWarn runQcWarn, NormalizerType sampleControlType)> QcRunValidRepPcMappings => new()
+    public static List<(RunQcWarn Status, NormalizerType ControlType)> QcRunValidRepPcMappings => new()
         {
             (RunQcWarn.QcRunValidRepPcA, NormalizerType.A),
             (RunQcWarn.QcRunValidRepPcB, NormalizerType.B),
             (RunQcWarn.QcRunValidRepPcC, NormalizerType.C),
         };
 
-    /// <summary>
-    /// The first tuple element is named runQcWarn although it holds an AssayQcWarn.
-    /// </summary>
-    public static List<(AssayQcWarn runQcWarn, SampleControlType sampleControlType)> QcAssayValidRepScMappings => new()
+    public static List<(AssayQcWarn Status, SampleControlType ControlType)> QcAssayValidRepScMappings => new()
         {
             (AssayQcWarn.QcAssayValidRepSc1, SampleControlType.SampleControl1),
             (AssayQcWarn.QcAssayValidRepSc2, SampleControlType.SampleControl2),
@@ -42,7 +36,7 @@ public static class QcStatusMappings
             (AssayQcWarn.QcAssayValidRepSc4, SampleControlType.SampleControl4),
         };
 
-    public static List<(AssayQcWarn assayQcWarn, SampleControlType sampleControlType)> QcAssayCvScMappings => new()
+    public static List<(AssayQcWarn Status, SampleControlType ControlType)> QcAssayCvScMappings => new()
         {
             (AssayQcWarn.QcAssayCvSc1, SampleControlType.SampleControl1),
             (AssayQcWarn.QcAssayCvSc2, SampleControlType.SampleControl2),
@@ -54,7 +48,7 @@ public static class QcStatusMappings
     /// Each assay table keeps the same control-type order, Invalid, Negative, Nonconformer,
     /// Inclusion, so the sets line up entry by entry.
     /// </summary>
-    public static List<(AssayQcWarn assayQcWarn, SampleControlType sampleControlType)> QcAssayAccuracyScMappings =>
+    public static List<(AssayQcWarn Status, SampleControlType ControlType)> QcAssayAccuracyScMappings =>
         new()
         {
             (AssayQcWarn.QcAssayAccuracySc1, SampleControlType.SampleControl1),
@@ -67,14 +61,14 @@ public static class QcStatusMappings
     /// The only table keyed by AssayQcFail rather than a warning; these deviations count as
     /// failures.
     /// </summary>
-    public static List<(AssayQcFail assayQcFail, NormalizerType sampleControlType)> QcAssayValidRepPcMappings => new()
+    public static List<(AssayQcFail Status, NormalizerType ControlType)> QcAssayValidRepPcMappings => new()
         {
             (AssayQcFail.QcAssayValidRepPcA, NormalizerType.A),
             (AssayQcFail.QcAssayValidRepPcB, NormalizerType.B),
             (AssayQcFail.QcAssayValidRepPcC, NormalizerType.C),
         };
 
-    public static List<(AssayQcWarn assayQcWarn, NormalizerType sampleControlType)> QcAssayCvPcMappings => new()
+    public static List<(AssayQcWarn Status, NormalizerType ControlType)> QcAssayCvPcMappings => new()
         {
             (AssayQcWarn.QcAssayCvPcA, NormalizerType.A),
             (AssayQcWarn.QcAssayCvPcB, NormalizerType.B),

@@ -82,7 +82,7 @@ public interface IProject
     /// </summary>
     IEnumerable<PlateId> ImportSampleManifest(string filePath, IEnumerable<SampleManifestFileType>? validTypes = null);
 
-    IEnumerable<Plate> GetPlates(PlateFilter filter);
+    IEnumerable<Plate> GetPlates(PlateFilter filter = PlateFilter.All);
     void CleanUp();
 
     void ExcludePlate(Plate plate);

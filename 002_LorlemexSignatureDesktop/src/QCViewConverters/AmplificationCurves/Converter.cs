@@ -32,7 +32,7 @@ public static class Converter
 
         foreach (var plate in plates)
         {
-            Common.DataModel.ManualQcState manualQcState = plate.GetManualQcState(true);
+            Lorlemex.Signature.Common.DataModel.ManualQcState manualQcState = plate.GetManualQcState(true);
             var qcResult = plate.QcResult;
             foreach (var sample in plate.SortByColumn())
             {
@@ -126,7 +126,7 @@ public static class Converter
         Plate plate,
         SelectionType selectionType)
     {
-        Common.DataModel.ManualQcState manualQcState = plate.GetManualQcState(true);
+        Lorlemex.Signature.Common.DataModel.ManualQcState manualQcState = plate.GetManualQcState(true);
         var qcResult = plate.QcResult;
         List<AssayHeaderModel> assayHeaders = new();
         foreach (var a in assays)

@@ -15,7 +15,7 @@ public static class Converter
     /// Builds one summary row per plate in the current project, ordered by panel name and then by
     /// SortOrderHelper. Plate metrics are refreshed on a worker thread before any row reads them.
     /// </summary>
-    public static async Task<IEnumerable<QcSummaryTableModel>> ToQcSummaryTable(ProjectManager manager, Guid? instanceId)
+    public static async Task<IEnumerable<QcSummaryTableModel>> ToQcSummaryTable(this ProjectManager manager, Guid? instanceId)
     {
         var project = manager.CurrentProject as Project;
         var plates = project.GetPlates(PlateFilter.All).ToList();
@@ -62,13 +62,13 @@ public static class Converter
                         val.Panel.Assays.Count(a => !a.InternalControl),
                     ExtCtrlRange = val.PlateMetrics.InternalControlCtRanges[val.Panel.ExtCtrl().LorlemexId].CtRange.ToDisplayValue(),
                     IncCtrlMadControlSamples = val.Plate.QcResult.IncCtrlMedianAbsoluteDeviationControlSamples.ToDisplayValue(),
-                    IncCtrlMadControlSamplesFailed = val.Plate.QcResult.RunQcStatus.HasFlag(IncCtrlMadControl),
+                    IncCtrlMadControlSamplesFailed = val.Plate.QcResult.RunQcStatus.HasFlag(QcRunMadIncCtrlStrip),
                     IncCtrlMadCustomerSamples = val.Plate.QcResult.IncCtrlMedianAbsoluteDeviationCustomerSamples.ToDisplayValue(),
-                    IncCtrlMadCustomerSamplesFailed = val.Plate.QcResult.RunQcStatus.HasFlag(IncCtrlMadCustomer),
+                    IncCtrlMadCustomerSamplesFailed = val.Plate.QcResult.RunQcStatus.HasFlag(QcRunMadIncSamples),
                     DetCtrlMadControlSamples = val.Plate.QcResult.DetCtrlMedianAbsoluteDeviationControlSamples.ToDisplayValue(),
-                    DetCtrlMadControlSamplesFailed = val.Plate.QcResult.RunQcStatus.HasFlag(DetCtrlMadControl),
+                    DetCtrlMadControlSamplesFailed = val.Plate.QcResult.RunQcStatus.HasFlag(QcRunMadDetCtrlStrip),
                     DetCtrlMadCustomerSamples = val.Plate.QcResult.DetCtrlMedianAbsoluteDeviationCustomerSamples.ToDisplayValue(),
-                    DetCtrlMadCustomerSamplesFailed = val.Plate.QcResult.RunQcStatus.HasFlag(DetCtrlMadCustomer),
+                    DetCtrlMadCustomerSamplesFailed = val.Plate.QcResult.RunQcStatus.HasFlag(QcRunMadDetSamples),
                     IncCtrlRange = val.PlateMetrics.InternalControlCtRanges[val.Panel.IncCtrl().LorlemexId].CtRange.ToDisplayValue(),
                     DetCtrlRange = val.PlateMetrics.InternalControlCtRanges[val.Panel.DetCtrl().LorlemexId].CtRange.ToDisplayValue()
                 });

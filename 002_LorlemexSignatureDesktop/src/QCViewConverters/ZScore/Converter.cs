@@ -41,7 +41,7 @@ public static class Converter
             {
                 // "All assays" keeps data points from every assay; any other name keeps only the
                 // assay whose DisplayName matches it exactly.
-                var nonNanDataPoints = sample.GetAllDataPoints(false).Where(dp => !dp.IsNaN(displayType) && (assayDisplayName == "All assays" || dp.Assay.DisplayName == assayDisplayName)).ToList();
+                var nonNanDataPoints = sample.GetAllDataPoints(false).Where(dp => !dp.IsNaN(displayType) && (assayDisplayName == "All assays" || ((Assay)dp.Assay).DisplayName == assayDisplayName)).ToList();
                 if (nonNanDataPoints.Count == 0)
                 {
                     // A skipped sample still advances sampleNumber, so the x positions of the

@@ -1,4 +1,4 @@
-namespace Lorlemex.Signature.Desktop.Enums;
+namespace Lorlemex.Signature.Desktop.Messages;
 
 public enum OverlayView
 {
