@@ -1,6 +1,6 @@
 namespace Lorlemex.Signature.Common;
 
-public readonly record struct PlateId
+public readonly record struct PlateId : IComparable<PlateId>
 {
     public string Value { get; }
 
@@ -10,6 +10,8 @@ public readonly record struct PlateId
             throw new ArgumentException("PlateId cannot be empty.");
         Value = value;
     }
+
+    public int CompareTo(PlateId other) => string.CompareOrdinal(Value, other.Value);
 
     public override string ToString() => Value;
 }
