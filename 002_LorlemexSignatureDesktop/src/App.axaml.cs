@@ -7,7 +7,10 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Data.Core.Plugins;
 using Avalonia.Markup.Xaml;
+using Avalonia.Styling;
 using Avalonia.Threading;
+
+using CompiledAvaloniaXaml;
 
 using CommunityToolkit.Mvvm.ComponentModel;
 
@@ -39,7 +42,24 @@ public class App : Application
         AppHost.Start();
     }
 
-    public override void Initialize() => AvaloniaXamlLoader.Load(this);
+    /// <summary>
+    /// The program's own styles and the SampleQcHelpText help text exist only as compiled code
+    /// (CompiledAvaloniaXaml.mn); they are added after the XAML has loaded, because they look up the
+    /// converters and the Verity theme's brushes that it brings.
+    /// </summary>
+    public override void Initialize()
+    {
+        AvaloniaXamlLoader.Load(this);
+
+        var serviceProvider = new AppServiceProvider(this);
+        var appStyles = new Styles();
+        mn.cgt(serviceProvider, appStyles);
+        Styles.Add(appStyles);
+
+        var helpTexts = new ResourceDictionary();
+        mn.AddHelpTexts(serviceProvider, helpTexts);
+        Resources.MergedDictionaries.Add(helpTexts);
+    }
 
     /// <summary>
     /// Throws instead of returning null, so a service that was never registered fails at the call
