@@ -12,8 +12,8 @@ public class CtrlClickBehavior : Behavior<Button>
     protected override void OnAttached() {
         base.OnAttached();
         // Listens on bubbling PointerPressed to record Ctrl before the button's click reaches the
-        // view model.
-        AssociatedObject?.AddHandler(InputElement.PointerPressedEvent, OnPointerPressed, RoutingStrategies.Bubble);
+        // view model. The button marks the press handled itself, so handled events are included.
+        AssociatedObject?.AddHandler(InputElement.PointerPressedEvent, OnPointerPressed, RoutingStrategies.Bubble, handledEventsToo: true);
     }
 
     protected override void OnDetaching() {

@@ -145,7 +145,7 @@ public class TableSelectionStateWorkSpace
     }
 
     // Return a unique list of all selected data points in a plate
-    public IReadOnlyList<(WellIndex, LorlemexId)> GetSelectedDataPoints(PlateId plateId) {
+    public IReadOnlyList<(WellIndex sampleIndex, LorlemexId lorlemexId)> GetSelectedDataPoints(PlateId plateId) {
         // Only single-clicked data points are returned, not those implied by selected samples or
         // assays.
         return GetSelectedDataPoints().Where(dp => dp.Item1.Item1 == plateId)

@@ -6,6 +6,7 @@ using Lorlemex.Signature.Core;
 using Lorlemex.Signature.Desktop.Common;
 using Lorlemex.Signature.Desktop.QCViewConverters;
 using Lorlemex.Signature.Common.domain.DataModel;
+using Lorlemex.Signature.Common.domain.enumerations;
 using Lorlemex.Signature.Desktop.ViewModels;
 
 namespace Lorlemex.Signature.Desktop.Extensions;
@@ -25,7 +26,7 @@ public static class TableSelectionStateExtensions
     public static ManualQcState UpdateManualQcState(this TableSelectionStateWorkSpace selectionState, WorkspaceReasonResult result, Plate plate, QcResult qcResult)
     {
         // The plate is only read here; the caller decides whether to store the returned state.
-        var manualQcState = plate.GetManualQcState(readOnly: true);
+        var manualQcState = plate.GetManualQcState(copy: true);
         foreach (var selectedLorlemexId in selectionState.GetSelectedAssays())
         {
             switch (result.WorkSpaceAction)
@@ -77,14 +78,14 @@ public static class TableSelectionStateExtensions
     }
 
     /// <summary>
-    /// Throws when automatic QC flagged the assay above Ok and it is not already manually failed.
+    /// Throws when automatic QC flagged the assay above Pass and it is not already manually failed.
     /// An assay that is already failed manually may be failed again, which updates its reason. The
     /// qcResult indexer must contain the id.
     /// </summary>
     private static void AssertNotAutoFailed(QcResult qcResult, ManualQcState manualQcState, LorlemexId lorlemexId)
     {
         var isFailedManually = manualQcState.IsAssayFailed(lorlemexId);
-        var isFailedAuto = qcResult.AssayQcFail[lorlemexId] > QcMatrixWarning.Ok;
+        var isFailedAuto = qcResult.AssayQcFail[lorlemexId] > AssayQcFail.Pass;
         if (isFailedAuto && !isFailedManually)
         {
             throw new SignatureException("It is not possible to fail an assay that has already been failed by Automatic QC.");
@@ -96,7 +97,7 @@ public static class TableSelectionStateExtensions
         // Single throws if no sample, or more than one, has this well index.
         var sample = plate.Samples.Single(s => s.WellIndex == wellIndex);
         var isFailedManually = manualQcState.IsSampleFailed(wellIndex);
-        var isFailedAuto = qcResult.SampleQcFail[sample] > QcMatrixWarning.Ok;
+        var isFailedAuto = qcResult.SampleQcFail[sample] > SampleQcFail.Pass;
         if (isFailedAuto && !isFailedManually)
         {
             throw new SignatureException("It is not possible to fail a sample that has already been failed by Automatic QC.");
@@ -108,7 +109,7 @@ public static class TableSelectionStateExtensions
         // Single throws unless exactly one sample sits at the well and exactly one of its data
         // points belongs to this assay.
         var dataPoint = plate.Samples.Single(s => s.WellIndex == wellIndex).GetAllDataPoints().Single(dp => dp.Assay.LorlemexId == lorlemexId);
-        if (dataPoint.IsAutoFailed())
+        if (Helper.IsAutoFailed(dataPoint))
         {
             throw new SignatureException("It is not possible to fail a data point that has already been failed by Automatic QC.");
         }

@@ -316,7 +316,7 @@ public partial class WorkspaceView : ViewBase
             Name = "SampleTypeSelector",
             Width = 260,
             Margin = new Thickness(24, 0, 0, 0),
-            ItemTemplate = new FuncDataTemplate<object>((_, _) => BuildSampleTypeItem())
+            ItemTemplate = CreateNameTemplate()
         };
         nameScope.Register("SampleTypeSelector", sampleTypeSelector);
         sampleTypeSelector.Bind(ItemsControl.ItemsSourceProperty, new Binding("AvailableSampleTypes"));
@@ -439,8 +439,7 @@ public partial class WorkspaceView : ViewBase
             Name = "ColumnScrollViewer",
             HorizontalScrollBarVisibility = ScrollBarVisibility.Hidden,
             VerticalScrollBarVisibility = ScrollBarVisibility.Disabled,
-            Content = CreateItemsControl(null, "ColumnHeaders", BuildColumnHeadersPanel,
-                new FuncDataTemplate<WorkspaceModels.ColumnHeader>((_, _) => BuildColumnHeaderCell()))
+            Content = CreateItemsControl(null, "ColumnHeaders", CreateHorizontalItemsPanel(), CreateAssayHeaderTemplate())
         };
         nameScope.Register("ColumnScrollViewer", columnScrollViewer);
         Grid.SetRow(columnScrollViewer, 0);
@@ -456,8 +455,7 @@ public partial class WorkspaceView : ViewBase
             Name = "PlateScrollViewer",
             HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled,
             VerticalScrollBarVisibility = ScrollBarVisibility.Hidden,
-            Content = CreateItemsControl("alternating", "PlateHeaders", BuildPlateHeadersPanel,
-                new FuncDataTemplate<WorkspaceModels.PlateHeader>((_, _) => BuildPlateHeaderCell()))
+            Content = CreateItemsControl("alternating", "PlateHeaders", CreateVerticalItemsPanel(), CreatePlateHeaderTemplate())
         };
         nameScope.Register("PlateScrollViewer", plateScrollViewer);
         Grid.SetRow(plateScrollViewer, 1);
@@ -474,8 +472,7 @@ public partial class WorkspaceView : ViewBase
             Name = "RowScrollViewer",
             HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled,
             VerticalScrollBarVisibility = ScrollBarVisibility.Hidden,
-            Content = CreateItemsControl("alternating", "RowHeaders", BuildRowHeadersPanel,
-                new FuncDataTemplate<WorkspaceModels.RowHeader>((_, _) => BuildRowHeaderCell()))
+            Content = CreateItemsControl("alternating", "RowHeaders", CreateVerticalItemsPanel(), CreateSampleHeaderTemplate())
         };
         nameScope.Register("RowScrollViewer", rowScrollViewer);
         Grid.SetRow(rowScrollViewer, 1);
@@ -492,8 +489,7 @@ public partial class WorkspaceView : ViewBase
             Name = "DataScrollViewer",
             HorizontalScrollBarVisibility = ScrollBarVisibility.Auto,
             VerticalScrollBarVisibility = ScrollBarVisibility.Auto,
-            Content = CreateItemsControl("spreadsheet-alternating", "Data", BuildDataRowsPanel,
-                new FuncDataTemplate<WorkspaceModels.Row>((_, _) => BuildDataRow()))
+            Content = CreateItemsControl("spreadsheet-alternating", "Data", CreateVerticalItemsPanel(), CreateDataRowTemplate())
         };
         nameScope.Register("DataScrollViewer", dataScrollViewer);
         Grid.SetRow(dataScrollViewer, 1);
@@ -511,7 +507,7 @@ public partial class WorkspaceView : ViewBase
 
         // The LOD row headers sit outside any scroll viewer, so they stay fixed while the LOD data
         // scrolls sideways.
-        var lodRowHeaders = CreateItemsControl("alternating", "LodRowHeaders", BuildLodRowHeadersPanel,
+        var lodRowHeaders = CreateItemsControl("alternating", "LodRowHeaders", CreateVerticalItemsPanel(),
             new FuncDataTemplate<WorkspaceModels.LodRowHeader>((_, _) => BuildLodRowHeaderCell()));
         Grid.SetColumn(lodRowHeaders, 0);
         lodGrid.Children.Add(lodRowHeaders);
@@ -521,7 +517,7 @@ public partial class WorkspaceView : ViewBase
             Name = "LodDataScrollViewer",
             HorizontalScrollBarVisibility = ScrollBarVisibility.Hidden,
             VerticalScrollBarVisibility = ScrollBarVisibility.Disabled,
-            Content = CreateItemsControl("spreadsheet-alternating", "LodData", BuildLodDataRowsPanel,
+            Content = CreateItemsControl("spreadsheet-alternating", "LodData", CreateVerticalItemsPanel(),
                 new FuncDataTemplate<WorkspaceModels.LodRow>((_, _) => BuildLodDataRow()))
         };
         nameScope.Register("LodDataScrollViewer", lodDataScrollViewer);
@@ -537,6 +533,14 @@ public partial class WorkspaceView : ViewBase
         NameScope.SetNameScope(this, nameScope);
         nameScope.Complete();
     }
+
+    // The named controls the main part uses, found in the scope BuildLayout registers them in.
+    private ScrollViewer DataScrollViewer => this.FindControl<ScrollViewer>("DataScrollViewer")!;
+    private ScrollViewer PlateScrollViewer => this.FindControl<ScrollViewer>("PlateScrollViewer")!;
+    private ScrollViewer RowScrollViewer => this.FindControl<ScrollViewer>("RowScrollViewer")!;
+    private ScrollViewer ColumnScrollViewer => this.FindControl<ScrollViewer>("ColumnScrollViewer")!;
+    private ScrollViewer LodDataScrollViewer => this.FindControl<ScrollViewer>("LodDataScrollViewer")!;
+    private ComboBox SampleTypeSelector => this.FindControl<ComboBox>("SampleTypeSelector")!;
 
     /// <summary>
     /// Looks in this view's own resource scope first, then in the application's resources. Returns
@@ -608,14 +612,14 @@ public partial class WorkspaceView : ViewBase
     }
 
     /// <summary>
-    /// The panel factory runs through a FuncTemplate, so each ItemsControl gets its own panel
-    /// instance. A null class name adds no style class.
+    /// The panel template is a FuncTemplate, so each ItemsControl gets its own panel instance. A
+    /// null class name adds no style class.
     /// </summary>
-    private static ItemsControl CreateItemsControl(string? className, string itemsPath, Func<Panel?> buildPanel, IDataTemplate itemTemplate)
+    private static ItemsControl CreateItemsControl(string? className, string itemsPath, ITemplate<Panel?> itemsPanel, IDataTemplate itemTemplate)
     {
         var itemsControl = new ItemsControl
         {
-            ItemsPanel = new FuncTemplate<Panel?>(buildPanel),
+            ItemsPanel = itemsPanel,
             ItemTemplate = itemTemplate
         };
         if (className is not null)

@@ -21,7 +21,7 @@ public partial class WorkspaceView : ViewBase
     private static RelativeSource UserControlAncestor() =>
         new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(UserControl) };
 
-    private static Button CreateDataPointCell()
+    private static Button CreateDataCellView()
     {
         var button = new Button();
         button.Classes.Add("cell");
@@ -50,7 +50,7 @@ public partial class WorkspaceView : ViewBase
         new VirtualizingStackPanel { Orientation = Orientation.Vertical };
 #endif
 
-    private static TextBlock CreateRowHeader()
+    private static TextBlock BuildLodRowHeaderCell()
     {
         var text = new TextBlock();
         text.Classes.Add("row-header");
@@ -58,7 +58,7 @@ public partial class WorkspaceView : ViewBase
         return text;
     }
 
-    private static ItemsControl CreateDataRow()
+    private static ItemsControl BuildLodDataRow()
     {
         var row = new ItemsControl();
         row.Bind(ItemsControl.ItemsSourceProperty, new Binding("DataCells"));

@@ -14,6 +14,8 @@ public partial class WorkspaceView : ViewBase
     public WorkspaceView()
     {
         InitializeComponent();
+        // The XAML is only a shell; the layout and its named controls are built in code.
+        BuildLayout();
 
         // The handler is attached directly to each scroll viewer, so the wheel event is marked
         // handled there before it can scroll the viewer or reach its parents.
@@ -95,15 +97,15 @@ public partial class WorkspaceView : ViewBase
         // The action itself is stored for each reason, if any is provided. 
         // Not intended to be flexible or modularised but it is what it is.
         var initialResult = new WorkspaceReasonResult { WorkSpaceAction = WorkSpaceAction.Reset, Reason = ""};
-        // Reset doubles as the "do nothing" value: selecting Reset skips the dialog, and a dialog
-        // result carrying Reset means the user backed out, so both paths end before committing.
+        // Reset skips the dialog and is committed with an empty reason; a dialog result carrying
+        // Cancel means the user backed out.
         var resultToConfirm = _viewModel.SelectedAction.WorkSpaceAction != WorkSpaceAction.Reset ? 
             await new WorkspaceReasonDialog(_viewModel.SelectedAction.WorkSpaceAction)
                 .ShowDialog<WorkspaceReasonResult>((MainWindow)TopLevel.GetTopLevel(this)) :
             initialResult;
 
-        // Nothing is committed for Reset, whichever way it was reached.
-        if (resultToConfirm.WorkSpaceAction == WorkSpaceAction.Reset)
+        // Nothing is committed for Cancel.
+        if (resultToConfirm.WorkSpaceAction == WorkSpaceAction.Cancel)
         {
             return;
         }

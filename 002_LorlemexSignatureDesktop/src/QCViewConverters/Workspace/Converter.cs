@@ -11,6 +11,7 @@ using Lorlemex.Signature.Desktop.Infrastructure;
 using Lorlemex.Signature.Desktop.Models;
 using Lorlemex.Signature.Desktop.Models.Workspace;
 using LodEntry = Lorlemex.Signature.Desktop.Models.Workspace.LodEntry;
+using LodRow = Lorlemex.Signature.Desktop.Models.Workspace.LodRow;
 
 namespace Lorlemex.Signature.Desktop.QCViewConverters.Workspace
 {
