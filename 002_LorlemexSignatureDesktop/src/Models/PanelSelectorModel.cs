@@ -5,12 +5,16 @@ using Lorlemex.Verity.Controls.Interfaces;
 
 namespace Lorlemex.Signature.Desktop.Models;
 
-/// <summary>
-/// PanelId, Name and SubNodes have getters only and no constructor sets them, so they stay at their
-/// defaults.
-/// </summary>
 public class PanelSelectorModel : ITreeNode
 {
+    public PanelSelectorModel(PanelId panelId, string name, IEnumerable<ITreeNode> subNodes)
+    {
+        PanelId = panelId;
+        Name = name;
+        NodeId = NodeIdFactory.FromString(panelId.Value);
+        SubNodes = new ObservableCollection<ITreeNode>(subNodes);
+    }
+
     /// <summary>
     /// Uniquely identifies the Node. The Panels psName for this implementation, that is only one per node.
     /// </summary>

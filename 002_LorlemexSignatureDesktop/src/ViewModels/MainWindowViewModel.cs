@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using Lorlemex.Signature.Desktop.Common;
+using Lorlemex.Signature.Desktop.Enums;
 using Lorlemex.Signature.Desktop.Infrastructure;
 using Lorlemex.Signature.Desktop.Messages;
 using Lorlemex.Signature.Desktop.Services;
@@ -12,7 +13,7 @@ public partial class MainWindowViewModel : ViewModelBase, IRecipient<ToggleOverl
     /// <summary>
     /// Created per window view model and owns the view switching for its lifetime.
     /// </summary>
-    private ViewSwitcher ViewSwitcher { get; }
+    public ViewSwitcher ViewSwitcher { get; }
     [ObservableProperty]
     private bool _overlayShown;
 

@@ -174,7 +174,7 @@ public partial class SideBarViewModel : ViewModelBase,
 
   public void Receive(ToggleOverlayMessage message)
   {
-    OverlayShown = message.OverlayView != Overlay.None;
+    OverlayShown = message.OverlayView != OverlayView.None;
   }
 
   public void Receive(ContextChangedMessage message)
