@@ -76,10 +76,12 @@ public partial class TopBarView : MainViewComponent
     }
 
     /// <summary>
-    /// The export also saves the project, so unsaved changes are confirmed first.
+    /// The export also saves the project, so unsaved changes are confirmed first. The parameter is
+    /// an object because a method bound as a command may take only an object parameter.
     /// </summary>
-    public async Task ExportDataReport(FileType fileType)
+    public async Task ExportDataReport(object parameter)
     {
+        var fileType = (FileType)parameter;
         var viewModel = GetDataContext<TopBarViewModel>();
         if (await viewModel.IsProjectModifiedAsync() && await viewModel.HasUserRequestedCancellation())
             return;
