@@ -166,7 +166,8 @@ public partial class SideBarViewModel : ViewModelBase,
         EventType.ProjectClosed or 
         EventType.ProjectUnloaded or 
         EventType.SignatureChanged or 
-        EventType.PanelVersionModified:
+        EventType.PanelVersionModified or
+        EventType.RunUnitAdded or EventType.RunUnitDeleted or EventType.RunUnitModified:
         Refresh();
         break;
     }
