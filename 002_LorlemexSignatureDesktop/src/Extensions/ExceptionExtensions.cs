@@ -26,6 +26,13 @@ public static class ExceptionExtensions
     
     private static void TaskScheduler_UnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
     {
+        // An exception thrown on the UI thread also faults the dispatcher operation's task, so it
+        // arrives here again after the dispatcher handler has handled it.
+        if (e.Exception.InnerExceptions.All(inner => inner.Data.Contains(nameof(Handle))))
+        {
+            return;
+        }
+
         // The event fires on the finalizer thread; posting to the UI thread lets Handle open a
         // dialog.
         Dispatcher.UIThread.Post(() =>
@@ -53,6 +60,7 @@ public static class ExceptionExtensions
     {
         // Log exception
         exception.AddToLog();
+        exception.Data[nameof(Handle)] = true;
 
         // Unobserved task exceptions arrive wrapped, so the first inner exception is shown
         // instead; the full aggregate has already been logged above.
