@@ -2,7 +2,7 @@ namespace Lorlemex.Signature.Desktop.Models;
 
 public enum HeatmapSortOrder
 {
-    Chip,
     Row,
     Column,
+    Chip,
 }

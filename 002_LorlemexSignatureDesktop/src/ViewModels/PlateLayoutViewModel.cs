@@ -81,8 +81,7 @@ public partial class PlateLayoutViewModel : ViewModelBase, IApplicationView, IRe
     [RelayCommand]
     private void ToggleHelpText() => ShowHelpText = !ShowHelpText;
 
-    [RelayCommand]
-    private void DeletePlateLayout()
+    public void DeletePlateLayout()
     {
         if (SelectedPlateLayout is not { } plateId) return;
         if (_projectManager.CurrentProject.GetPlates().Any(p => p.PlateId == plateId))

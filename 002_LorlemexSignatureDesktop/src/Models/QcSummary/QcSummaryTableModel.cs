@@ -86,7 +86,7 @@ public class QcSummaryTableModel(
 
                 project.SetQcReviewed(plate, value);
                 projectManager_.OnProjectAndSelectionChanged(
-                    EventType.ProjectAndQCPlwSelectionChange,
+                    EventType.RunUnitModified,
                     InstanceId!.Value,
                     [plate.Id]);
                 WeakReferenceMessenger.Default.Send(
@@ -135,7 +135,7 @@ public class QcSummaryTableModel(
                 }
 
                 projectManager_.OnProjectAndSelectionChanged(
-                    EventType.ProjectAndQCPlwSelectionChange,
+                    EventType.RunUnitModified,
                     InstanceId!.Value,
                     [plate.Id]);
                 // The toast uses the plate's own string form, not PlateId as the QC-review toast

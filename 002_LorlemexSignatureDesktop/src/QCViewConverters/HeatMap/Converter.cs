@@ -29,7 +29,7 @@ internal static class Converter
     private static List<Plate> GetSelectedPlates(Project project, SelectionContext selectionContext)
     {
         // Handle specific run unit selection
-        if (selectionContext.SelectionType is not SelectionType.None)
+        if (selectionContext.SelectionType is SelectionType.RunUnit)
             return [project.GetPlateByRunUnitId(selectionContext.RunUnitId!.Value)];
 
         // Default behavior when no run units are selected
@@ -44,7 +44,7 @@ internal static class Converter
         List<Plate> plates;
         switch (selectionContext.SelectionType)
         {
-            case SelectionType.None:
+            case SelectionType.Panel:
                 plates = project.GetPlates(PlateFilter.IncludedPlates)
                                 .Where(p => p.PanelId == selectionContext.PanelId)
                                 .OrderBy(p => p.SortOrderHelper)
@@ -54,7 +54,7 @@ internal static class Converter
                 plates = [project.GetPlateByRunUnitId(selectionContext.RunUnitId!.Value)];
                 break;
             default:
-                // Selection types other than None and RunUnit are rejected.
+                // Selection types other than Panel and RunUnit are rejected.
                 throw new Exception("Invalid selection context for raw intensity heatmap.");
         }
 

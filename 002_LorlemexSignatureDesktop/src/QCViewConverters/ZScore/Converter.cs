@@ -77,7 +77,7 @@ public static class Converter
         {
             DisplayType.NpxValue => dp.NpxValue,
             DisplayType.Quantified => dp.QuantifiedValue,
-            DisplayType.CtCapValue => dp.CtCap,
+            DisplayType.CtValue => dp.CtCap,
             _ => throw new ArgumentException($"Invalid display type: {displayType}")
         });
     }

@@ -41,6 +41,8 @@ namespace Lorlemex.Signature.Desktop.ViewModels.QCViews
         private bool _hasData;
         [ObservableProperty]
         private bool _showHelpText;
+        [ObservableProperty]
+        private string _selectedPanelTitle;
 
         public PlateAndPanelMetricsViewModel(ProjectManager projectManager, IsBusyService isBusyService)
         {
@@ -96,6 +98,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels.QCViews
             var panelMetrics = project.PanelMetrics[plate.PanelId];
 
             NormalizationMethod = project.NormalizationMethod.ToPanelSpecificName(project.ProductType);
+            SelectedPanelTitle = $"{project.GetSelectedPanel(plate.PanelId).Name} - {plate.PlateId}";
             PlatesInPanel = panelMetrics.NumberOfPlates;
             SamplesInPanel = panelMetrics.NumberOfCustomerSamples;
             SamplesInSelectedPlate = plateMetrics.NumberOfCustomerSamples;
