@@ -197,6 +197,8 @@ public class QcViewsTests
         App.GetService<IProjectService>().DeletePlates([Plate(pm).Id], Guid.NewGuid());
         await Until(() => !sidebar.AvailableSelections.Single().SubNodes.Any());
         Assert.True(details.IsPlateNull);
+        var variation = await Show<PlateVariationViewModel>(QcViews.PlateVariation, v => v.Assays is not null);
+        Assert.False(variation.CurrentSelectionHasData);
     }
 
     [AvaloniaFact]

@@ -84,10 +84,10 @@ public partial class PlateVariationViewModel : MultipleRunUnitsViewModelBase, IA
     /// is only offered for absolute-quantification panels, so any other panel falls back to
     /// VariationFromMedian.
     /// </summary>
-    private void UpdateSelection(Plate plate, NormalizationMethod normalizationMethod)
+    private void UpdateSelection(PanelId panelId, NormalizationMethod normalizationMethod)
     {
         NormalizationMethod = normalizationMethod.GetDisplayName();
-        var panel = _projectManager.CurrentProject.GetSelectedPanel(plate.PanelId);
+        var panel = _projectManager.CurrentProject.GetSelectedPanel(panelId);
         var assays = new List<string>
         {
             AllAssays,
@@ -141,11 +141,9 @@ public partial class PlateVariationViewModel : MultipleRunUnitsViewModelBase, IA
         // view.
         _isUpdatingSelection = true;
         if (currentContext.SelectionType == SelectionType.RunUnit)
-            UpdateSelection(project.GetPlateByRunUnitId(currentContext.RunUnitId!.Value), project.NormalizationMethod);
+            UpdateSelection(project.GetPlateByRunUnitId(currentContext.RunUnitId!.Value).PanelId, project.NormalizationMethod);
         if (currentContext.SelectionType == SelectionType.Panel)
-            UpdateSelection(
-                project.GetPlates().First(p => p.PanelId == currentContext.PanelId),
-                project.NormalizationMethod);
+            UpdateSelection(currentContext.PanelId!.Value, project.NormalizationMethod);
         _isUpdatingSelection = false;
     }
 
