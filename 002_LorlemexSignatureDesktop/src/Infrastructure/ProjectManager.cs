@@ -131,7 +131,7 @@ public class ProjectManager
     {
         return Task.Run(() =>
         {
-            var selectedPath = FileExtensions.GetProjectFolder(projectPath);
+            var selectedPath = FileOperations.ProjectFile(projectPath).GetProjectFolder();
             var loadedProject = ProjectFactory.LoadProject(selectedPath, _panelService);
             SetCurrentProject(loadedProject);
             // Normalization runs after SetCurrentProject because it works on CurrentProject.
@@ -147,7 +147,7 @@ public class ProjectManager
     {
         return Task.Run(() =>
         {
-            return ProjectFactory.LoadProject(FileExtensions.GetProjectFolder(projectPath), _panelService);
+            return ProjectFactory.LoadProject(FileOperations.ProjectFile(projectPath).GetProjectFolder(), _panelService);
         });
     }
 
@@ -207,18 +207,16 @@ public class ProjectManager
 
     private static void CopyRawProbeFamAndAmpCurveFiles(string sourceProjectPath, string suffix)
     {
-        var sourceAmpCurvesPath = sourceProjectPath + "\\amplification_curves";
-        var sourceRawProbeFamPath = sourceProjectPath + "\\raw_probe_fam";
+        var sourceAmpCurvesPath = System.IO.Path.Join(sourceProjectPath, "amplification_curves");
+        var sourceRawProbeFamPath = System.IO.Path.Join(sourceProjectPath, "raw_probe_fam");
 
         var sourceAmpFiles = System.IO.Directory.EnumerateFiles(sourceAmpCurvesPath);
         var sourceRawProbeFamFiles = System.IO.Directory.EnumerateFiles(sourceRawProbeFamPath);
 
         foreach (var currentFile in sourceAmpFiles)
         {
-            // fileName keeps its leading backslash, so it can be appended straight to the target
-            // folder path.
-            var fileName = currentFile.Substring(currentFile.LastIndexOf('\\'));
-            var targetFileName = sourceProjectPath + suffix + "\\amplification_curves" + fileName;
+            var fileName = System.IO.Path.GetFileName(currentFile);
+            var targetFileName = System.IO.Path.Join(sourceProjectPath + suffix, "amplification_curves", fileName);
 
             if (!System.IO.File.Exists(targetFileName))
             {
@@ -228,8 +226,8 @@ public class ProjectManager
 
         foreach (var currentFile in sourceRawProbeFamFiles)
         {
-            var fileName = currentFile.Substring(currentFile.LastIndexOf('\\'));
-            var targetFileName = sourceProjectPath + suffix + "\\raw_probe_fam" + fileName;
+            var fileName = System.IO.Path.GetFileName(currentFile);
+            var targetFileName = System.IO.Path.Join(sourceProjectPath + suffix, "raw_probe_fam", fileName);
 
             if (!System.IO.File.Exists(targetFileName))
             {

@@ -40,7 +40,7 @@ public class HeadlessViewModel : ViewModelBase, ILauncherView
             var projectPath = CmdLineArguments[0];
 
             // Rejects the path before loading so a bad folder surfaces as a SignatureException.
-            if (!projectPath.IsValidProjectFolder())
+            if (!Storage.FileOperations.ProjectFile(projectPath).IsValidProjectFolder())
             {
                 throw new SignatureException($"Project files in the path {projectPath} does not exist");
             }

@@ -79,13 +79,13 @@ public partial class HistoryViewModel : ViewModelBase, IApplicationView, IRecipi
 	{
 		switch (message.Type)
 		{
-			case EventType.ProjectDespatch:
-			case EventType.Workstation:
-			case EventType.ProjectReturn:
-			case EventType.ProjectClose:
-			case EventType.ProjectClear:
-			case EventType.ProjectResetCloseDown:
-			case EventType.PrintJobs:
+			case EventType.ProjectModified:
+			case EventType.RunUnitModified:
+			case EventType.RunUnitAdded:
+			case EventType.RunUnitDeleted:
+			case EventType.PanelVersionModified:
+			case EventType.PlateLayoutAddedOrDeleted:
+			case EventType.NormalizationChanged:
 				// A view without focus is only marked dirty, so it is not rebuilt while hidden.
 				if (HasFocus) 
 					Refresh();

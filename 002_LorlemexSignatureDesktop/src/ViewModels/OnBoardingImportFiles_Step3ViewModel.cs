@@ -309,10 +309,9 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             {
                 try
                 {
-                    // The argument is treated as a folder and joined with a backslash. For
-                    // example, folder "C:\out" and a template whose string form is "Flex" give
-                    // "C:\out\Flex.xlsx".
-                    var destination = $"{file}\\{template}.xlsx";
+                    // The argument is treated as a folder. For example, folder "C:\out" and a
+                    // template whose string form is "Flex" give "C:\out\Flex.xlsx".
+                    var destination = Path.Join(file, $"{template}.xlsx");
                     if (Path.Exists(destination))
                     {
                         Messenger.Send(new ToastMessage($"The file already exist, {destination}.", AlertType.Warning));
