@@ -131,7 +131,7 @@ public class ProjectManager
     {
         return Task.Run(() =>
         {
-            var selectedPath = FileOperations.ProjectFile(projectPath).GetProjectFolder();
+            var selectedPath = projectPath;
             var loadedProject = ProjectFactory.LoadProject(selectedPath, _panelService);
             SetCurrentProject(loadedProject);
             // Normalization runs after SetCurrentProject because it works on CurrentProject.
@@ -147,7 +147,7 @@ public class ProjectManager
     {
         return Task.Run(() =>
         {
-            return ProjectFactory.LoadProject(FileOperations.ProjectFile(projectPath).GetProjectFolder(), _panelService);
+            return ProjectFactory.LoadProject(projectPath, _panelService);
         });
     }
 

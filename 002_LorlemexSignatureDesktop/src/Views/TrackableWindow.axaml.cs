@@ -83,7 +83,9 @@ namespace Lorlemex.Signature.Desktop.Views
                 }
                 if (_processed)
                 {
-                    mainWindow.Close();
+                    // Posted, so the dialog has finished closing first; an unfinished dialog would
+                    // cancel the application shutdown that closing the main window starts.
+                    Avalonia.Threading.Dispatcher.UIThread.Post(mainWindow.Close);
                 }
                 // else early cancelled = do nothing
             }
