@@ -84,7 +84,7 @@ public class QcViewsTests
         project.Save(folder);
 
         var projectManager = App.GetService<ProjectManager>();
-        await projectManager.LoadProject(Path.Combine(folder, "project.osp"));
+        await projectManager.LoadProject(folder);
         _main?.UnregisterAll();
         _main = App.GetService<MainWindowViewModel>();
         if (selectPlate)
