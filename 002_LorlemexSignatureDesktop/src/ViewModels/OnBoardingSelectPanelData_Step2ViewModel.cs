@@ -72,4 +72,9 @@ public partial class OnBoardingSelectPanelData_Step2ViewModel : ViewModelBase, I
     }
 
     public bool SendProjectEventMessageOnClose { get; set; }
+
+    /// <summary>
+    /// This step is only shown by the new-project wizard, so its Back button is always shown.
+    /// </summary>
+    public bool StartupFlow => true;
 }

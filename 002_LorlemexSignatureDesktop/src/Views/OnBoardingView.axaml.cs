@@ -66,9 +66,10 @@ public partial class OnBoardingView : BaseWindow
         }
 
         // Close() is only called once the user has confirmed; a cancelled dialog leaves the window
-        // open with _shouldClose still false.
+        // open with _shouldClose still false. It is posted, so the dialog has finished closing
+        // first; an unfinished dialog would cancel the application shutdown this close starts.
         if (_shouldClose)
-            Close();
+            Avalonia.Threading.Dispatcher.UIThread.Post(Close);
     }
 
     private async Task<bool> HandleSaveWithoutRunDataAsync()
