@@ -340,7 +340,7 @@ public class ProjectJobsDesktopTests
             step1.Next();
             Pump();
             var step2 = (OnBoardingSelectPanelData_Step2ViewModel)wizard.CurrentPage;
-            var panel = step2.SetPanelViewModel.Panels.Single();
+            var panel = step2.SetPanelViewModel.Panels.Single(p => p.PanelName == "Test panel T48TST");
             step2.SetPanelViewModel.UpdateSelectedPanelVersion(panel.PanelVersions.Single(v => v.PanelVersion.Value == 1));
             Assert.True(step2.IsFormValid);
             if (toStep3) step2.Next();
