@@ -201,7 +201,7 @@ public partial class OverviewTableViewModel : ViewModelBase
 
         // The query is deferred and re-evaluated against the project each time a page is built.
         _samplesToColumn = project.GetPlates(PlateFilter.All).SelectMany(p => p.Samples)
-            .Where(s => !s.IsValid && s.Type == SampleType.Sample).DistinctBy(s => s.SampleId).OrderBy(s => s.SampleId);
+            .Where(s => !s.IsValid && s.Type == SampleType.Sample).DistinctBy(s => s.SampleId).OrderBy(s => s.SampleId.Value);
     }
 
     #endregion
