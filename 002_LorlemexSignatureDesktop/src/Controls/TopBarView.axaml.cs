@@ -76,14 +76,14 @@ public partial class TopBarView : MainViewComponent
     }
 
     /// <summary>
-    /// The export also saves the project, so unsaved changes are confirmed first. The parameter is
+    /// The export also saves the project, so unsaved changes are confirmed and saved first. The parameter is
     /// an object because a method bound as a command may take only an object parameter.
     /// </summary>
     public async Task ExportDataReport(object parameter)
     {
         var fileType = (FileType)parameter;
         var viewModel = GetDataContext<TopBarViewModel>();
-        if (await viewModel.IsProjectModifiedAsync() && await viewModel.HasUserRequestedCancellation())
+        if (await viewModel.IsProjectModifiedAsync() && (await viewModel.HasUserRequestedCancellation() || !await viewModel.SaveProject()))
             return;
 
         var file = await TopLevel.GetTopLevel(this)!.SelectReportFileAsync(fileType, viewModel.GetProjectName());

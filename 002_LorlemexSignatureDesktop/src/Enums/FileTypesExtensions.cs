@@ -32,6 +32,7 @@ namespace Lorlemex.Signature.Desktop.Enums
             {
                 Title = title,
                 SuggestedFileName = filename,
+                DefaultExtension = pattern[2..],
                 FileTypeChoices =
                 [
                     new FilePickerFileType(type)
