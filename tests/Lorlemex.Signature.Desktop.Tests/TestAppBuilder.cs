@@ -4,6 +4,8 @@ using Avalonia.Headless;
 using Lorlemex.Signature.Desktop;
 
 [assembly: AvaloniaTestApplication(typeof(Lorlemex.Signature.Desktop.Tests.TestAppBuilder))]
+// The tests share one App, host and ProjectManager, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Lorlemex.Signature.Desktop.Tests;
 
