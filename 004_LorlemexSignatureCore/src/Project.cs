@@ -22,6 +22,7 @@ namespace Lorlemex.Signature.Core;
 public class Project : IProject
 {
     private readonly IPanelService _panelService;
+    private readonly ProjectFileSaver _saver;
     private readonly History _history;
     private readonly Dictionary<PanelId, Panel> _panels = new();
     private readonly List<UncommitedState> _uncommittedStates = [];
@@ -48,6 +49,7 @@ public class Project : IProject
     {
         ProjectPath = studyPath;
         _panelService = panelService;
+        _saver = new ProjectFileSaver(panelService);
         ProductType = productType;
         _name = name;
         _history = history;
@@ -187,25 +189,24 @@ public class Project : IProject
         if (string.IsNullOrWhiteSpace(ProjectPath))
             throw new SignatureException("The project has no folder to be saved in.");
 
-        var saver = new ProjectFileSaver(_panelService);
         // Deleting the files of removed plates first also creates the folders the moves need.
         var runUnitIds = Plates.Select(p => p.Id).ToList();
-        saver.DeleteUnusedPlates(runUnitIds, ProjectPath);
-        saver.DeleteUnusedAmpCurves(runUnitIds, ProjectPath);
-        saver.DeleteUnusedRawProbeFam(runUnitIds, ProjectPath);
+        _saver.DeleteUnusedPlates(runUnitIds, ProjectPath);
+        _saver.DeleteUnusedAmpCurves(runUnitIds, ProjectPath);
+        _saver.DeleteUnusedRawProbeFam(runUnitIds, ProjectPath);
 
         var checksums = new Dictionary<RunUnitId, string>();
         foreach (var plate in Plates)
         {
             var plateDto = plate.Into();
-            saver.MoveAmpCurvesFromTemp(plateDto, ProjectPath, Id.ToString());
-            saver.MoveRawProbeFamFromTemp(plateDto, ProjectPath, Id.ToString());
-            checksums[plate.Id] = saver.SavePlate(plateDto, ProjectPath);
+            _saver.MoveAmpCurvesFromTemp(plateDto, ProjectPath, Id.ToString());
+            _saver.MoveRawProbeFamFromTemp(plateDto, ProjectPath, Id.ToString());
+            checksums[plate.Id] = _saver.SavePlate(plateDto, ProjectPath);
         }
 
         PlateChecksums = checksums;
         _history.StoreItems();
-        saver.SaveProject(this.Into(), ProjectPath);
+        _saver.SaveProject(this.Into(), ProjectPath);
         InitChecksum();
     }
 
@@ -220,13 +221,13 @@ public class Project : IProject
     public bool IsModified => _checksum == null || _checksum != CurrentChecksum();
 
     private string CurrentChecksum() =>
-        new ProjectFileSaver(_panelService).GenerateProjectChecksum(this.Into(), Plates.Select(p => p.Into()).ToList());
+        _saver.GenerateProjectChecksum(this.Into(), Plates.Select(p => p.Into()).ToList());
 
     public PlateAmplificationCurves? GetPlateAmplificationCurves(RunUnitId runUnitId)
     {
         var plate = GetPlateByRunUnitId(runUnitId);
         if (plate.AmpCurvesChecksum is null) return null;
-        return new ProjectFileSaver(_panelService)
+        return _saver
             .LoadPlateAmpCurves(ProjectPath, runUnitId, plate.AmpCurvesChecksum, Id.ToString()).Into(plate);
     }
 
@@ -234,7 +235,7 @@ public class Project : IProject
     {
         var plate = GetPlateByRunUnitId(runUnitId);
         if (plate.RawProbeFamChecksum is null) return null;
-        return new ProjectFileSaver(_panelService)
+        return _saver
             .LoadPlateRawProbeFam(ProjectPath, runUnitId, plate.RawProbeFamChecksum, Id.ToString()).Into(plate);
     }
 
@@ -383,15 +384,14 @@ public class Project : IProject
     {
         var layouts = plateIds.Select(GetPlateLayout).ToList();
         var plates = run.Into(panels, layouts);
-        var saver = new ProjectFileSaver(_panelService);
         var state = new UncommitedState(transactionId);
         foreach (var (plate, runUnit) in plates.Zip(run.RunUnits))
         {
             if (runUnit.AmpCurveSamples.Count > 0)
-                plate.AmpCurvesChecksum = saver.SavePlateAmpCurves(
+                plate.AmpCurvesChecksum = _saver.SavePlateAmpCurves(
                     runUnit.AmpCurveSamples.ConvertToStorageAmpCurvePlate(plate.Id), Id.ToString());
             if (runUnit.RawProbeFamSamples.Count > 0)
-                plate.RawProbeFamChecksum = saver.SavePlateRawProbeFam(
+                plate.RawProbeFamChecksum = _saver.SavePlateRawProbeFam(
                     runUnit.RawProbeFamSamples.ConvertToStorageRawProbeFamPlate(plate.Id), Id.ToString());
             state.AddPlate(plate);
         }
@@ -406,16 +406,11 @@ public class Project : IProject
         foreach (var plate in state.Plates)
         {
             if (!SelectedPanels.ContainsKey(plate.PanelId))
-                UpdateSelectedPanel(plate.PanelId, GetPanelVersionOf(plate));
+                throw new SignatureException($"The panel of plate {plate.PlateId} is not selected in the project.");
             Plates.Add(plate);
             Audit(AuditItem.Create(string.Format(AuditReason.ImportedRunUnit, plate.RunName, plate.PlateId), AuditAction.ImportedRunUnit));
         }
     }
-
-    private static PanelVersion GetPanelVersionOf(Plate plate) =>
-        plate.Samples.SelectMany(s => s.GetAllDataPoints(true)).Select(dp => dp.Assay).OfType<Assay>().Any()
-            ? throw new SignatureException($"The panel of plate {plate.PlateId} is not selected in the project.")
-            : default;
 
     /// <summary>
     /// Gives the plate the samples of another plate layout, well by well.
