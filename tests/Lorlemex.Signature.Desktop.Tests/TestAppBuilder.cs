@@ -2,6 +2,8 @@ using Avalonia;
 using System.Reflection;
 using Avalonia.Headless;
 using Lorlemex.Signature.Desktop;
+using Lorlemex.Signature.Desktop.Extensions;
+using Microsoft.Extensions.Logging;
 
 [assembly: AvaloniaTestApplication(typeof(Lorlemex.Signature.Desktop.Tests.TestAppBuilder))]
 // The tests share one App, host and ProjectManager, so they run one at a time.
@@ -22,7 +24,12 @@ public class TestAppBuilder
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
         return AppBuilder.Configure<App>()
             .UseSkia()
-            .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
+            .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false })
+            // The exception helpers log through the program's logger, as Program.InitiateServices sets
+            // it; the unobserved-task handler it also adds opens error dialogs, which need the main
+            // window this session lacks, so only the logger is set.
+            .AfterSetup(_ => typeof(ExceptionExtensions).GetField("s_logger", BindingFlags.NonPublic | BindingFlags.Static)!
+                .SetValue(null, App.GetService<ILogger>()));
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using Avalonia.Headless.XUnit;
 using Avalonia.Platform.Storage;
 using Avalonia.Threading;
+using CommunityToolkit.Mvvm.Messaging;
 using Lorlemex.Signature.Common;
 using Lorlemex.Signature.Common.Services.PanelService;
 using Lorlemex.Signature.Core;
@@ -14,6 +15,7 @@ using Lorlemex.Signature.Desktop.Services;
 using Lorlemex.Signature.Desktop.ViewModels;
 using Lorlemex.Signature.Import;
 using Lorlemex.Signature.Tests.Helpers;
+using Lorlemex.Verity.Controls;
 using Microsoft.Extensions.Logging.Abstractions;
 
 namespace Lorlemex.Signature.Desktop.Tests;
@@ -32,17 +34,22 @@ public class TopBarJobsTests
     private static string Run(string runName) => Target48Files.WriteTemp("run.csv",
         Target48Files.RunCsv((s, a) => a == 47 ? 15 : 20 + a / 100.0, (s, a) => s == 2 && a == 47 ? "Fail" : "Pass", runName));
 
-    private static async Task<(ProjectManager, TopBarViewModel, OverlayViewSwitcher)> Open()
+    private static Task<(ProjectManager, TopBarViewModel, OverlayViewSwitcher)> Open() => Open(ProductType.Target48,
+        Target48Files.PanelXml([1, 2]), Target48Files.PanelId, Target48Files.ManifestCsv(), Run("RUN1"), Manifest("PLATE2"));
+
+    private static async Task<(ProjectManager, TopBarViewModel, OverlayViewSwitcher)> Open(ProductType product, string panelXml,
+        string panelIdValue, string manifest, string run, params string[] moreManifests)
     {
         TestAppBuilder.InitSettings();
-        App.GetService<IPanelDtoRepository>().ImportPanelData([PanelFiles.WriteTemp("panel.xml", Target48Files.PanelXml([1, 2]))], NullLogger.Instance);
-        var project = (Project)ProjectFactory.CreateProject("", App.GetService<IPanelService>(), ProductType.Target48, new ProjectName("Study"));
-        var panelId = new PanelId(Target48Files.PanelId);
+        App.GetService<IPanelDtoRepository>().ImportPanelData([PanelFiles.WriteTemp("panel.xml", panelXml)], NullLogger.Instance);
+        var project = (Project)ProjectFactory.CreateProject("", App.GetService<IPanelService>(), product, new ProjectName("Study"));
+        var panelId = new PanelId(panelIdValue);
         project.UpdateSelectedPanel(panelId, new PanelVersion(1));
-        var plateIds = project.ImportSampleManifest(Target48Files.WriteTemp("manifest.csv", Target48Files.ManifestCsv())).ToList();
-        project.ImportSampleManifest(Manifest("PLATE2"));
+        var plateIds = project.ImportSampleManifest(Target48Files.WriteTemp("manifest.csv", manifest)).ToList();
+        foreach (var path in moreManifests)
+            project.ImportSampleManifest(path);
         var transaction = Guid.NewGuid();
-        project.CreatePlates(new RunImport().Import(Run("RUN1"), ProductType.Target48, CustomMappingAction.None), [project.GetSelectedPanel(panelId)], plateIds, transaction);
+        project.CreatePlates(new RunImport().Import(run, product, CustomMappingAction.None), [project.GetSelectedPanel(panelId)], plateIds, transaction);
         project.CommitPlates(transaction);
         Normalizations.NormalizeProject(project);
         var folder = Path.Combine(Directory.CreateTempSubdirectory("topbar").FullName, "Study");
@@ -95,24 +102,55 @@ public class TopBarJobsTests
     public async Task J27_ImportSampleManifestsAddsThePlateLayout()
     {
         var (pm, topBar, _) = await Open();
-        await topBar.ImportSampleManifestAsync([Manifest("PLATE4")]);
+        var toasts = new List<string>();
+        WeakReferenceMessenger.Default.Register<ToastMessage>(toasts, (_, m) => toasts.Add(m.Message));
+        await topBar.ImportSampleManifestAsync([Manifest("PLATE4"), Target48Files.WriteTemp("wrong.csv", "Well,Name\nA1,S01\n")]);
+        WeakReferenceMessenger.Default.UnregisterAll(toasts);
         Assert.Contains(pm.CurrentProject.GetAllPlateLayouts(), l => l.PlateId.Value == "PLATE4");
+        Assert.StartsWith("1 of 2 sample manifest(s) could not be imported", Assert.Single(toasts));
         Assert.True(pm.CurrentProject.IsModified);
     }
 
     [AvaloniaFact]
-    public async Task J28_J29_SetPanelVersionRenormalizesAndNormalizationIsOfferedOnlyForTarget96()
+    public async Task J28_SetPanelVersionRenormalizesAndAPanelNotInUseIsRemoved()
     {
         var (pm, topBar, overlays) = await Open();
         Assert.False(topBar.IsTarget96);
+        App.GetService<IPanelDtoRepository>().ImportPanelData([PanelFiles.WriteTemp("other.xml", PanelFiles.Xml("P0002", "T48ONC", "TARGET48", [3]))], NullLogger.Instance);
         topBar.SetPanelVersion();
         var overlay = Assert.IsType<SetPanelOverlayViewModel>(overlays.CurrentView);
-        overlay.SetPanelViewModel.InitViewModel();
-        var group = overlay.SetPanelViewModel.Panels.Single(p => p.PanelName == "Test panel T48TST");
-        overlay.SetPanelViewModel.UpdateSelectedPanelVersion(group.PanelVersions.Single(v => v.PanelVersion.Value == 2));
+        var setPanel = overlay.SetPanelViewModel;
+        setPanel.InitViewModel();
+        var group = setPanel.Panels.Single(p => p.PanelName == "Test panel T48TST");
+        setPanel.UpdateSelectedPanelVersion(group.PanelVersions.Single(v => v.PanelVersion.Value == 2));
+        var other = setPanel.Panels.Single(p => p.PanelName == "Test panel T48ONC");
+        setPanel.UpdateSelectedPanelVersion(other.PanelVersions.Single());
+        Assert.Equal(2, pm.CurrentProject.GetAllSelectedPanels().Count);
+        // The panel of the plate is in use and cannot be cleared; the other one can.
+        Assert.False(group.IsEnabled);
+        Assert.True(other.IsEnabled);
+        setPanel.RemoveSelectedPanelVersion(other);
         overlay.CloseAndSendProjectEventMessage();
+        Assert.Equal([Target48Files.PanelId], pm.CurrentProject.GetAllSelectedPanels().Keys.Select(k => k.Value));
         Assert.Equal(2, pm.CurrentProject.GetSelectedPanel(new PanelId(Target48Files.PanelId)).PanelVersion.Value);
         Assert.False(overlays.Active);
+    }
+
+    [AvaloniaFact]
+    public async Task J29_ChangingTheNormalizationOfATarget96ProjectRecomputesNpx()
+    {
+        // Ext Ctrl Ct 15; assay Ct 20 + a/100 + 0.1 (s mod 7), 2 lower for S01: NpxPcNorm = 1.4 - 0.1 (s mod 7) (+2 for S01),
+        // 3.3 for S01, whose IPC-normalized NPX that is; the median of the 88 samples is 1.1, so intensity-normalized 2.2.
+        var (pm, topBar, _) = await Open(ProductType.Target96, Target96Files.PanelXml(), Target96Files.PanelId, Target96Files.ManifestCsv(),
+            Target48Files.WriteTemp("run96.csv", Target96Files.RunCsv((s, a) => a == 95 ? 15 : 20 + a / 100.0 + s % 7 * 0.1 - (s == 1 && a <= 93 ? 2 : 0))));
+        double S01A1() => pm.CurrentProject.GetPlates(PlateFilter.All).Single().Samples.Single(s => s.SampleId.Value == "S01")
+            .GetAllDataPoints(false).Single(dp => dp.Assay.LorlemexId.Value == "OID06001").NpxValue;
+        Assert.True(topBar.IsTarget96 && topBar.IsIntensityNormalized);
+        Assert.Equal(2.2, S01A1(), 6);
+        await topBar.ChangeNormalizationCommand.ExecuteAsync(NormalizationMethod.PlateControlNormalized);
+        Assert.Equal(NormalizationMethod.PlateControlNormalized, pm.CurrentProject.NormalizationMethod);
+        Assert.Equal(3.3, S01A1(), 6);
+        Assert.False(topBar.IsIntensityNormalized);
     }
 
     [AvaloniaFact]
@@ -140,7 +178,9 @@ public class TopBarJobsTests
         var (pm, topBar, overlays) = await Open();
         topBar.AnalysisReportInput();
         var input = Assert.IsType<AnalysisReportInputOverlayViewModel>(overlays.CurrentView);
-        (input.CustomerName, input.CustomerEmail, input.ReportComment) = ("Ann Customer", "ann@example.com", "Checked");
+        (input.CustomerName, input.CustomerEmail, input.ReportComment) = ("Ann Customer", "ann.example.com", "Checked");
+        Assert.False(input.FieldsAreValid || input.Exportable);
+        input.CustomerEmail = "ann@example.com";
         Assert.True(input.FieldsAreValid && input.Exportable);
         var path = Path.Combine(Directory.CreateTempSubdirectory("report").FullName, "Study_Analysis_Report.pdf");
         await input.SaveAndExportAnalysisReportAsync(FileAt(path));

@@ -39,18 +39,23 @@ public static class Target48Files
         string.Concat(Enumerable.Range(1, 48).Select(s => $"{WellId(s)},{SampleName(s)},{SampleType(s)},A\n"));
 
     /// <summary>A run file: ct(s, a) and call(s, a) give each chamber's Ct value and instrument call.</summary>
-    public static string RunCsv(Func<int, int, double> ct, Func<int, int, string>? call = null, string runName = "RUN1")
+    public static string RunCsv(Func<int, int, double> ct, Func<int, int, string>? call = null, string runName = "RUN1") =>
+        RunTable("Ifc48x48_113x", Assays, SampleName, AssayName, ct, call, runName);
+
+    /// <summary>A run file of a square chip (size samples by size assays) of the given IFC type.</summary>
+    public static string RunTable(string ifcType, int size, Func<int, string> sampleName, Func<int, string> assayName,
+        Func<int, int, double> ct, Func<int, int, string>? call, string runName)
     {
         call ??= (_, _) => "Pass";
-        var chambers = (from s in Enumerable.Range(1, 48) from a in Enumerable.Range(1, Assays) select (s, a)).ToList();
+        var chambers = (from s in Enumerable.Range(1, size) from a in Enumerable.Range(1, size) select (s, a)).ToList();
         var lines = new List<string>
         {
             $"RunName,{runName}", "ChipBarcode,1362012345", "InstrumentId,BMK-M-10001", "RunDate,2024-05-14 13:45:00",
-            "IfcType,Ifc48x48_113x", "", "", "", "", "", "",
+            $"IfcType,{ifcType}", "", "", "", "", "", "",
             "Chamber ID,Sample Name,Sample Type,Sample rConc,Assay Name,Assay Type,Ct Value,Ct Quality,Ct Call,Ct Threshold"
         };
-        lines.AddRange(chambers.Select(c => string.Join(",", $"S{c.s:00}-A{c.a:00}", SampleName(c.s), "Unknown", "1",
-            AssayName(c.a), "Test", ct(c.s, c.a).ToString("F3", CultureInfo.InvariantCulture), "0.9", call(c.s, c.a), "0.05")));
+        lines.AddRange(chambers.Select(c => string.Join(",", $"S{c.s:00}-A{c.a:00}", sampleName(c.s), "Unknown", "1",
+            assayName(c.a), "Test", ct(c.s, c.a).ToString("F3", CultureInfo.InvariantCulture), "0.9", call(c.s, c.a), "0.05")));
         return string.Join("\n", lines) + "\n";
     }
 
