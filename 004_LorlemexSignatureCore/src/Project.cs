@@ -315,9 +315,10 @@ public class Project : IProject
     public void RemoveSelectedPanel(PanelId panelId, PanelVersion panelVersion)
     {
         if (!SelectedPanels.TryGetValue(panelId, out var current) || current != panelVersion) return;
+        var name = GetSelectedPanel(panelId).Name;
         SelectedPanels.Remove(panelId);
         _panels.Remove(panelId);
-        Audit(AuditItem.Create(string.Format(AuditReason.RemovePanelVersion, panelId), AuditAction.RemovePanelVersion));
+        Audit(AuditItem.Create(string.Format(AuditReason.RemovePanelVersion, name), AuditAction.RemovePanelVersion));
     }
 
     #endregion

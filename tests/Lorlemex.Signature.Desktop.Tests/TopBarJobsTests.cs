@@ -132,6 +132,7 @@ public class TopBarJobsTests
         setPanel.RemoveSelectedPanelVersion(other);
         overlay.CloseAndSendProjectEventMessage();
         Assert.Equal([Target48Files.PanelId], pm.CurrentProject.GetAllSelectedPanels().Keys.Select(k => k.Value));
+        Assert.Equal("Removed panel version for panel 'Test panel T48ONC'", pm.CurrentProject.GetAuditItems().Last().AuditReason);
         Assert.Equal(2, pm.CurrentProject.GetSelectedPanel(new PanelId(Target48Files.PanelId)).PanelVersion.Value);
         Assert.False(overlays.Active);
     }
