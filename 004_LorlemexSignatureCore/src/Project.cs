@@ -385,7 +385,9 @@ public class Project : IProject
     {
         var layouts = plateIds.Select(GetPlateLayout).ToList();
         var plates = run.Into(panels, layouts);
-        var state = new UncommitedState(transactionId);
+        var state = _uncommittedStates.SingleOrDefault(s => s.TransactionId == transactionId);
+        if (state == null)
+            _uncommittedStates.Add(state = new UncommitedState(transactionId));
         foreach (var (plate, runUnit) in plates.Zip(run.RunUnits))
         {
             if (runUnit.AmpCurveSamples.Count > 0)
@@ -396,8 +398,6 @@ public class Project : IProject
                     runUnit.RawProbeFamSamples.ConvertToStorageRawProbeFamPlate(plate.Id), Id.ToString());
             state.AddPlate(plate);
         }
-
-        _uncommittedStates.Add(state);
     }
 
     public void CommitPlates(Guid transactionId)

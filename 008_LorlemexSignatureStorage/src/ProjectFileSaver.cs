@@ -332,6 +332,8 @@ public class ProjectFileSaver : IProjectSaver
             project.SelectedPanels[panelId] = panelVersion;
         }
 
+        EnsureAmpCurvesPathExists(projectPath);
+        EnsureRawProbeFamPathExists(projectPath);
         // The project file and its hash are written only after every plate file. A failure part
         // way through leaves plate files on disk with no project file pointing at them.
         SaveProject(project, projectPath);
@@ -397,6 +399,8 @@ public class ProjectFileSaver : IProjectSaver
             }
         }
 
+        EnsureAmpCurvesPathExists(projectPath);
+        EnsureRawProbeFamPathExists(projectPath);
         // As in the OAF path, the project is saved last, after all plate, curve and raw files have
         // been written.
         SaveProject(project, projectPath);

@@ -39,15 +39,18 @@ public class ProjectJobsTests
         return new PanelService(repository);
     }
 
-    internal static Project CreateNormalizedProject(PanelService panelService)
+    internal static Project CreateNormalizedProject(PanelService panelService, params string[] runNames)
     {
         var project = (Project)ProjectFactory.CreateProject("", panelService, ProductType.Target48, new ProjectName("Study"));
         var panelId = new PanelId(Target48Files.PanelId);
         project.UpdateSelectedPanel(panelId, new PanelVersion(1));
         var plateIds = project.ImportSampleManifest(Target48Files.WriteTemp("manifest.csv", Target48Files.ManifestCsv())).ToList();
-        var run = new RunImport().Import(Target48Files.WriteTemp("run.csv", Target48Files.RunCsv(Ct, Call)), ProductType.Target48, CustomMappingAction.None);
         var transaction = Guid.NewGuid();
-        project.CreatePlates(run, [project.GetSelectedPanel(panelId)], plateIds, transaction);
+        foreach (var runName in runNames.DefaultIfEmpty("RUN1"))
+        {
+            var run = new RunImport().Import(Target48Files.WriteTemp("run.csv", Target48Files.RunCsv(Ct, Call, runName)), ProductType.Target48, CustomMappingAction.None);
+            project.CreatePlates(run, [project.GetSelectedPanel(panelId)], plateIds, transaction);
+        }
         project.CommitPlates(transaction);
         Normalizations.NormalizeProject(project);
         return project;
@@ -70,6 +73,14 @@ public class ProjectJobsTests
         Assert.True(plate.QcResult.AssayQcFail[A7].HasFlag(AssayQcFail.QcAssayValidRepPcA));
         Assert.True(double.IsNaN(Dp(plate, "S01", A7).NpxValue));
         Assert.Equal(AssayQcFail.Pass, plate.QcResult.AssayQcFail[A1]);
+    }
+
+    [Fact]
+    public void RunsCreatedUnderOneTransactionAreCommittedTogether()
+    {
+        var project = CreateNormalizedProject(ImportedPanels(), "RUN1", "RUN2");
+
+        Assert.Equal(["RUN1", "RUN2"], project.Plates.Select(p => p.RunName));
     }
 
     [Fact]

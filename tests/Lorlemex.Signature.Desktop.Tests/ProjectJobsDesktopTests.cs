@@ -85,6 +85,10 @@ public class ProjectJobsDesktopTests
         program.Steps1And2((OnBoardingViewModel)view.DataContext!, "NoRuns", null, toStep3: false);
         var parent = Directory.CreateTempSubdirectory("j5").FullName;
         Assert.True(await view.OverwriteExistingProject(parent) && await view.SaveProjectAsync(parent));
+        // Saved again into the same folder: Cancel in "Overwrite project?" keeps the saved project.
+        var overwrite = view.OverwriteExistingProject(parent);
+        program.Answer(ConfirmationResult.Cancel);
+        Assert.False(await overwrite);
         view.GoToWelcomeWindow();
         Assert.IsType<LauncherView>(program.Desktop.MainWindow);
         Assert.Empty(ProjectFactory.LoadProject(Path.Join(parent, "NoRuns"), App.GetService<IPanelService>()).GetPlates());
@@ -184,8 +188,8 @@ public class ProjectJobsDesktopTests
             var project = App.GetService<ProjectManager>().CurrentProject;
             Assert.Equal("Legacy " + file, project.Name.Value);
             Assert.Equal(["S01", "NC1"], project.GetPlates().Single().Samples.Select(s => s.SampleId.Value));
-            Assert.True(File.Exists(FileOperations.ProjectFile(folder)));
-            Assert.Equal(aux, Directory.Exists(FileOperations.AmpCurvesPath(folder)));
+            // As the launcher's Open existing project checks the folder before it opens it again (J7).
+            Assert.True(FileOperations.ProjectFile(folder).IsValidProjectFolder());
             await program.CloseMainWindow();
         }
     }

@@ -125,7 +125,8 @@ public class QcViewsTests
     /// Confirmation dialogs open over the desktop lifetime's main window (which the headless
     /// session lacks, so one is lent for the call); the answer closes the dialog as its buttons do.
     /// </summary>
-    private static async Task Confirm(Func<Task> action, ConfirmationResult answer)
+    /// <returns>The dialog's urgent (confirm) button text.</returns>
+    private static async Task<string> Confirm(Func<Task> action, ConfirmationResult answer)
     {
         var owner = new Window { Content = new Panel() };
         owner.Show();
@@ -135,8 +136,11 @@ public class QcViewsTests
         {
             var task = action();
             await Until(() => owner.OwnedWindows.OfType<DialogWindow>().Any());
-            owner.OwnedWindows.OfType<DialogWindow>().Single().Close(answer);
+            var dialog = owner.OwnedWindows.OfType<DialogWindow>().Single();
+            var urgent = ((Dialog)dialog.Content!).UrgentButtonText;
+            dialog.Close(answer);
             await task;
+            return urgent;
         }
         finally
         {
@@ -285,7 +289,7 @@ public class QcViewsTests
 
         await Confirm(details.DeletePlate, ConfirmationResult.Cancel);
         Assert.Single(pm.CurrentProject.GetPlates(PlateFilter.All));
-        await Confirm(details.DeletePlate, ConfirmationResult.DeletePlate);
+        Assert.Equal("Delete plate", await Confirm(details.DeletePlate, ConfirmationResult.DeletePlate));
         Assert.Empty(pm.CurrentProject.GetPlates(PlateFilter.All));
         await Until(() => details.IsPlateNull);
     }
@@ -393,6 +397,21 @@ public class QcViewsTests
     }
 
     [AvaloniaFact]
+    public async Task J19_WorkspaceAtPanelLevelShowsTheLodRowUnderItsAssays()
+    {
+        var pm = await Open(selectPlate: false);
+        pm.SelectItem(new PanelPlateStructure(new PanelId(Target48Files.PanelId), null), Guid.NewGuid());
+        var workspace = await Show<WorkspaceViewModel>(QcViews.Workspace, v => v.HasData && v.ShowPlateName);
+        var window = Render(workspace);
+        double Left(string scrollViewer, string cell) =>
+            window.GetVisualDescendants().OfType<ScrollViewer>().Single(v => v.Name == scrollViewer)
+                .GetVisualDescendants().OfType<Control>().First(c => c.Classes.Contains(cell)).TranslatePoint(default, window)!.Value.X;
+
+        Assert.Equal(Left("ColumnScrollViewer", "column-header"), Left("LodDataScrollViewer", "data"));
+        window.Close();
+    }
+
+    [AvaloniaFact]
     public async Task J19_WorkspaceRefusesAutoFailedItemsAndReportsRepeats()
     {
         var pm = await Open();
@@ -473,6 +492,8 @@ public class QcViewsTests
         var table = detectability.DetectabilityPlotTable;
         var a1 = table.MissingFrequencyModels.Single(m => m.DisplayName.EndsWith("A1")).Frequencies;
         Assert.Equal((2.5, 95, 2.5), (a1.ValidData, a1.OutsideLoq, a1.MissingData));
+        // The panel is quantified (ABS_Q): OutsideLoq counts values outside the quantification range.
+        Assert.Equal("% <> LOQ", table.OutsideLoqLegendItemText);
         var plateRow = table.DataSource.Single();
         Assert.Equal(("PLATE1", "1.75", "NaN"), (plateRow.PlateName, plateRow.LodEntries[0].Value, plateRow.LodEntries[6].Value));
     }

@@ -116,25 +116,37 @@ public class TopBarJobsTests
     {
         var (pm, topBar, overlays) = await Open();
         Assert.False(topBar.IsTarget96);
+        var sidebar = App.GetService<SideBarViewModel>();
         App.GetService<IPanelDtoRepository>().ImportPanelData([PanelFiles.WriteTemp("other.xml", PanelFiles.Xml("P0002", "T48ONC", "TARGET48", [3]))], NullLogger.Instance);
-        topBar.SetPanelVersion();
-        var overlay = Assert.IsType<SetPanelOverlayViewModel>(overlays.CurrentView);
+        SetPanelOverlayViewModel OpenOverlay()
+        {
+            topBar.SetPanelVersion();
+            var overlay = Assert.IsType<SetPanelOverlayViewModel>(overlays.CurrentView);
+            overlay.SetPanelViewModel.InitViewModel();
+            return overlay;
+        }
+        var overlay = OpenOverlay();
         var setPanel = overlay.SetPanelViewModel;
-        setPanel.InitViewModel();
         var group = setPanel.Panels.Single(p => p.PanelName == "Test panel T48TST");
         setPanel.UpdateSelectedPanelVersion(group.PanelVersions.Single(v => v.PanelVersion.Value == 2));
-        var other = setPanel.Panels.Single(p => p.PanelName == "Test panel T48ONC");
-        setPanel.UpdateSelectedPanelVersion(other.PanelVersions.Single());
+        setPanel.UpdateSelectedPanelVersion(setPanel.Panels.Single(p => p.PanelName == "Test panel T48ONC").PanelVersions.Single());
         Assert.Equal(2, pm.CurrentProject.GetAllSelectedPanels().Count);
         // The panel of the plate is in use and cannot be cleared; the other one can.
         Assert.False(group.IsEnabled);
+        overlay.CloseAndSendProjectEventMessage();
+        await Until(() => sidebar.AvailableSelections.Count == 2);
+
+        // Removed on a second visit: closing the overlay alone must tell the sidebar.
+        overlay = OpenOverlay();
+        var other = overlay.SetPanelViewModel.Panels.Single(p => p.PanelName == "Test panel T48ONC");
         Assert.True(other.IsEnabled);
-        setPanel.RemoveSelectedPanelVersion(other);
+        overlay.SetPanelViewModel.RemoveSelectedPanelVersion(other);
         overlay.CloseAndSendProjectEventMessage();
         Assert.Equal([Target48Files.PanelId], pm.CurrentProject.GetAllSelectedPanels().Keys.Select(k => k.Value));
         Assert.Equal("Removed panel version for panel 'Test panel T48ONC'", pm.CurrentProject.GetAuditItems().Last().AuditReason);
         Assert.Equal(2, pm.CurrentProject.GetSelectedPanel(new PanelId(Target48Files.PanelId)).PanelVersion.Value);
         Assert.False(overlays.Active);
+        await Until(() => sidebar.AvailableSelections.Count == 1);
     }
 
     [AvaloniaFact]

@@ -19,7 +19,7 @@ public enum ConfirmationResult
     RemoveRecentProject,
     RemovePlate,
     RemovePlates,
-    DeletePlate,
-    DeleteSeveralPlates,
+    DeletePlate = RemovePlate,
+    DeleteSeveralPlates = RemovePlates,
     ViewErrorLog,
 }

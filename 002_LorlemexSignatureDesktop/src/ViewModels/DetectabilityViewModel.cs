@@ -119,7 +119,7 @@ public partial class DetectabilityViewModel
 
         if (HasData)
         {
-            var isNpx = project.GetSelectedPanel(panelId).NormalizationType == NormalizationType.RelQ;
+            var isNpx = project.GetSelectedPanel(panelId).NormalizationType == NormalizationType.AbsQ;
             // NPX normalization labels values outside LOQ, and any other type labels values below
             // LOD.
             var outsideOfLoqLegendItemText = isNpx ? "<> LOQ" : "< LOD";

@@ -112,9 +112,7 @@ public partial class OnBoardingViewModel : ViewModelBase, INavigableView, Commun
             var overwriteConfirmation =
                 await _confirmationService.RequestConfirmationAsync(BuildDialogHelper.ForOverwrite());
 
-            // Any result other than No counts as consent, so a dismissed or cancelled dialog still
-            // allows the overwrite.
-            return overwriteConfirmation != Models.ConfirmationResult.No;
+            return overwriteConfirmation == Models.ConfirmationResult.SaveAndOverwrite;
         }
 
         // No folder exists yet, so there is nothing to overwrite and no dialog is shown.

@@ -167,6 +167,7 @@ public partial class SetPanelViewModel(
             panelGroupModel.SelectedPanel = null;
             _projectManager.CurrentProject!.RemoveSelectedPanel(panelId, panelVersion);
             ApplyState();
+            _wrapper.SendProjectEventMessageOnClose = true;
         }
         catch (Exception ex)
         {

@@ -502,14 +502,21 @@ public partial class WorkspaceView : ViewBase
         lodTableBorder.Bind(IsVisibleProperty, new Binding("ShowLodData"));
         tablesGrid.Children.Add(lodTableBorder);
 
-        var lodGrid = new Grid { ColumnDefinitions = new ColumnDefinitions("Auto,*") };
+        var lodGrid = new Grid { ColumnDefinitions = new ColumnDefinitions("Auto,Auto,*") };
         lodTableBorder.Child = lodGrid;
+
+        // Keeps the place of the table's plate column, shown with it, so the LOD cells stay under
+        // their assays.
+        var lodPlateSpace = new TextBlock { Height = 0 };
+        lodPlateSpace.Classes.Add("plate-header");
+        lodPlateSpace.Bind(IsVisibleProperty, new Binding("ShowPlateName"));
+        lodGrid.Children.Add(lodPlateSpace);
 
         // The LOD row headers sit outside any scroll viewer, so they stay fixed while the LOD data
         // scrolls sideways.
         var lodRowHeaders = CreateItemsControl("alternating", "LodRowHeaders", CreateVerticalItemsPanel(),
             new FuncDataTemplate<WorkspaceModels.LodRowHeader>((_, _) => BuildLodRowHeaderCell()));
-        Grid.SetColumn(lodRowHeaders, 0);
+        Grid.SetColumn(lodRowHeaders, 1);
         lodGrid.Children.Add(lodRowHeaders);
 
         var lodDataScrollViewer = new ScrollViewer
@@ -521,7 +528,7 @@ public partial class WorkspaceView : ViewBase
                 new FuncDataTemplate<WorkspaceModels.LodRow>((_, _) => BuildLodDataRow()))
         };
         nameScope.Register("LodDataScrollViewer", lodDataScrollViewer);
-        Grid.SetColumn(lodDataScrollViewer, 1);
+        Grid.SetColumn(lodDataScrollViewer, 2);
         // The LOD rows follow the data horizontally, so the detection-limit cells stay under the
         // matching columns. Their vertical axis is disabled.
         lodDataScrollViewer.Bind(ScrollViewer.OffsetProperty, CreateDataOffsetBinding(nameScope));
