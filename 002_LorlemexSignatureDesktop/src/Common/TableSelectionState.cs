@@ -39,6 +39,7 @@ public class TableSelectionState
     {
         _allAssays = assays;
         _allSamples = samples;
+        _allVisibleSamples = samples;
     }
 
     public void ToggleAssay(LorlemexId lorlemexId, bool ctrlPressed)
