@@ -47,8 +47,8 @@ namespace CompiledAvaloniaXaml
 
             // One transparent brush is reused for every transparent setter in this method.
             var transparent = new ImmutableSolidColorBrush(Colors.Transparent);
-            // A single immutable brush is shared by both HoverEffect rules. Immutable brushes can
-            // be reused across many controls.
+            // A single immutable brush is used by the HoverEffect pointer-over rule. Immutable
+            // brushes can be reused across many controls.
             var hoverBrush = new ImmutableSolidColorBrush(0xFF00FFFF);
 
             // The pressed style also matches the pressed class name, so code can show the pressed
@@ -252,14 +252,13 @@ namespace CompiledAvaloniaXaml
                 }
             });
 
-            // Borders with the HoverEffect class get the brush built from the packed ARGB literal
-            // above.
+            // Borders with the HoverEffect class stay transparent until the pointer is over them.
             rootInstance.Add(new Style
             {
                 Selector = Selectors.Class(Selectors.OfType(null, typeof(Border)), "HoverEffect"),
                 Setters =
                 {
-                    new Setter { Property = Border.BackgroundProperty, Value = hoverBrush }
+                    new Setter { Property = Border.BackgroundProperty, Value = transparent }
                 }
             });
 
