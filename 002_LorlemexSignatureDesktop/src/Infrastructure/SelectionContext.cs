@@ -62,7 +62,7 @@ public sealed class SelectionContext
             SelectionType = SelectionType.None;
             _current = null;
         }
-        else if (_current.PanelId == nodeToSelect.PanelId && nodeToSelect.RunUnitIds.Any())
+        else if (_current is not null && _current.PanelId == nodeToSelect.PanelId && nodeToSelect.RunUnitIds.Any())
         {
             SetFirstPlateAsContext(nodeToSelect);
         }
@@ -122,9 +122,9 @@ public sealed class SelectionContext
             }
         }
 
-        if (SelectionType == SelectionType.RunUnit && node.RunUnitIds is not null)
+        if (SelectionType == SelectionType.RunUnit && node.RunUnitIds is not null && node.RunUnitIds.Any())
         {
-            // A node with an empty run list would throw here.
+            // A node with an empty run list is skipped here.
             var firstNodeGuid = node.RunUnitIds.First();
             if (RunUnitId == firstNodeGuid)
             {
@@ -176,9 +176,8 @@ public sealed class SelectionContext
 
     private bool HasSelectedRunUnitBeenRemoved(List<IPanelPlateStructure> selections)
     {
-        // A panel-level selection has a null RunUnitId, which is never in the list, so this counts
-        // as removed.
-        return !selections
+        // A panel-level selection has a null RunUnitId, so no run counts as removed.
+        return RunUnitId is not null && !selections
             .SelectMany(s => s.RunUnitIds.Cast<RunUnitId?>())
             .Contains(RunUnitId);
     }
