@@ -8,7 +8,7 @@ namespace Lorlemex.Signature.Desktop.Models
         public WellIndex WellIndex { get; init; }
         public PlateId PlateId { get; init; }
         /// <summary>
-        /// Two rows are equal when well and plate both match; GetHashCode is not overridden.
+        /// Two rows are equal when well and plate both match; GetHashCode combines both.
         /// </summary>
         public bool Equals(RowId other)
         {
@@ -18,6 +18,11 @@ namespace Lorlemex.Signature.Desktop.Models
         public override bool Equals(object obj)
         {
             return Equals(obj as RowId);
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(WellIndex, PlateId);
         }
     }
 }
