@@ -324,9 +324,12 @@ public partial class AnalysisReportInputOverlayViewModel : OverlayViewModelBase,
 
         _isBusyService.SetProgressbarText(Assets.Resources.ProgressBarExportAnalysisReport);
 
+        bool exported = false;
+
         try
         {
             await _exportService.ExportAnalysisReportAsync(_projectManager.CurrentProject, file.Path.LocalPath);
+            exported = true;
         }
         catch (Exception e)
         {
@@ -338,9 +341,13 @@ public partial class AnalysisReportInputOverlayViewModel : OverlayViewModelBase,
         }
         
         // Raised with a fresh Guid after export so listeners treat the project as modified. This
-        // and the success toast run even when the export threw and was handled.
+        // runs even when the export threw and was handled; the success toast only follows a
+        // completed export.
         _projectManager.OnProjectAndSelectionChanged(EventType.ProjectModified, Guid.NewGuid(), null);
-        Messenger.Send(new ToastMessage("Analysis report exported: " + file.Path.LocalPath, AlertType.Success));
+        if (exported)
+        {
+            Messenger.Send(new ToastMessage("Analysis report exported: " + file.Path.LocalPath, AlertType.Success));
+        }
         
         CloseOverlay();
     }
