@@ -162,6 +162,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             PrePlateRun = PrePlateRuns.First();
 
             LoadPrePlateRunUnitData();
+            PerformDetection();
             ValidateForm();
         }
 
