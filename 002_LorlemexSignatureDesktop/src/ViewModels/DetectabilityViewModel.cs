@@ -108,28 +108,32 @@ public partial class DetectabilityViewModel
 
         // Every path after this point must reach UnsetBusy, including when there is no data.
         _isBusyService.SetBusyForProcessing("Processing, please wait...");
-
-        // Any selection type other than None is assumed to carry a panel id; a null id here
-        // throws.
-        var panelId = selectionContext.PanelId.Value;
-
-        // The conversion runs on a worker thread, and the properties are set after the await.
-        var tableModel = await Task.Run(() => Converter.ToDetectabilityModel(project, panelId));
-        HasData = tableModel.Rows.Count > 0;
-
-        if (HasData)
+        try
         {
-            var isNpx = project.GetSelectedPanel(panelId).NormalizationType == NormalizationType.AbsQ;
-            // NPX normalization labels values outside LOQ, and any other type labels values below
-            // LOD.
-            var outsideOfLoqLegendItemText = isNpx ? "<> LOQ" : "< LOD";
+            // Any selection type other than None is assumed to carry a panel id; a null id here
+            // throws.
+            var panelId = selectionContext.PanelId.Value;
 
-            var missingFrequency = await Task.Run(() => Converter.ToMissingFrequency(project, panelId));
-            DetectabilityPlotTable =
-                new DetectabilityPlotTableViewModel(missingFrequency, tableModel, outsideOfLoqLegendItemText);
+            // The conversion runs on a worker thread, and the properties are set after the await.
+            var tableModel = await Task.Run(() => Converter.ToDetectabilityModel(project, panelId));
+            HasData = tableModel.Rows.Count > 0;
+
+            if (HasData)
+            {
+                var isNpx = project.GetSelectedPanel(panelId).NormalizationType == NormalizationType.AbsQ;
+                // NPX normalization labels values outside LOQ, and any other type labels values below
+                // LOD.
+                var outsideOfLoqLegendItemText = isNpx ? "<> LOQ" : "< LOD";
+
+                var missingFrequency = await Task.Run(() => Converter.ToMissingFrequency(project, panelId));
+                DetectabilityPlotTable =
+                    new DetectabilityPlotTableViewModel(missingFrequency, tableModel, outsideOfLoqLegendItemText);
+            }
         }
-
-        _isBusyService.UnsetBusy();
+        finally
+        {
+            _isBusyService.UnsetBusy();
+        }
     }
 
     [RelayCommand]
