@@ -24,6 +24,7 @@ public partial class HeatMapViewModel : MultipleRunUnitsViewModelBase, IApplicat
     private readonly IsBusyService _isBusyService;
     private readonly ProjectManager _projectManager;
     private readonly object _lock = new();
+    private int _heatmapRequestId;
 
     [ObservableProperty]
     private HeatMapPlotViewModel? _heatmapPlotViewModel;
@@ -170,6 +171,8 @@ public partial class HeatMapViewModel : MultipleRunUnitsViewModelBase, IApplicat
     private void SetSelectedDisplayTypeInternal(DisplayTypeOption value)
     {
         _selectedDisplayType = value;
+        SelectedDataUnit = value.DisplayType;
+        RawIntensitySelected = value.DisplayType is DisplayType.RawIntensity1 or DisplayType.RawIntensity2;
         OnPropertyChanged(nameof(SelectedDisplayType));
     }
 
@@ -208,8 +211,13 @@ public partial class HeatMapViewModel : MultipleRunUnitsViewModelBase, IApplicat
     /// </summary>
     private async Task UpdateHeatmapAsync()
     {
+        var requestId = ++_heatmapRequestId;
         HeatmapPlotViewModel = null;
         var heatmapData = await GenerateHeatmapDataWithBusyStateAsync();
+        if (requestId != _heatmapRequestId)
+        {
+            return;
+        }
         // Keeps the plot cleared when there are no active plates, raw counts were requested but
         // are not available, or the matrix has zero rows or columns.
         if (HasValidData(heatmapData))
@@ -295,15 +303,18 @@ public partial class HeatMapViewModel : MultipleRunUnitsViewModelBase, IApplicat
         }
 
         // Data generation runs on a thread-pool thread so the UI stays responsive.
-        var result = await Task.Run(GenerateHeatmapData);
-
-        // If generation throws, this line is skipped and the busy state stays set.
-        if (shouldSetBusy)
+        try
         {
-            _isBusyService.UnsetBusy();
+            return await Task.Run(GenerateHeatmapData);
         }
-
-        return result;
+        finally
+        {
+            // The busy state is cleared even if generation throws.
+            if (shouldSetBusy)
+            {
+                _isBusyService.UnsetBusy();
+            }
+        }
     }
 
     /// <summary>
@@ -373,7 +384,7 @@ public partial class HeatMapViewModel : MultipleRunUnitsViewModelBase, IApplicat
     {
         // DefaultIfEmpty with Take(1) examines only the first active plate.
         return _projectManager.CurrentProject.GetPlates(PlateFilter.IncludedPlates).DefaultIfEmpty().Take(1)
-            .Any(p => p.Samples.Any(s => s.IfcInletChipOrder.HasValue));
+            .Any(p => p is not null && p.Samples.Any(s => s.IfcInletChipOrder.HasValue));
     }
 
     [RelayCommand]
