@@ -99,13 +99,13 @@ namespace Lorlemex.Signature.Desktop.ViewModels
         public void Remove()
         {
             int curIndex = _pages.IndexOf(CurrentPage);
-            if (curIndex >= 0)
+            // Moves to the page before the removed one; the first page, or a page not in the list,
+            // is left in place.
+            if (curIndex > 0)
             {
                 _pages.RemoveAt(curIndex);
+                CurrentPage = _pages[curIndex - 1];
             }
-            // Moves to the page before the removed one; removing the first page, or a page not in
-            // the list, leaves an index of -1 and throws.
-            CurrentPage = _pages[curIndex - 1];
         }
 
         public void ReloadWelcomeView()
