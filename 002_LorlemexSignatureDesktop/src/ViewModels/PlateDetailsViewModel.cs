@@ -301,7 +301,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
         public void DiscardNotes()
         {
             // Without edits nothing is reset and no toast is shown.
-            if(!HasNotesChanges)
+            if(_currentPlate == null || !HasNotesChanges)
                 return;
 
             UpdateNotes();
