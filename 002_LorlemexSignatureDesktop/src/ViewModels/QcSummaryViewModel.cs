@@ -100,7 +100,7 @@ public partial class QcSummaryViewModel : ViewModelBase,
                 {
                     if (message.SenderGuid != InstanceId)
                     {
-                        Refresh();
+                        await Refresh();
                     }
                 }
                 else if (message.SenderGuid != InstanceId)
@@ -206,22 +206,26 @@ public partial class QcSummaryViewModel : ViewModelBase,
     }
 
     /// <summary>
-    /// The busy indicator is cleared before the table is replaced. If ToQcSummaryTable throws,
-    /// UnsetBusy is never reached.
+    /// The busy indicator is cleared once the table is replaced, and also when loading it throws.
     /// </summary>
     internal override async Task Refresh()
     {
         UpdateBusyState(isBusy: true);
 
-        var data = await _projectManager.ToQcSummaryTable(InstanceId);
+        try
+        {
+            var data = await _projectManager.ToQcSummaryTable(InstanceId);
 
-        UpdateBusyState(isBusy: false);
+            QcSummaryTable = new ObservableCollection<QcSummaryTableModel>(data);
 
-        QcSummaryTable = new ObservableCollection<QcSummaryTableModel>(data);
-
-        // The rows are new objects with their own Selected state, so the select-all flag is reset
-        // to match them.
-        AllSelected = false;
+            // The rows are new objects with their own Selected state, so the select-all flag is reset
+            // to match them.
+            AllSelected = false;
+        }
+        finally
+        {
+            UpdateBusyState(isBusy: false);
+        }
     }
 
     private void UpdateBusyState(bool isBusy)
