@@ -183,6 +183,13 @@ public class TopBarJobsTests
             Assert.StartsWith("TARGET48;Test panel T48TST;1;PLATE1;A1;S01;SAMPLE;", lines[1]);
         }
         Assert.False(pm.CurrentProject.IsModified);
+
+        // An export that cannot be written tells no success.
+        var toasts = new List<string>();
+        WeakReferenceMessenger.Default.Register<ToastMessage>(toasts, (_, m) => toasts.Add(m.Message));
+        await topBar.ExportDataReportAsync(FileAt(Path.Combine(folder, "missing", "Study.csv")), FileType.StandardReport);
+        WeakReferenceMessenger.Default.UnregisterAll(toasts);
+        Assert.Empty(toasts);
     }
 
     [AvaloniaFact]

@@ -237,14 +237,15 @@ public partial class TopBarViewModel : ViewModelBase, IRecipient<ContextChangedM
         catch (Exception ex)
         {
             ex.Handle();
+            return;
         }
         finally
         {
             IsBusyService.UnsetBusy();
         }
 
-        // This runs after the finally block even when the export threw and was handled, so the
-        // project event and the success toast are sent whatever the outcome.
+        // This runs after the finally block only when the export completed, so the project event
+        // and the success toast are sent only on success.
         _projectManager.OnProjectAndSelectionChanged(EventType.ProjectModified, InstanceId);
         var toast = new ToastMessage("Data successfully exported: " + file.Path.LocalPath);
         Messenger.Send(toast);
@@ -263,13 +264,14 @@ public partial class TopBarViewModel : ViewModelBase, IRecipient<ContextChangedM
         catch (Exception ex)
         {
             ex.Handle();
+            return;
         }
         finally
         {
             IsBusyService.UnsetBusy();
         }
 
-        // As with the data export, the event and the toast are not skipped when the export failed.
+        // As with the data export, the event and the toast are skipped when the export failed.
         _projectManager.OnProjectAndSelectionChanged(EventType.ProjectModified, InstanceId);
         var toast = new ToastMessage("Analysis report successfully exported: " + file.Path.LocalPath);
         Messenger.Send(toast);
