@@ -81,6 +81,7 @@ public partial class DetectabilityPlotTableView : ViewBase
                 .ToArray();
         var bars = _viewModel.MissingFrequencyModels.SelectMany((d, i) => GetBars(d.Frequencies, i)).ToArray();
 
+        _stackBarPlot.Plot.Clear();
         _stackBarPlot.Plot.Add.Bars(bars);
 
         var ticksGenerator = new ScottPlot.TickGenerators.NumericManual(ticks);
