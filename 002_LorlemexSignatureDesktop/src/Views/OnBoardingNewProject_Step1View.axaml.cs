@@ -36,10 +36,17 @@ public partial class OnBoardingNewProject_Step1View : ViewBase
         if (IsInitialized == false)
         {
             // The view is not built yet, so named controls cannot be found; the handler reruns
-            // once Initialized fires. Each call while uninitialized adds another subscription.
-            Initialized += (_, _) => OnDataContextChanged(sender, e);
+            // once Initialized fires. Repeated calls while uninitialized keep a single subscription.
+            Initialized -= OnInitializedRerun;
+            Initialized += OnInitializedRerun;
             return;
         }
+    }
+
+    private void OnInitializedRerun(object? sender, EventArgs e)
+    {
+        Initialized -= OnInitializedRerun;
+        OnDataContextChanged(this, e);
     }
 
     private void InitProjectTypeStatus()
@@ -71,8 +78,9 @@ public partial class OnBoardingNewProject_Step1View : ViewBase
             .Where(c => c.GetType() == typeof(Button))
             .First();
         button.Classes.Remove("disabled");
-        // The handler is added each time the project types are initialized, so a second
-        // DataContext change on the same view adds a second subscription and the click runs twice.
+        // The handler is removed before it is added, so repeated initialization keeps a single
+        // subscription.
+        button.Click -= UpdateSelectedProjectTypeUi;
         button.Click += UpdateSelectedProjectTypeUi;
         button.Classes.Add("productype");
 
