@@ -15,6 +15,7 @@ public partial class OnBoardingSelectPanelData_Step2View: ViewBase
     public OnBoardingSelectPanelData_Step2View() 
     {
         Initialized += OnDataContextChanged;
+        DataContextChanged += OnDataContextChanged;
         InitializeComponent();
     }
 
