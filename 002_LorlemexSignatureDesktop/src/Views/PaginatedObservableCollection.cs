@@ -30,6 +30,7 @@ public class PaginatedObservableCollection<T> : ObservableCollection<T>
             {
                 _currentPage = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(CurrentPage)));
+                OnPropertyChanged(nameof(CurrentPage));
                 RefreshItems();
             }
         }
