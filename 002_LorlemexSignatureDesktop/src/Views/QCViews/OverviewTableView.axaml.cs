@@ -27,6 +27,20 @@ namespace Lorlemex.Signature.Desktop.Views.QCViews
             InitializeComponent();
         }
         
+        protected override void OnUnloaded(RoutedEventArgs e)
+        {
+            base.OnUnloaded(e);
+            if (_viewModel is not null)
+            {
+                _viewModel.PropertyChanged -= OnViewModelPropertyChanged;
+            }
+        }
+
+        private void OnViewModelPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            AddColumns();
+        }
+        
         protected override void OnLoaded(RoutedEventArgs e)
         {
             _viewModel = this.GetDataContext<OverviewTableViewModel>();
@@ -56,8 +70,8 @@ namespace Lorlemex.Signature.Desktop.Views.QCViews
         {
             AddColumns();
             // Any property change on the view model, not only a change to Panels, rebuilds every
-            // column. The handler is never removed, so each load adds another subscription.
-            _viewModel!.PropertyChanged += (_, _) => AddColumns();
+            // column. The handler is removed on unload, so each load holds only one.
+            _viewModel!.PropertyChanged += OnViewModelPropertyChanged;
         }
         
         private void AddColumns()
