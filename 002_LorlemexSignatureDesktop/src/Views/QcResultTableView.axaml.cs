@@ -13,7 +13,7 @@ namespace Lorlemex.Signature.Desktop.Views
             // The 75 subtracted here is the space left for the tab grid above the table. Without
             // the cap, the ScrollViewer sits in a StackPanel that gives it unbounded height, so it
             // never scrolls.
-            TableScrollViewer.MaxHeight = e.NewSize.Height - 75;
+            TableScrollViewer.MaxHeight = Math.Max(0, e.NewSize.Height - 75);
         }
 
         public QcResultTableView()
