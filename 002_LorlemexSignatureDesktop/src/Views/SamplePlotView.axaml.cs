@@ -63,6 +63,8 @@ public partial class SamplePlotView : ViewBase
         {
             _sampleScatterPlot.Plot.Clear();
             _sampleScatterPlot.Plot.Title("Error");
+            _sampleScatterPlot.PointerMoved -= OnPointerMoved;
+            _sampleScatterPlot.PointerPressed -= OnPointerPressed;
             ex.Handle();
         }
     }
@@ -122,10 +124,10 @@ public partial class SamplePlotView : ViewBase
         }
 
         // _clickedXCoordinate is NaN when nothing is selected. Casting NaN to int yields an
-        // unspecified value, so it is treated here as "not equal" to any real index. Clicking the
-        // selected sample again therefore deselects it, and clicking any other sample moves the
-        // selection.
-        if ((int)_clickedXCoordinate != xCoordinate)
+        // unspecified value, so NaN is checked first and treated as "not equal" to any real index.
+        // Clicking the selected sample again therefore deselects it, and clicking any other sample
+        // moves the selection.
+        if (double.IsNaN(_clickedXCoordinate) || (int)_clickedXCoordinate != xCoordinate)
         {
             HighlightArea(_highlightedSpanSelected!, xCoordinate);
             _highlightedSpanSelected!.IsVisible = true;
