@@ -33,6 +33,8 @@ public partial class WorkspaceView : ViewBase
     {
         _viewModel = GetDataContext<WorkspaceViewModel>();
 
+        AttachWheelBlockers();
+
         // needs to happen after loaded to avoid resetting the offset prematurely
         SampleTypeSelector.SelectionChanged += OnComboBoxSelectionChanged;
 
@@ -43,8 +45,8 @@ public partial class WorkspaceView : ViewBase
 
     protected override void OnUnloaded(RoutedEventArgs e)
     {
-        // Handlers are removed on unload because the constructor adds them only once, and OnLoaded
-        // adds the selector handler on every load.
+        // Handlers are removed on unload because OnLoaded adds the wheel and selector handlers on
+        // every load.
         PlateScrollViewer.RemoveHandler(PointerWheelChangedEvent,
             DisableScrolling_OnPointerWheelChanged);
         RowScrollViewer.RemoveHandler(PointerWheelChangedEvent,
@@ -57,6 +59,16 @@ public partial class WorkspaceView : ViewBase
         // The data grid offset is stored on the view model so OnLoaded can restore it when the
         // view is shown again.
         _viewModel.OffsetDataScrollViewer = DataScrollViewer.Offset;
+    }
+
+    private void AttachWheelBlockers()
+    {
+        foreach (var viewer in new Interactive[] { PlateScrollViewer, RowScrollViewer, ColumnScrollViewer, LodDataScrollViewer })
+        {
+            viewer.RemoveHandler(PointerWheelChangedEvent, DisableScrolling_OnPointerWheelChanged);
+            viewer.AddHandler(PointerWheelChangedEvent,
+                DisableScrolling_OnPointerWheelChanged, RoutingStrategies.Bubble);
+        }
     }
 
     private static void DisableScrolling_OnPointerWheelChanged(object sender, PointerWheelEventArgs e)
