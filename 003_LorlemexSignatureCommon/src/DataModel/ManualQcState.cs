@@ -14,17 +14,17 @@ public class ManualQcState
     public Dictionary<(WellIndex, LorlemexId), ManualQcEntry> DataPoints { get; init; } = [];
 
     /// <summary>
-    /// The copy gets new dictionaries but shares the same ManualQcEntry objects. A Reason changed
-    /// through AddOrUpdate will therefore show up in both copies, and GetDelta between them will
-    /// miss that change.
+    /// The copy gets new dictionaries and new ManualQcEntry objects. A Reason changed through
+    /// AddOrUpdate in one copy will therefore not show up in the other, and GetDelta between them
+    /// will see that change.
     /// </summary>
     public ManualQcState Copy()
     {
         return new ManualQcState
         {
-            Assays = new(Assays),
-            Samples = new(Samples),
-            DataPoints = new(DataPoints)
+            Assays = Assays.ToDictionary(kv => kv.Key, kv => new ManualQcEntry { Flag = kv.Value.Flag, Reason = kv.Value.Reason }),
+            Samples = Samples.ToDictionary(kv => kv.Key, kv => new ManualQcEntry { Flag = kv.Value.Flag, Reason = kv.Value.Reason }),
+            DataPoints = DataPoints.ToDictionary(kv => kv.Key, kv => new ManualQcEntry { Flag = kv.Value.Flag, Reason = kv.Value.Reason })
         };
     }
 
