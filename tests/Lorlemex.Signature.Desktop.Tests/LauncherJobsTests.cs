@@ -44,14 +44,19 @@ public class LauncherJobsTests
     public void PanelFilesInTheDatafilesFolderAreLoadedAtStartAndABrokenOneIsSkipped()
     {
         var folder = App.GetService<ApplicationConfig>().LocalDatafilesFolder;
-        string[] files = [Path.Combine(folder, "panel_J2.dat"), Path.Combine(folder, "broken_J2.xml")];
+        string[] files = [Path.Combine(folder, "panel_J2.dat"), Path.Combine(folder, "broken_J2.xml"), Path.Combine(folder, "other_J2.xml")];
         File.WriteAllBytes(files[0], PanelFiles.Encrypt(PanelFiles.Xml("P0202", "T48JTS", versions: [1, 2])));
         File.WriteAllText(files[1], "<panels>");
+        File.WriteAllText(files[2], PanelFiles.Xml("P0203", "X48JTO", "EXPLORE"));
         try
         {
             using var host = Program.BuildAppHost();
             var panels = host.Services.GetRequiredService<IPanelService>().GetAllPanels();
             Assert.Equal([1, 2], panels.Where(p => p.PanelId.Value == "P0202").Select(p => p.PanelVersion.Value));
+            // A panel of a product the program does not know is not offered as a project type.
+            var productTypes = host.Services.GetRequiredService<IPanelService>().GetAvailableProductTypes();
+            Assert.Contains(ProductType.Target48, productTypes);
+            Assert.DoesNotContain(ProductType.None, productTypes);
         }
         finally
         {

@@ -239,9 +239,9 @@ public class PanelService : IPanelService
     public List<ProductType> GetAvailableProductTypes()
     {
         return _panelDtoRepo.All
-            .Select(panel => panel.ProductType)
+            .Select(panel => ConvertProductType(panel.ProductType))
+            .Where(productType => productType != ProductType.None)
             .Distinct()
-            .Select(productTypeString => Enum.Parse<ProductType>(productTypeString, true))
             .ToList();
     }
 
@@ -289,7 +289,7 @@ public class PanelService : IPanelService
 
     private static void MapNormalizersDto(Assay assay, NormalizersDTO normalizersDto)
     {
-        foreach (var normalizer in normalizersDto.NormalizerList)
+        foreach (var normalizer in normalizersDto?.NormalizerList ?? [])
         {
             // An unknown type string maps to Undefined rather than throwing, so one bad entry
             // cannot fail the whole panel.
