@@ -280,6 +280,7 @@ public static class StorageDtoConverter
             {
                 PlateSplitType = plate.PlateSplitType,
                 PanelId = plate.PanelId,
+                PanelLotId = plate.PanelLotId,
                 PlateId = plate.PlateId,
                 RerunOf = plate.RerunOf,
                 FluidigmFile = plate.FluidigmFile
