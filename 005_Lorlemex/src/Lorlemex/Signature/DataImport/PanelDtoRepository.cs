@@ -153,7 +153,17 @@ namespace Lorlemex.Signature.DataImport
                 }
                 else
                 {
-                    RemovePanel(oldPanel);
+                    if (!string.IsNullOrEmpty(newPanel.SourceFileFullPath)
+                        && string.Equals(Path.GetFileName(newPanel.SourceFileFullPath), Path.GetFileName(oldPanel.SourceFileFullPath), StringComparison.OrdinalIgnoreCase)
+                        && IsFileFromDestinationFolder(newPanel.SourceFileFullPath))
+                    {
+                        // The new panel is read from the user-folder file itself, so that file is kept.
+                        _panelDtoRepo.Remove(oldPanel);
+                    }
+                    else
+                    {
+                        RemovePanel(oldPanel);
+                    }
                     Add(newPanel, actionMessage: $"Panel '{newPanel.PanelId}-{newPanel.Name}' Replaced with new one.");
                 }
             }
