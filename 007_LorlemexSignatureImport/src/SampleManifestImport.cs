@@ -363,9 +363,9 @@ public static class SampleManifestImport
             sampleTypeColumnIndex,
             annotationIndex) = FindHeaderIndices(firstRow, file);
 
-        // Skipping by RowNumber skips every row up to and including the header row, since row
-        // numbers start at 1.
-        foreach (var samplesRow in worksheet.Rows().Skip(firstRow.RowNumber()))
+        // Filtering by RowNumber keeps only the rows below the header row, wherever the header
+        // row sits.
+        foreach (var samplesRow in worksheet.Rows().Where(r => r.RowNumber() > firstRow.RowNumber()))
         {
             if (samplesRow.IsEmpty(XLCellsUsedOptions.Contents))
                 continue;

@@ -8,12 +8,14 @@ public class SampleManifestTests
 {
     private static string TempPath(string fileName) => Path.Combine(Directory.CreateTempSubdirectory("manifests").FullName, fileName);
 
-    /// <summary>Each format describes PLATE1 as A1 S001 sample, B1 S002 negative control, A2 a sample control without a name.</summary>
+    /// <summary>Each format describes PLATE1 as A1 S001 sample, B1 S002 negative control, A2 a sample control without a name.
+    /// The second workbook has two blank rows above its header row.</summary>
     [Theory]
-    [InlineData(SampleManifestFileType.CsvBioMark)]
-    [InlineData(SampleManifestFileType.CsvTargetR)]
-    [InlineData(SampleManifestFileType.Xlsx)]
-    public void ReadsManifestIntoPlateLayouts(SampleManifestFileType format)
+    [InlineData(SampleManifestFileType.CsvBioMark, 1)]
+    [InlineData(SampleManifestFileType.CsvTargetR, 1)]
+    [InlineData(SampleManifestFileType.Xlsx, 1)]
+    [InlineData(SampleManifestFileType.Xlsx, 3)]
+    public void ReadsManifestIntoPlateLayouts(SampleManifestFileType format, int headerRow)
     {
         string path;
         if (format == SampleManifestFileType.CsvBioMark)
@@ -42,7 +44,7 @@ public class SampleManifestTests
                 ["PLATE1", "B1", "S002", "NEGATIVE_CONTROL", "A"], ["PLATE1", "A2", "", "SAMPLE_CONTROL", "B"], ["PLATE2", "A1", "S101", "SAMPLE", "C"]];
             for (var r = 0; r < rows.Length; r++)
                 for (var c = 0; c < rows[r].Length; c++)
-                    sheet.Cell(r + 1, c + 1).Value = rows[r][c];
+                    sheet.Cell(r + headerRow, c + 1).Value = rows[r][c];
             workbook.SaveAs(path = TempPath("manifest.xlsx"));
         }
 
