@@ -9,8 +9,7 @@ public class DataPointId : IEquatable<DataPointId>
     public RowId RowId { get; init; }
 
     /// <summary>
-    /// Equality needs both the assay id and the row; GetHashCode is not overridden, so hashed
-    /// collections do not use this equality.
+    /// Equality needs both the assay id and the row; GetHashCode combines both.
     /// </summary>
     public bool Equals(DataPointId other)
     {
@@ -20,5 +19,10 @@ public class DataPointId : IEquatable<DataPointId>
     public override bool Equals(object obj)
     {
         return Equals(obj as DataPointId);
+    }
+
+    public override int GetHashCode()
+    {
+        return HashCode.Combine(LorlemexId, RowId);
     }
 }
