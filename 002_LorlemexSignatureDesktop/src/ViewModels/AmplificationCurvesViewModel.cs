@@ -150,8 +150,14 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             // PanelId is expected to be set for every selection type except None.
             _selectedPanel = project.GetSelectedPanel(context.PanelId!.Value);
             _isBusyService.SetBusyForProcessing("Processing, please wait...");
-            await GetAllAmplificationCurvesForPanel();
-            _isBusyService.UnsetBusy();
+            try
+            {
+                await GetAllAmplificationCurvesForPanel();
+            }
+            finally
+            {
+                _isBusyService.UnsetBusy();
+            }
 
             // No plate of the panel has curves, so the table is not built and the previous,
             // already cleared, table stays empty.

@@ -208,10 +208,15 @@ public partial class WorkspaceViewModel : MultipleRunUnitsViewModelBase, IApplic
     private async Task<Spreadsheet> ToSpreadsheetAsync()
     {
         _isBusyService.SetBusyForProcessing();
-        var spreadsheet = await Task.Run(() =>
-            _plates.ToSpreadsheet(_selectedPanel!.Assays, SelectedDataUnit, _selectionType, _selectedSampleType));
-        _isBusyService.UnsetBusy();
-        return spreadsheet;
+        try
+        {
+            return await Task.Run(() =>
+                _plates.ToSpreadsheet(_selectedPanel!.Assays, SelectedDataUnit, _selectionType, _selectedSampleType));
+        }
+        finally
+        {
+            _isBusyService.UnsetBusy();
+        }
     }
 
     /// <summary>
