@@ -44,7 +44,7 @@ public class App : Application
 
     /// <summary>
     /// The program's own styles and the SampleQcHelpText help text exist only as compiled code
-    /// (CompiledAvaloniaXaml.mn); they are added after the XAML has loaded, because they look up the
+    /// (CompiledAvaloniaXaml.AppXaml); they are added after the XAML has loaded, because they look up the
     /// converters and the Verity theme's brushes that it brings.
     /// </summary>
     public override void Initialize()
@@ -53,11 +53,11 @@ public class App : Application
 
         var serviceProvider = new AppServiceProvider(this);
         var appStyles = new Styles();
-        mn.cgt(serviceProvider, appStyles);
+        AppXaml.AddAppStyles(serviceProvider, appStyles);
         Styles.Add(appStyles);
 
         var helpTexts = new ResourceDictionary();
-        mn.AddHelpTexts(serviceProvider, helpTexts);
+        AppXaml.AddHelpTexts(serviceProvider, helpTexts);
         Resources.MergedDictionaries.Add(helpTexts);
     }
 

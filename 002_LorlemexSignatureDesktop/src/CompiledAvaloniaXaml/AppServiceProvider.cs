@@ -6,7 +6,7 @@ using global::Avalonia.Markup.Xaml.XamlIl.Runtime;
 namespace CompiledAvaloniaXaml
 {
     /// <summary>
-    /// The service provider the compiled style and help-text code (mn) gets in place of the XAML
+    /// The service provider the compiled style and help-text code (AppXaml) gets in place of the XAML
     /// loader's: StaticResource keys resolve through the application (its resources, then its
     /// styles, where the Verity theme's brushes are), and deferred templates take the application
     /// as their root.

@@ -21,7 +21,7 @@ using global::Lorlemex.Verity.Controls;
 namespace CompiledAvaloniaXaml
 {
     [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
-    public partial class mn
+    public partial class AppXaml
     {
         /// <summary>
         /// This method builds the application-wide style list. Rules are appended in order, and
@@ -29,7 +29,7 @@ namespace CompiledAvaloniaXaml
         /// rule can change which setter applies, as with the status buttons that also carry a
         /// colour class.
         /// </summary>
-        public static unsafe void cgt(global::System.IServiceProvider serviceProvider, global::Avalonia.Styling.Styles rootInstance)
+        public static unsafe void AddAppStyles(global::System.IServiceProvider serviceProvider, global::Avalonia.Styling.Styles rootInstance)
         {
             // Every call resolves the key through StaticResourceExtension with the loader's
             // service provider. The lookup happens once, while the styles are built, not on each
@@ -156,7 +156,7 @@ namespace CompiledAvaloniaXaml
                                 Property = TemplatedControl.TemplateProperty,
                                 Value = new ControlTemplate
                                 {
-                                    Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&XamlClosure_15.Build_1, serviceProvider)
+                                    Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&StudyExpandArrowTemplates.BuildChevronDown, serviceProvider)
                                 }
                             }
                         }
@@ -175,7 +175,7 @@ namespace CompiledAvaloniaXaml
                                 Property = TemplatedControl.TemplateProperty,
                                 Value = new ControlTemplate
                                 {
-                                    Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&XamlClosure_15.Build_2, serviceProvider)
+                                    Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&StudyExpandArrowTemplates.BuildChevronUp, serviceProvider)
                                 }
                             }
                         }

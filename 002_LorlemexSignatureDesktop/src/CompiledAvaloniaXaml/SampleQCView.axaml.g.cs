@@ -6,11 +6,11 @@ namespace CompiledAvaloniaXaml {
     using global::Avalonia.Controls.Documents;
     using global::Avalonia.Media;
 
-    public partial class mn {
+    public partial class AppXaml {
 
-        private partial class XamlClosure_13
+        private partial class SampleQcHelpText
         {
-            public static object Build_1(IServiceProvider serviceProvider)
+            public static object Build(IServiceProvider serviceProvider)
             {
                 var textBlock = new TextBlock { TextWrapping = TextWrapping.Wrap };
                 var inlines = textBlock.Inlines;

@@ -7,18 +7,18 @@ using global::Avalonia.Media;
 #nullable disable
 namespace CompiledAvaloniaXaml
 {
-    public partial class mn
+    public partial class AppXaml
     {
         /// <summary>
-        /// The two templates of the sidebar's study-expand-arrow (see cgt): a chevron pointing down
+        /// The two templates of the sidebar's study-expand-arrow (see AddAppStyles): a chevron pointing down
         /// while its ToggleButton is unchecked (the section can be expanded) and pointing up while it
         /// is checked. The chevron takes the sidebar text colour.
         /// </summary>
-        private class XamlClosure_15
+        private class StudyExpandArrowTemplates
         {
-            public static object Build_1(IServiceProvider serviceProvider) => Chevron(serviceProvider, "M1,1 L6,6 L11,1");
+            public static object BuildChevronDown(IServiceProvider serviceProvider) => Chevron(serviceProvider, "M1,1 L6,6 L11,1");
 
-            public static object Build_2(IServiceProvider serviceProvider) => Chevron(serviceProvider, "M1,6 L6,1 L11,6");
+            public static object BuildChevronUp(IServiceProvider serviceProvider) => Chevron(serviceProvider, "M1,6 L6,1 L11,6");
 
             private static Path Chevron(IServiceProvider serviceProvider, string data) => new Path
             {
