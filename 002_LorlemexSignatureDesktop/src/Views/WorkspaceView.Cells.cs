@@ -45,7 +45,7 @@ public partial class WorkspaceView : ViewBase
         return button;
     }
 
-#if WORKSPACE_VIEW_4_REPEAT // Repeats CreateVerticalItemsPanel of WorkspaceView.3; that copy is the one built.
+#if WORKSPACE_VIEW_CELLS_REPEAT // Repeats CreateVerticalItemsPanel of WorkspaceView.Templates; that copy is the one built.
     private static VirtualizingStackPanel CreateVerticalItemsPanel() =>
         new VirtualizingStackPanel { Orientation = Orientation.Vertical };
 #endif
