@@ -120,10 +120,10 @@ public partial class DetectabilityViewModel
 
             if (HasData)
             {
-                var isNpx = project.GetSelectedPanel(panelId).NormalizationType == NormalizationType.AbsQ;
-                // NPX normalization labels values outside LOQ, and any other type labels values below
-                // LOD.
-                var outsideOfLoqLegendItemText = isNpx ? "<> LOQ" : "< LOD";
+                var isAbsQ = project.GetSelectedPanel(panelId).NormalizationType == NormalizationType.AbsQ;
+                // AbsQ normalization labels values outside LOQ, and any other type labels values
+                // below LOD.
+                var outsideOfLoqLegendItemText = isAbsQ ? "<> LOQ" : "< LOD";
 
                 var missingFrequency = await Task.Run(() => Converter.ToMissingFrequency(project, panelId));
                 DetectabilityPlotTable =

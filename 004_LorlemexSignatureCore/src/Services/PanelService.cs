@@ -125,7 +125,7 @@ public class PanelService : IPanelService
     }
     private static ProductType ConvertProductType(string productTypeString)
     {
-        // Matching ignores case, and an unrecognised or empty string gives Unknown rather than
+        // Matching ignores case, and an unrecognised or empty string gives None rather than
         // throwing.
         if (!Enum.TryParse(productTypeString, true, out ProductType productType))
         {
