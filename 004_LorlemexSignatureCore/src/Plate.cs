@@ -425,11 +425,11 @@ public class Plate : IDisposable
         
         // 1.4826 scales a median absolute deviation to estimate a standard deviation under a
         // normal distribution. For example, a median absolute deviation of 0.2 NPX gives 0.29652.
-        QcResult.IncCtrlMedianAbsoluteDeviationCustomerSamples = 1.4826 * incCtrlMedianCustomer;
-        QcResult.DetCtrlMedianAbsoluteDeviationCustomerSamples = 1.4826 * detCtrlMedianCustomer;
+        QcResult.IncCtrlMedianAbsoluteDeviationCustomerSamples = QcConstants.MedianAbsoluteDeviationConstant * incCtrlMedianCustomer;
+        QcResult.DetCtrlMedianAbsoluteDeviationCustomerSamples = QcConstants.MedianAbsoluteDeviationConstant * detCtrlMedianCustomer;
         
-        QcResult.IncCtrlMedianAbsoluteDeviationControlSamples = 1.4826 * incCtrlMedianControlSamples;
-        QcResult.DetCtrlMedianAbsoluteDeviationControlSamples = 1.4826 * detCtrlMedianControlSamples;
+        QcResult.IncCtrlMedianAbsoluteDeviationControlSamples = QcConstants.MedianAbsoluteDeviationConstant * incCtrlMedianControlSamples;
+        QcResult.DetCtrlMedianAbsoluteDeviationControlSamples = QcConstants.MedianAbsoluteDeviationConstant * detCtrlMedianControlSamples;
     }
 
     private void CalculateAbsoluteDeviationMedian(List<Sample> samples, out double absDevIncMedian, out double absDevDetMedian)
@@ -460,7 +460,7 @@ public class Plate : IDisposable
         QcResult.WarnedOrFailedSampleCount = samples.Count(s => s.Warned || s.Failed);
         // The threshold is one sixth of the customer samples, rounded down. For example, 40
         // samples give floor(6.67) = 6, and fewer than 6 samples give 0.
-        QcResult.WarnedOrFailedSampleThreshold = (int)Math.Floor(samples.Count * 0.16666666666666666);
+        QcResult.WarnedOrFailedSampleThreshold = (int)Math.Floor(samples.Count * QcLimits.MaximumFractionFlaggedSamples);
     }
 
     private void NumberOfWarnedOrFailedAssays()
@@ -486,7 +486,7 @@ public class Plate : IDisposable
         QcResult.WarnedOrFailedAssaysCount = warnPlus;
         // The threshold is one ninth of the customer assays, rounded down. For example, 92 assays
         // give floor(10.22) = 10.
-        QcResult.WarnedOrFailedAssaysThreshold = (int)Math.Floor(_panel.Assays.Count(a => a.Category.Equals(AssayCategory.Category0)) * 0.1111111111111111);
+        QcResult.WarnedOrFailedAssaysThreshold = (int)Math.Floor(_panel.Assays.Count(a => a.Category.Equals(AssayCategory.Category0)) * QcLimits.MaximumFractionFlaggedAssays);
     }
     
     private void NumberOfValidSampleControlReplicates()

@@ -237,7 +237,7 @@ namespace Lorlemex.Signature.Core
             if (dict.TryGetValue(sample, out var medianDeviation))
             {
                 //consider that the sample is a warn if the deviation is too high or not valid (critical, NaN)
-                SampleQcWarn[sample] = Math.Abs(medianDeviation) > 0.3 || double.IsNaN(medianDeviation)
+                SampleQcWarn[sample] = Math.Abs(medianDeviation) > QcLimits.InternalControlAllowedMedianDeviation || double.IsNaN(medianDeviation)
                     ? SampleQcWarn[sample] | sampleQcWarn : SampleQcWarn[sample];
             }
         }
@@ -280,7 +280,7 @@ namespace Lorlemex.Signature.Core
                     // Fewer than two valid replicates warns; one replicate or none warns, and two
                     // passes. Control types with no dictionary entry are skipped and raise no
                     // warning.
-                    AssayQcWarn[assay.LorlemexId] = noControlSamples < 2 ? AssayQcWarn[assay.LorlemexId] | status : AssayQcWarn[assay.LorlemexId];
+                    AssayQcWarn[assay.LorlemexId] = noControlSamples < QcLimits.AssayMinimumNumberOfSampleControlReplicates ? AssayQcWarn[assay.LorlemexId] | status : AssayQcWarn[assay.LorlemexId];
                 }
             }
         }
@@ -289,7 +289,7 @@ namespace Lorlemex.Signature.Core
         {
             if (ValidNegativeControlReplicates.TryGetValue(assay, out var noControlSamples))
             {
-                AssayQcWarn[assay.LorlemexId] = noControlSamples < 2 ? AssayQcWarn[assay.LorlemexId] | Common.domain.enumerations.AssayQcWarn.QcAssayValidRepNc : AssayQcWarn[assay.LorlemexId];
+                AssayQcWarn[assay.LorlemexId] = noControlSamples < QcLimits.AssayMinimumNumberOfNegativeControlReplicates ? AssayQcWarn[assay.LorlemexId] | Common.domain.enumerations.AssayQcWarn.QcAssayValidRepNc : AssayQcWarn[assay.LorlemexId];
             }
         }
 
@@ -301,7 +301,7 @@ namespace Lorlemex.Signature.Core
                 {
                     // Plate controls are the only replicate check that sets a fail flag rather
                     // than a warning.
-                    AssayQcFail[assay.LorlemexId] = noControlSamples < 2 ? AssayQcFail[assay.LorlemexId] | status : AssayQcFail[assay.LorlemexId];
+                    AssayQcFail[assay.LorlemexId] = noControlSamples < QcLimits.AssayMinimumNumberOfPlateControlReplicates ? AssayQcFail[assay.LorlemexId] | status : AssayQcFail[assay.LorlemexId];
                 }
             }
         }
@@ -364,14 +364,14 @@ namespace Lorlemex.Signature.Core
         {
             // Customer samples use a 0.23 limit and control samples use 0.25. NaN is tested
             // separately because a NaN comparison is false and would otherwise pass the run.
-            RunQcStatus = IncCtrlMedianAbsoluteDeviationCustomerSamples > 0.23 || double.IsNaN(IncCtrlMedianAbsoluteDeviationCustomerSamples)
+            RunQcStatus = IncCtrlMedianAbsoluteDeviationCustomerSamples > QcLimits.MedianAbsoluteDeviationCustomerSamplesThreshold || double.IsNaN(IncCtrlMedianAbsoluteDeviationCustomerSamples)
                 ? RunQcStatus | RunQcWarn.QcRunMadIncSamples : RunQcStatus;
-            RunQcStatus = DetCtrlMedianAbsoluteDeviationCustomerSamples > 0.23 || double.IsNaN(DetCtrlMedianAbsoluteDeviationCustomerSamples)
+            RunQcStatus = DetCtrlMedianAbsoluteDeviationCustomerSamples > QcLimits.MedianAbsoluteDeviationCustomerSamplesThreshold || double.IsNaN(DetCtrlMedianAbsoluteDeviationCustomerSamples)
                 ? RunQcStatus | RunQcWarn.QcRunMadDetSamples : RunQcStatus;
             
-            RunQcStatus = IncCtrlMedianAbsoluteDeviationControlSamples > 0.25 || double.IsNaN(IncCtrlMedianAbsoluteDeviationControlSamples)
+            RunQcStatus = IncCtrlMedianAbsoluteDeviationControlSamples > QcLimits.MedianAbsoluteDeviationControlSamplesThreshold || double.IsNaN(IncCtrlMedianAbsoluteDeviationControlSamples)
                 ? RunQcStatus | RunQcWarn.QcRunMadIncCtrlStrip : RunQcStatus;
-            RunQcStatus = DetCtrlMedianAbsoluteDeviationControlSamples > 0.25 || double.IsNaN(DetCtrlMedianAbsoluteDeviationControlSamples)
+            RunQcStatus = DetCtrlMedianAbsoluteDeviationControlSamples > QcLimits.MedianAbsoluteDeviationControlSamplesThreshold || double.IsNaN(DetCtrlMedianAbsoluteDeviationControlSamples)
                 ? RunQcStatus | RunQcWarn.QcRunMadDetCtrlStrip : RunQcStatus;
         }
 
@@ -395,7 +395,7 @@ namespace Lorlemex.Signature.Core
                 // the run never warns.
                 if (SampleControlCount.TryGetValue(controlType, out var noControlSamples))
                 {
-                    RunQcStatus = noControlSamples < 2 ? RunQcStatus | status : RunQcStatus;
+                    RunQcStatus = noControlSamples < QcLimits.MinimumNumberOfSampleControlReplicates ? RunQcStatus | status : RunQcStatus;
                 }
             }
         }
@@ -406,7 +406,7 @@ namespace Lorlemex.Signature.Core
             {
                 if (PlateControlCount.TryGetValue(controlType, out var noControlSamples))
                 {
-                    RunQcStatus = noControlSamples < 2 ? RunQcStatus | status : RunQcStatus;
+                    RunQcStatus = noControlSamples < QcLimits.MinimumNumberOfPlateControlReplicates ? RunQcStatus | status : RunQcStatus;
                 }
             }
         }
@@ -415,7 +415,7 @@ namespace Lorlemex.Signature.Core
         {
             // Unlike the per-type checks above, this one is unconditional, so a run with zero
             // negative controls always warns.
-            RunQcStatus = NegativeControlCount < 2 ? RunQcStatus | RunQcWarn.QcRunValidRepNc : RunQcStatus;
+            RunQcStatus = NegativeControlCount < QcLimits.MinimumNumberOfNegativeControlReplicates ? RunQcStatus | RunQcWarn.QcRunValidRepNc : RunQcStatus;
         }
         #endregion
     }

@@ -173,7 +173,7 @@ public static class QcResultExtensions
         return new QcCriterion
         {
             Name = "Inc Ctrl 1 Samples",
-            Recommended = 0.23,
+            Recommended = QcLimits.MedianAbsoluteDeviationCustomerSamplesThreshold,
             DescriptionShort = "Median absolute deviation",
             Result = Math.Round(qcResult.IncCtrlMedianAbsoluteDeviationCustomerSamples, 2),
             Status = qcResult.RunQcStatus.HasFlag(
@@ -187,7 +187,7 @@ public static class QcResultExtensions
         return new QcCriterion
         {
             Name = "Det Ctrl Samples",
-            Recommended = 0.23,
+            Recommended = QcLimits.MedianAbsoluteDeviationCustomerSamplesThreshold,
             DescriptionShort = "Median absolute deviation",
             Result = Math.Round(qcResult.DetCtrlMedianAbsoluteDeviationCustomerSamples, 2),
             Status = qcResult.RunQcStatus.HasFlag(
@@ -201,7 +201,7 @@ public static class QcResultExtensions
         return new QcCriterion
         {
             Name = "Inc Ctrl 1 External Controls",
-            Recommended = 0.25,
+            Recommended = QcLimits.MedianAbsoluteDeviationControlSamplesThreshold,
             DescriptionShort = "Median absolute deviation",
             Result = Math.Round(qcResult.IncCtrlMedianAbsoluteDeviationControlSamples, 2),
             Status = qcResult.RunQcStatus.HasFlag(
@@ -215,7 +215,7 @@ public static class QcResultExtensions
         return new QcCriterion
         {
             Name = "Det Ctrl External Controls",
-            Recommended = 0.25,
+            Recommended = QcLimits.MedianAbsoluteDeviationControlSamplesThreshold,
             DescriptionShort = "Median absolute deviation",
             Result = Math.Round(qcResult.DetCtrlMedianAbsoluteDeviationControlSamples, 2),
             Status = qcResult.RunQcStatus.HasFlag(
@@ -236,7 +236,7 @@ public static class QcResultExtensions
         {
             Name = "Number of " + localizedSampleControlString,
             PrefixRecommendedValue = "≥",
-            Recommended = 2,
+            Recommended = QcLimits.MinimumNumberOfSampleControlReplicates,
             DescriptionShort = "Too few valid replicates of " + localizedSampleControlString,
             Result = qcResult.SampleControlCount[scType],
             Status = Status.Warning,
@@ -250,7 +250,7 @@ public static class QcResultExtensions
             Type = typeof(int),
             Name = "Number of " + SampleType.NegCtrl.GetDisplayName(),
             PrefixRecommendedValue = "≥",
-            Recommended = 2,
+            Recommended = QcLimits.MinimumNumberOfNegativeControlReplicates,
             DescriptionShort = "Too few valid replicates of " + SampleType.NegCtrl.GetDisplayName(),
             Result = qcResult.NegativeControlCount,
             Status = Status.Warning,
@@ -265,7 +265,7 @@ public static class QcResultExtensions
         {
             Name = "Number of " + localizedSampleControlString,
             PrefixRecommendedValue = "≥",
-            Recommended = 2,
+            Recommended = QcLimits.MinimumNumberOfPlateControlReplicates,
             Result = qcResult.PlateControlCount[pcType],
             DescriptionShort = "Too few valid replicates of " + localizedSampleControlString,
             Status = Status.Warning,
@@ -283,7 +283,7 @@ public static class QcResultExtensions
         return new QcCriterion
         {
             Name = assay.DisplayName ?? "",
-            Recommended = 2,
+            Recommended = QcLimits.AssayMinimumNumberOfSampleControlReplicates,
             Result = qcResult.ValidSampleControlReplicates[(assay, scType)],
             PrefixRecommendedValue = "≥",
             DescriptionShort = "Too few valid " + localizedSampleControlString + " replicates",
@@ -338,7 +338,7 @@ public static class QcResultExtensions
             DescriptionShort = "Too few valid " + SampleType.NegCtrl.GetDisplayName() + " replicates",
             Name = assay.DisplayName ?? "",
             PrefixRecommendedValue = "≥",
-            Recommended = 2,
+            Recommended = QcLimits.AssayMinimumNumberOfNegativeControlReplicates,
             Result = qcResult.ValidNegativeControlReplicates[assay],
             Status = Status.Warning,
         };
@@ -356,7 +356,7 @@ public static class QcResultExtensions
         {
             Type = typeof(int),
             Name = assay.DisplayName,
-            Recommended = 2,
+            Recommended = QcLimits.AssayMinimumNumberOfPlateControlReplicates,
             PrefixRecommendedValue = "≥",
             Result = qcResult.ValidPlateControlReplicates[(assay, pcType)],
             DescriptionShort = "Too few valid " + localizedSampleControlString + " replicates",
