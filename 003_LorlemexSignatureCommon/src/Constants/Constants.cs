@@ -5,7 +5,7 @@ namespace Lorlemex.Signature.Common.Constants
         /// <summary>
         /// 2304 is 48 times 48, one datapoint per cell on a 48 by 48 plate.
         /// </summary>
-        public const int NumberOfAllDatapointsForPlateT48OtFleOrFocus = 2304;
+        public const int NumberOfAllDatapointsForT48FlexOrFocus = 2304;
         /// <summary>
         /// 9216 is 96 times 96, one datapoint per cell on a 96 by 96 plate, four times the 48 by 48
         /// count.

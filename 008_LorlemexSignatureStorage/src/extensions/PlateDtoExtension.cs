@@ -1,4 +1,5 @@
 using Lorlemex.Signature.Common;
+using Lorlemex.Signature.Common.Constants;
 using Lorlemex.Signature.Common.domain.DataModel;
 using Lorlemex.Signature.Common.domain.enumerations;
 using Lorlemex.Signature.Storage.Dto;
@@ -18,10 +19,10 @@ public static class PlateDtoExtension
         // type is Unknown, even when datapoints exist.
         plate.HasAllDatapoints = panel.ProductType switch
         {
-            ProductType.Focus => numberOfDatapoints == 2304 ? DataStatus.All : DataStatus.Partial,
-            ProductType.Flex => numberOfDatapoints == 2304 ? DataStatus.All : DataStatus.Partial,
-            ProductType.Target48 => numberOfDatapoints == 2304 ? DataStatus.All : DataStatus.Partial,
-            ProductType.Target96 => numberOfDatapoints == 9216 ? DataStatus.All : DataStatus.Partial,
+            ProductType.Focus => numberOfDatapoints == Constants.NumberOfAllDatapointsForT48FlexOrFocus ? DataStatus.All : DataStatus.Partial,
+            ProductType.Flex => numberOfDatapoints == Constants.NumberOfAllDatapointsForT48FlexOrFocus ? DataStatus.All : DataStatus.Partial,
+            ProductType.Target48 => numberOfDatapoints == Constants.NumberOfAllDatapointsForT48FlexOrFocus ? DataStatus.All : DataStatus.Partial,
+            ProductType.Target96 => numberOfDatapoints == Constants.NumberOfAllDatapointsForT96 ? DataStatus.All : DataStatus.Partial,
             _ => DataStatus.Unknown
         };
 
