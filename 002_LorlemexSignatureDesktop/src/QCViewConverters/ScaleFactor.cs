@@ -20,16 +20,16 @@ namespace Lorlemex.Signature.Desktop.QCViewConverters
 				//but we can just return because it shouldnt be shown anyway.
 				return 0.5;
 			}
-			double dsdq1cord = Math.Abs(median - values[q1]);
-			double dsdq3cord = Math.Abs(median - values[values.Length - q1 - 1]);
+			double q1CordDelta = Math.Abs(median - values[q1]);
+			double q3CordDelta = Math.Abs(median - values[values.Length - q1 - 1]);
 
 			// Calculate what the iqr dist for the samples want to be as a fixed ratio
 
-			double iqrDist = Math.Max(dsdq1cord, dsdq3cord);
+			double iqrDist = Math.Max(q1CordDelta, q3CordDelta);
 
 			// Widens the spread by half the distance to the extreme on whichever side is wider.
 			// The + 1 below keeps the factor at most 1 and avoids division by zero.
-			if (dsdq3cord > dsdq1cord)
+			if (q3CordDelta > q1CordDelta)
 			{
 				iqrDist += Math.Abs((median - values.Max()) / 2);
 			}

@@ -264,11 +264,11 @@ public class ProjectService : ObservableRecipient, IProjectService
         foreach (var plate in plates)
         {
             var panel = _projectManager.CurrentProject.GetSelectedPanel(plate.PanelId);
-            var hasPreviousManualQc = plate.QcResult;
+            var qcResult = plate.QcResult;
             // The state is captured before the update so that the delta and the toasts compare
             // against what the plate had.
             var previousManualQcState = plate.GetManualQcState(true);
-            var newManualQcState = selectionState.UpdateManualQcState(result, plate, hasPreviousManualQc);
+            var newManualQcState = selectionState.UpdateManualQcState(result, plate, qcResult);
             var delta = newManualQcState.GetDelta(previousManualQcState).ToList();
 
             // Audit entries are written from the delta before the plate state changes. Only

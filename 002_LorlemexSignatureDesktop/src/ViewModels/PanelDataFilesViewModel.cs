@@ -217,7 +217,7 @@ public partial class PanelDataFilesViewModel : ViewModelBase, ILauncherView
     {
         var sourceFileNames = panels.Select(x => x.SourceFileName).Distinct().ToList();
 
-        var newPanels = new List<string>();
+        var archiveFileNames = new List<string>();
         foreach (var fileName in sourceFileNames)
         {
             if (!fileName.StartsWith("LorlemexTarget_PanelDataArchive_", StringComparison.OrdinalIgnoreCase) ||
@@ -226,10 +226,10 @@ public partial class PanelDataFilesViewModel : ViewModelBase, ILauncherView
                 continue;
             }
 
-            newPanels.Add(fileName);
+            archiveFileNames.Add(fileName);
         }
 
-        return newPanels;
+        return archiveFileNames;
     }
 }
 

@@ -92,22 +92,22 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             foreach (var sample in firstItems)
             {
                 // A sample missing from either deviation map gets NaN instead of throwing.
-                var median = plate.QcResult.IncCtrlMedianDeviation.GetValueOrDefault(sample, double.NaN);
-                var disease = plate.QcResult.DetCtrlMedianDeviation.GetValueOrDefault(sample, double.NaN);
+                var incCtrlDevFromMedian = plate.QcResult.IncCtrlMedianDeviation.GetValueOrDefault(sample, double.NaN);
+                var detCtrlDevFromMedian = plate.QcResult.DetCtrlMedianDeviation.GetValueOrDefault(sample, double.NaN);
                 // Unlike the deviation maps, the warning lookup uses the indexer, so every plotted
                 // sample must have an entry here.
                 var sampleWarns = plate.QcResult.SampleQcWarn[sample];
 
                 double y = double.NaN;
                 // y is set to -0.3 only when a deviation is missing; otherwise it stays NaN.
-                if (double.IsNaN(median) || double.IsNaN(disease))
+                if (double.IsNaN(incCtrlDevFromMedian) || double.IsNaN(detCtrlDevFromMedian))
                     y = -0.3;
 
-                var hasMedianWarn = sampleWarns.HasFlag(SampleQcWarn.QcSampleAbsDevInc);
-                var hasDiseaseWarn = sampleWarns.HasFlag(SampleQcWarn.QcSampleAbsDevDet);
+                var incCtrlDevAboveThreshold = sampleWarns.HasFlag(SampleQcWarn.QcSampleAbsDevInc);
+                var detCtrlDevAboveThreshold = sampleWarns.HasFlag(SampleQcWarn.QcSampleAbsDevDet);
 
                 scatterPlotInfoItems.Add(new ScatterPlotInfoItem(plate.Id, sample.WellIndex, sample.SampleId.Value,
-                    sample.Type.GetDisplayName(), median, disease, hasMedianWarn, hasDiseaseWarn, y, sample.Failed, sample.Warned));
+                    sample.Type.GetDisplayName(), incCtrlDevFromMedian, detCtrlDevFromMedian, incCtrlDevAboveThreshold, detCtrlDevAboveThreshold, y, sample.Failed, sample.Warned));
             }
             var scatterPlotInfo = new ScatterPlotInfo(scatterPlotInfoItems, splitAt);
             return scatterPlotInfo;

@@ -11,7 +11,7 @@ namespace Lorlemex.Signature.Desktop.Views
 
             // The reason text goes into the named text block; the window has a fixed size, so long
             // text wraps inside it.
-            Testskriva.Text = reasonText;
+            ReasonTextBlock.Text = reasonText;
         }
 
         public void Close()

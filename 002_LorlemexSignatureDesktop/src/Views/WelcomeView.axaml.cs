@@ -74,17 +74,17 @@ public partial class WelcomeView : ViewBase
                 return;
             }
             
-            var tupm = await TopLevel.GetTopLevel(this).SelectMigrateProjectTarget();
-            if (!tupm.Any())
+            var selectedFolders = await TopLevel.GetTopLevel(this).SelectMigrateProjectTarget();
+            if (!selectedFolders.Any())
             {
                 return;
             }
             // The migrated project goes into a new subfolder of the chosen folder, named from the
             // source file name made safe; for example, picking a folder for "Study A.old" targets
             // that folder joined with the safe form of "Study A".
-            var projectFolderTemp = tupm[0].Path.LocalPath;
+            var targetParentFolder = selectedFolders[0].Path.LocalPath;
             var projectFolderName = ProjectName.MakeSafeProjectName(System.IO.Path.GetFileNameWithoutExtension(projectFile));
-            string targetProjectDirectory = System.IO.Path.Join(projectFolderTemp, projectFolderName);
+            string targetProjectDirectory = System.IO.Path.Join(targetParentFolder, projectFolderName);
 
             // An existing target folder is only used after the user agrees to overwrite it;
             // declining ends the whole open without migrating.

@@ -56,9 +56,9 @@ public class ExportDtoConverter
             var panel = project.GetSelectedPanel(plate.PanelId);
             // Panel-level values are the same for every plate on the panel. They are read once per
             // plate and reused for each data point.
-            var mFs = panelMetrics[panel.PanelId].MissingFrequencies.ToList();
-            var detVsQuantifiedNoValidSamples = panelMetrics[panel.PanelId].ProteinsWithinLoq;
-            var aLodVsCalibrated = panelMetrics[panel.PanelId].ProteinsAboveLod;
+            var missingFrequencies = panelMetrics[panel.PanelId].MissingFrequencies.ToList();
+            var proteinsWithinLoq = panelMetrics[panel.PanelId].ProteinsWithinLoq;
+            var proteinsAboveLod = panelMetrics[panel.PanelId].ProteinsAboveLod;
             var nCustomerSamplesValid = project.PanelMetrics[panel.PanelId].NumberOfValidCustomerSamples;
             var nAssaysValid = project.PanelMetrics[panel.PanelId].NumberOfValidAssays;
             foreach (var sample in plate.Samples)
@@ -81,7 +81,7 @@ public class ExportDtoConverter
                     // SingleOrDefault throws if an assay appears more than once in the
                     // missing-frequency list. If the assay is absent, the missing-frequency fields
                     // below become NaN.
-                    var missingFreqAssay = mFs.SingleOrDefault(mf => mf.Assay.LorlemexId == dp.Assay.LorlemexId);
+                    var missingFreqAssay = missingFrequencies.SingleOrDefault(mf => mf.Assay.LorlemexId == dp.Assay.LorlemexId);
                     var assay = (Assay)dp.Assay;
                     var record = new RecordDto
                     {
@@ -157,10 +157,10 @@ public class ExportDtoConverter
                         DetCtrlMadControlSamples = qcResult.DetCtrlMedianAbsoluteDeviationControlSamples,
                         IncCtrlMadCustomerSamples = qcResult.IncCtrlMedianAbsoluteDeviationCustomerSamples,
                         DetCtrlMadCustomerSamples = qcResult.DetCtrlMedianAbsoluteDeviationCustomerSamples,
-                        NCat0Assays50PCtInLoq = detVsQuantifiedNoValidSamples.Value,
-                        NCat0Assays75PCtGtLod = aLodVsCalibrated.Value,
-                        NCat0AssaysInLoq = detVsQuantifiedNoValidSamples.NumberOfAssays,
-                        NCat0AssaysGtLod = aLodVsCalibrated.NumberOfAssays,
+                        NCat0Assays50PCtInLoq = proteinsWithinLoq.Value,
+                        NCat0Assays75PCtGtLod = proteinsAboveLod.Value,
+                        NCat0AssaysInLoq = proteinsWithinLoq.NumberOfAssays,
+                        NCat0AssaysGtLod = proteinsAboveLod.NumberOfAssays,
                         QcMedianDetCtrl = MapperDetMedian(qcResult, sample),
                         QcMedianIncCtrl = MapperIncMedian(qcResult, sample),
                         PanelShortName = panel.ShortName,
@@ -240,12 +240,12 @@ public class ExportDtoConverter
         } : throw new SignatureException("Could not map normalization method to export.");
     }
 
-    private static string MapperSampleQcHuman(SampleQcWarn sampleSampleQcWarn, SampleQcFail sampleSampleQcFail)
+    private static string MapperSampleQcHuman(SampleQcWarn sampleQcWarn, SampleQcFail sampleQcFail)
     {
         // Flags enums format as comma-separated names, so the two lists are joined without a
         // separator, e.g. "HasNoFlagsPass".
-        var warn = $"{sampleSampleQcWarn}"; 
-        var fail = $"{sampleSampleQcFail}";
+        var warn = $"{sampleQcWarn}"; 
+        var fail = $"{sampleQcFail}";
         return warn + fail;
     }
 

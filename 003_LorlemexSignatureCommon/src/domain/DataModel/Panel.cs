@@ -40,8 +40,7 @@ public class Panel : IEquatable<Panel>
     public bool SampleControlsExist()
     {
         // True when at least one assay has Missing false; a panel with no assays gives false.
-        var sampleControlMissing = Assays.Any(assay => !assay.SampleControlContext.Missing);
-        return sampleControlMissing;
+        return Assays.Any(assay => !assay.SampleControlContext.Missing);
     }
 
     public bool IsNormalizerInUse(NormalizerType normalizerType)
