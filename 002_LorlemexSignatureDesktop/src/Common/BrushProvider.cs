@@ -52,8 +52,7 @@ public static class BrushProvider
         var allSampleTypes = System.Enum.GetValues<SampleType>();
         foreach (var sampleType in allSampleTypes)
         {
-            IBrush background = new SolidColorBrush(sampleType.GetBackGroundColor().GetAvaloniaColor());
-            SampleTypeBackgroundBrushes[sampleType] = (SolidColorBrush)background;
+            SampleTypeBackgroundBrushes[sampleType] = new SolidColorBrush(sampleType.GetBackGroundColor().GetAvaloniaColor());
         }
         
         // Custom is overwritten after the loop so it always gets a transparent background,

@@ -112,7 +112,7 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             Assays.Add(new PlateDataAssayModel("All internal controls", -1, false));
             foreach (var assay in panel.Assays)
             {
-                Assays.Add(new PlateDataAssayModel(assay.DisplayName, ((AssayBase)assay).Index, assay.InternalControl));
+                Assays.Add(new PlateDataAssayModel(assay.DisplayName, assay.Index, assay.InternalControl));
             }
 
             // The combined control entry is always first, so each refresh starts on it.

@@ -196,7 +196,7 @@ public partial class PlateVariationPlotView : ViewBase
 
         if (xGroup > listLength - 1) { return listLength - 1; }
 
-        return (int)xGroup;
+        return xGroup;
     }
 
     #endregion Hover
