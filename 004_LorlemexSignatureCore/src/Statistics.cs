@@ -91,7 +91,7 @@ public class Statistics
         var dataSet = new List<List<double>>();
         if (anovaType == AnovaType.Row)
         {
-            for (var i = 1; i <= 8; i++)
+            for (var i = 1; i <= WellIndex.Rows; i++)
             {
                 dataSet.Add([]); // A-H (8 rows)
             }
@@ -114,7 +114,7 @@ public class Statistics
         }
         else if (anovaType == AnovaType.Column)
         {
-            for (var i = 1; i <= 12; i++)
+            for (var i = 1; i <= WellIndex.Columns; i++)
             {
                 dataSet.Add([]); // 1-12 (12 columns)
             }

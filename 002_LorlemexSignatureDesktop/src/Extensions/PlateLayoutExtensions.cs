@@ -45,8 +45,8 @@ public static class PlateLayoutExtensions
 
         // Rows and columns are 1-based: 8 rows by 12 columns gives the 96 positions, (1,1) to
         // (8,12).
-        var allRows = Enumerable.Range(1, 8);
-        var allCols = Enumerable.Range(1, 12).ToList();
+        var allRows = Enumerable.Range(1, WellIndex.Rows);
+        var allCols = Enumerable.Range(1, WellIndex.Columns).ToList();
 
         var all96 = new List<ValueTuple<int, int>>();
                     

@@ -47,7 +47,7 @@ namespace Lorlemex.Signature.Desktop.QCViewConverters
                 int row = sample.WellIndex.Value - 1; // WellIndex starts at 1, so shift it to 0
                 // Maps a 1-based row-major well (12 per row, 8 rows) to its column-major slot,
                 // e.g. WellIndex 14 gives row 13, so (1 * 8) + 1 = 9, the second well of column 2.
-                int wellIndexRowMajorOrdering = ((row % 12) * 8) + (row / 12); // % and / are based on A1 orientation
+                int wellIndexRowMajorOrdering = ((row % WellIndex.Columns) * WellIndex.Rows) + (row / WellIndex.Columns); // % and / are based on A1 orientation
                 // A duplicate well index overwrites the earlier sample, so each well appears once.
                 sortedList[wellIndexRowMajorOrdering] = sample;
             }

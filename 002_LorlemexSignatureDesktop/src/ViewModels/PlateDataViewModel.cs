@@ -242,9 +242,9 @@ namespace Lorlemex.Signature.Desktop.ViewModels
             }
 
             var presentWells = Samples.Select(x => (row: x.PlateRow, col: x.PlateColumn));
-            var cols = Enumerable.Range(1, 12).ToList();
+            var cols = Enumerable.Range(1, WellIndex.Columns).ToList();
 
-            var nonPresentWells = Enumerable.Range(1, 8).SelectMany(row => cols, (row, col) => (row, col)).ToList().Except(presentWells);
+            var nonPresentWells = Enumerable.Range(1, WellIndex.Rows).SelectMany(row => cols, (row, col) => (row, col)).ToList().Except(presentWells);
 
             foreach (var coord in nonPresentWells)
             {

@@ -19,8 +19,8 @@ internal static class Converter
     private static int SortByColumn(int wellId)
     {
         // Calculate the column and row index based on WellId
-        var columnIndex = (wellId % 12) * 8;
-        var rowIndex = wellId / 12;
+        var columnIndex = (wellId % WellIndex.Columns) * WellIndex.Rows;
+        var rowIndex = wellId / WellIndex.Columns;
 
         // For example, input 14 gives (14 % 12) * 8 + 14 / 12 = 16 + 1 = 17.
         return columnIndex + rowIndex;
@@ -210,7 +210,7 @@ internal static class Converter
             {
                 // Turns the well position into a zero-based row-major index on a 12-column layout,
                 // so row 2, column 3 gives 14. The sort function then maps it to an ordering key.
-                var index = sortFunc(((sample.WellIndex.Row - 1) * 12) + sample.WellIndex.Column - 1);
+                var index = sortFunc(((sample.WellIndex.Row - 1) * WellIndex.Columns) + sample.WellIndex.Column - 1);
                 // The SortedList indexer overwrites, so two samples with the same key keep only
                 // the later one.
                 sortedSamples[index] = sample;
