@@ -110,8 +110,7 @@ public partial class HeatMapViewModel : MultipleRunUnitsViewModelBase, IApplicat
             
             if (_selectedDisplayType is not null)
             {
-                SelectedDataUnit = value.DisplayType;
-                RawIntensitySelected = value.DisplayType is DisplayType.RawIntensity1 or DisplayType.RawIntensity2;
+                SetDataUnit(value.DisplayType);
                 UpdateHeatmapAsync();
             }
         }
@@ -171,9 +170,18 @@ public partial class HeatMapViewModel : MultipleRunUnitsViewModelBase, IApplicat
     private void SetSelectedDisplayTypeInternal(DisplayTypeOption value)
     {
         _selectedDisplayType = value;
-        SelectedDataUnit = value.DisplayType;
-        RawIntensitySelected = value.DisplayType is DisplayType.RawIntensity1 or DisplayType.RawIntensity2;
+        SetDataUnit(value.DisplayType);
         OnPropertyChanged(nameof(SelectedDisplayType));
+    }
+
+    /// <summary>
+    /// The two count units are raw intensities, which routes generation to the raw-intensity
+    /// converter.
+    /// </summary>
+    private void SetDataUnit(DisplayType displayType)
+    {
+        SelectedDataUnit = displayType;
+        RawIntensitySelected = displayType is DisplayType.RawIntensity1 or DisplayType.RawIntensity2;
     }
 
     /// <summary>
