@@ -80,6 +80,7 @@ public class LauncherJobsTests
         var row = Assert.Single(page.PanelDataList, p => p.Id == "P0303");
         Assert.Equal((12, 2), (row.VersionsCount, row.PageNavigationInfo.TotalPages));
         Assert.Equal(Enumerable.Range(1, 10), row.Versions.Select(v => v.Version));
+        Assert.All(row.Versions, v => Assert.Equal(6, v.AssayCount));
         page.NextPageCommand.Execute(row.PageNavigationInfo);
         Assert.Equal([11, 12], row.Versions.Select(v => v.Version));
 

@@ -114,7 +114,7 @@ public partial class PanelDataFilesViewModel : ViewModelBase, ILauncherView
         {
             var versions = group.Select(p => new DatafileVersion()
             {
-                Version = p.PanelVersion.Value, AssayCount = group.Count(), PanelId = p.PanelId.Value
+                Version = p.PanelVersion.Value, AssayCount = p.Assays.Count, PanelId = p.PanelId.Value
             }).ToList();
             var panelData = new PanelData(versions, 10)
             {
